@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using BackEnd;
+using CodeStage.AntiCheat.ObscuredTypes;
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Equipment collection viewer, one tab per type: 0 weapon, 1 shield, 2 amulet, 3 ring.
+/// </summary>
+public class Popup_equipbook : MonoBehaviour
+{
+    GameManager GM;
+    public GameObject[] lights;
+    public GameObject infoPop; //설명창
+
+    public GridLayoutGroup layoutGroup;
+    public List<GameObject> cells = new List<GameObject>();
+    List<EqBookCell> cells2 = new List<EqBookCell>();
+
+    int currenttype = 0;
+    public Text totalnum;
+
+    public RectTransform rect;
+    public ScrollRect scrollRect;
+
+    public Tap_Equipment TE;
+
+    //설명
+    public Text GetItemName;
+    public Text GetItemRank;
+    public Text GetItemValue;
+    public Image GetItemImg;
+    public Image GetItemType;
+
+    //설명 파티클
+    public ParticleSystem GetItemParticle;
+    void Awake()
+    {
+        GM = GameManager.Instance;
+
+        cells2.Clear();
+        for (int i = 0; i < cells.Count; i++)
+        {
+            cells2.Add(cells[i].GetComponent<EqBookCell>());
+        }
+    }
+    void OnEnable()
+    {
+        ShowList(currenttype);
+    }
+
+    public void ShowList(int type)
+    {
+        infoPop.SetActive(false);
+
+        for (int i = 0; i < lights.Length; i++)
+        {
+            lights[i].SetActive(false);
+        }
+        // type must be a valid index into lights and one of the switch cases; any other value
+        // leaves the count at 0.
+        lights[type].SetActive(true);
+
+        if (GM == null)
+        {
+            GM = GameManager.Instance;
+        }
+
+        currenttype = type;
+
+        //장비 갯수 확인
+        int tempcount = 0;
+        switch (type)
+        {
+            case 0:
+                tempcount = GM.Weapon.Count;
+                break;
+            case 1:
+                tempcount = GM.Shield.Count;
+                break;
+            case 2:
+                tempcount = GM.Amulet.Count;
+                break;
+            case 3:
+                tempcount = GM.Ring.Count;
+                break;
+        }
+
+        //장비 정보 보여주기
+        for (int i = 0; i < cells.Count; i++)
+        {
+            //장비 갯수만큼만 활성화
+            if (i < tempcount)
+            {
+                // Filled in reverse, so the first cell shows the highest item index: with 4 items,
+                // cell 0 shows item 3.
+                int num = (tempcount - 1) - i;
+                cells[i].gameObject.SetActive(true);
+                // Cast to ItemType assumes the tab index matches the enum order.
+                cells2[i].Init((ItemType)currenttype, num, this);
+            }
+            else
+            {
+                cells[i].gameObject.SetActive(false);
+            }
+        }
+        totalnum.text = GM.total_eqbook_num() + "/" + GM.total_eq_num();
+    }
+
+    public void ShowDesc(ItemType type, int num)
+    {
+        Item temp = GM.itemData(type, num);
+        int rankcode = (int)temp.Rank;
+
+        GetItemName.text = GM.EquipName(type, num);
+        GetItemRank.text = temp.Rank.ToString();
+
+        GetItemName.color = GM.Item_Rank_Color[rankcode];
+        GetItemRank.color = GM.Item_Rank_Color[rankcode];
+
+        GetItemImg.sprite = temp.Image;
+        string num0 = string.Empty;
+        int num1 = temp.Value;
+        if (type == ItemType.Amulet)
+        {
+            // Amulet values are kept in tenths: a stored 25 shows as 2.5.
+            num0 = (num1 * 0.1f).ToString("0.#");
+        }
+        else
+        {
+            num0 = GameManager.ToKMB(num1);
+        }
+
+        string num2 = string.Empty;
+        // Every type except Shield shows a percent sign.
+        if (type != ItemType.Shield)
+        {
+            num2 = "%";
+        }
+        GetItemType.sprite = TE.stat_icons[(int)type];
+
+        var pmain = GetItemParticle.main;
+        pmain.startColor = GM.Item_Rank_Color[rankcode];
+
+        GetItemValue.text = num0 + num2;
+        infoPop.SetActive(true);
+    }
+}
