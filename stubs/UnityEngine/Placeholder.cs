@@ -1,0 +1,2 @@
+// Stands in for the Unity engine (placeholder; filled by the engine stand-in).
+namespace UnityEngine { }
