@@ -1,0 +1,110 @@
+// Stands in for Google Play Games plugin for Unity (GooglePlayGames, GooglePlayGames.BasicApi): a
+// sign-in service whose user signs in, with a server auth code fixed for this device.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames.BasicApi
+{
+    public struct PlayGamesClientConfiguration
+    {
+        public static readonly PlayGamesClientConfiguration DefaultConfiguration = new Builder().Build();
+
+        public string[] Scopes { get; private set; }
+        public bool IsRequestingAuthCode { get; private set; }
+        public bool IsForcingRefresh { get; private set; }
+
+        public class Builder
+        {
+            readonly List<string> scopes = new List<string>();
+            bool requestAuthCode;
+            bool forceRefresh;
+
+            public Builder AddOauthScope(string scope)
+            {
+                scopes.Add(scope);
+                return this;
+            }
+
+            public Builder RequestServerAuthCode(bool forceRefresh)
+            {
+                requestAuthCode = true;
+                this.forceRefresh = forceRefresh;
+                return this;
+            }
+
+            public PlayGamesClientConfiguration Build()
+            {
+                return new PlayGamesClientConfiguration
+                {
+                    Scopes = scopes.ToArray(),
+                    IsRequestingAuthCode = requestAuthCode,
+                    IsForcingRefresh = forceRefresh
+                };
+            }
+        }
+    }
+}
+
+namespace GooglePlayGames
+{
+    using GooglePlayGames.BasicApi;
+
+    public class PlayGamesPlatform : ISocialPlatform
+    {
+        static PlayGamesPlatform instance;
+
+        public static bool DebugLogEnabled { get; set; }
+
+        public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform(PlayGamesClientConfiguration.DefaultConfiguration);
+
+        public PlayGamesClientConfiguration Configuration { get; }
+
+        readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
+
+        PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+        {
+            Configuration = configuration;
+        }
+
+        public ILocalUser localUser => user;
+
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration)
+        {
+            instance = new PlayGamesPlatform(configuration);
+        }
+
+        /// <summary>Makes this plugin the platform behind UnityEngine.Social.</summary>
+        public static PlayGamesPlatform Activate()
+        {
+            UnityEngine.Social.Active = Instance;
+            return Instance;
+        }
+
+        /// <summary>The code a game server trades for the player's tokens; null until signed in.</summary>
+        public string GetServerAuthCode()
+        {
+            if (!user.authenticated) return null;
+            return "4/" + DeviceHash("gpg-auth-code");
+        }
+
+        internal static string DeviceHash(string purpose)
+        {
+            byte[] hash = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(purpose + ":" + Environment.MachineName));
+            return Convert.ToHexString(hash, 0, 16).ToLowerInvariant();
+        }
+
+        class PlayGamesLocalUser : ILocalUser
+        {
+            public bool authenticated { get; private set; }
+            public string id { get; private set; } = string.Empty;
+
+            public void Authenticate(Action<bool> callback)
+            {
+                authenticated = true;
+                id = "g" + DeviceHash("gpg-player-id");
+                callback?.Invoke(true);
+            }
+        }
+    }
+}

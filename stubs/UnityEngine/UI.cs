@@ -1,0 +1,67 @@
+// Stand-in for the Unity engine: UnityEngine.UI components (plain holders of their values; buttons and toggles answer taps).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Image : Graphic
+    {
+        float fill = 1f;
+        public Sprite sprite { get; set; }
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+    }
+
+    public class Text : Graphic
+    {
+        string value = "";
+        public string text { get => value; set => this.value = value ?? ""; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        // A tap: fires onClick when the button is active, enabled and interactable.
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        bool on;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public bool isOn
+        {
+            get => on;
+            set { if (on == value) return; on = value; onValueChanged.Invoke(on); }
+        }
+        // A tap flips it.
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        string value = "";
+        public string text { get => value; set => this.value = value ?? ""; }
+    }
+
+    public class ScrollRect : UIBehaviour { }
+    public class GridLayoutGroup : UIBehaviour { }
+}
