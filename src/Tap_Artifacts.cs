@@ -176,10 +176,25 @@ public class Tap_Artifacts : MonoBehaviour {
     /// </summary>
     /// <params name="type">아티팩트 타입</params>  
     public void Upgrade(int type) {
-        // Returns at level 20 and does nothing otherwise.
+        // Stops at level 20, the cap DiscoverArti uses; the price grows by 100 per level from 200.
         if (myData.ArtifactsLevel[type] >= 20) {
             return;
         }
-
+        EventManager.TriggerEvent(MyEvent.LoadingOn);
+        GM.CheckCurrentLogIn(() => {
+            EventManager.TriggerEvent(MyEvent.LoadingOff);
+            GM.EnoughDiamond(200 + myData.ArtifactsLevel[type] * 100, () => {
+                var prevlv = myData.ArtifactsLevel[type];
+                myData.ArtifactsLevel[type]++;
+                Dictionary<string, object> parameters = new Dictionary<string, object> {
+                    { "Type", type.ToString() },
+                    { "Result", prevlv + " to " + myData.ArtifactsLevel[type] }
+                };
+                GM.SendEvent("artifacts_upgrade", parameters);
+                GM.LogEvent("Artifatcs_upgrade", "STAGE_" + myData.StageNum.ToString(), (int)myData.playtime_all);
+                EventManager.TriggerEvent(MyEvent.ArtiUpdate);
+                GM.Save();
+            });
+        });
     }
 }

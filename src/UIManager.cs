@@ -277,6 +277,7 @@ public class UIManager : MonoBehaviour {
         EventManager.StartListening (MyEvent.CoolTimeOver, CoolOver);
         EventManager.StartListening (MyEvent.ResearchUpdate, quickpotionSpriteShow);
         EventManager.StartListening (MyEvent.CheatDetected, ShowCheatWarn);
+        EventManager.StartListening (MyEvent.LogInDuplicate, ShowLoadHome);
         EventManager.StartListening (MyEvent.UseOkDia, ShowAskDia);
         EventManager.StartListening (MyEvent.UseDiaDone, HideAskDia);
         EventManager.StartListening(MyEvent.NewStageStart, DiaToGoldLableUpdate);
@@ -295,6 +296,7 @@ public class UIManager : MonoBehaviour {
         EventManager.StopListening (MyEvent.CoolTimeOver, CoolOver);
         EventManager.StopListening (MyEvent.ResearchUpdate, quickpotionSpriteShow);
         EventManager.StopListening (MyEvent.CheatDetected, ShowCheatWarn);
+        EventManager.StopListening (MyEvent.LogInDuplicate, ShowLoadHome);
         EventManager.StopListening(MyEvent.UseOkDia, ShowAskDia);
         EventManager.StopListening(MyEvent.UseDiaDone, HideAskDia);
         EventManager.StopListening(MyEvent.NewStageStart, DiaToGoldLableUpdate);
@@ -1473,6 +1475,12 @@ public class UIManager : MonoBehaviour {
     void ShowCheatWarn()
     {
         loadhomeObj_cheat.SetActive(true);
+    }
+
+    void ShowLoadHome()
+    {
+        loadhomeObj.SetActive(true);
+        PM.isStopGame = true;
     }
 
     public void loadHome()
