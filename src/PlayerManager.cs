@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
+using TMPro;
+using EZObjectPools;
 using PlayFab;
 using PlayFab.ClientModels;
 
@@ -13,8 +17,9 @@ public class MountSprite
 }
 
 /// <summary>
-/// The hero: stats computed from the save data, buffs, costumes and mount, and the server's day
-/// and time. Percent tables are whole percents per level unless noted.
+/// The hero: stats computed from the save data, the stage battle, the quick bar's buffs and
+/// cooldowns, costumes and mount, play time and the server's day. Percent tables are whole
+/// percents per level unless noted.
 /// </summary>
 public class PlayerManager : MonoBehaviour
 {
@@ -77,10 +82,33 @@ public class PlayerManager : MonoBehaviour
     // Max stage that unlocks each mount.
     public int[] MountLock = { 0, 0, 0, 10, 0, 20, 30, 0, 0, 0, 50, 0, 80, 0, 100, 150, 200, 300 };
 
+    [Header("Battle (pools set by the scene)")]
+    public EZObjectPool HudPool;            // damage numbers
+    public EZObjectPool MaterialPool;       // material pickups
+    public SpriteRenderer MonsterRenderer;  // shown while a monster stands
+    public long MonHP;
+    public long MonMaxHP;
+    public float[] BuffRemain = new float[5];   // seconds left of each potion's buff, by CraftType
+    public float CoolTimeBase = 60f;        // quick bar cooldown (s)
+    public float BuffTimeBase = 30f;        // potion buff time (s)
+    public float WalkTime = 1f;             // walk to the next monster at 100% move speed (s)
+    public float ClearTime = 3f;            // the clear popup's moment before the next stage (s)
+    public float DeadTime = 5f;             // UIManager's death fade (s)
+    public float MaterialChance = 0.2f;     // material pickup per kill, plus the material research percent
+    public float GiftChance = 0.03f;        // free gift button per kill
+
     // Server time at syncTime (engine real time); the device clock stands in until it answers.
     static DateTime serverTime;
     static float syncTime;
     static bool timeAsked;
+
+    GetCoin coin;
+    UIManager UM;
+    float walk;
+    float atkTime;
+    float monAtkTime;
+    float playSec;
+    DateTime shownDay;
 
     GameManager GM { get { return GameManager.Instance; } }
     Data myData { get { return GameManager.Instance.myData; } }
@@ -92,7 +120,331 @@ public class PlayerManager : MonoBehaviour
 
     void Start()
     {
+        coin = FindObjectOfType<GetCoin>();
+        UM = FindObjectOfType<UIManager>();
+        // A new save starts at stage 1.
+        if (myData.StageNum == 0) myData.StageNum = 1;
         CurrentHP = MaxHP();
+        NextMonster();
+        ShowCos();
+        MountUpdate();
+        GM.RandomBGM();
+        // Gold for the time away: the count LoadLastConnect reports (one per 3 minutes) x one monster's gold.
+        GM.LoadLastConnect(n => GM.AddGold(n * baseMonCoin()));
+    }
+
+    void Update()
+    {
+        CountPlayTime();
+        CountBuffs();
+        if (today != shownDay)
+        {
+            shownDay = today;
+            CheckDay();
+        }
+        if (isStopGame || isDead || isWait) return;
+        Fight();
+    }
+
+    // ---------------------------------------------------------------- the stage battle
+
+    /// <summary>
+    /// Monster HP at a stage: 25 x (1 + 2 + ... + stage), the boss three times as much.
+    /// </summary>
+    public long MonsterHP(long stage, bool boss)
+    {
+        long hp = 25 * stage * (stage + 1) / 2;
+        return boss ? hp * 3 : hp;
+    }
+
+    /// <summary>
+    /// Monster attack at a stage: 100 + 5 x stage x (stage - 1), the boss 10% more; the first
+    /// shield's defence is 100.
+    /// </summary>
+    public long MonsterAtk(long stage, bool boss)
+    {
+        long atk = 100 + 5 * stage * (stage - 1);
+        return boss ? atk + atk / 10 : atk;
+    }
+
+    public bool isBoss { get { return myData.SubStageNum >= 10; } }
+
+    /// <summary>
+    /// Damage of one strike of the hero before a critical.
+    /// </summary>
+    public long HeroAtk()
+    {
+        return (long)(MyAtk0() * TotalAtkPer()) + atkbufftotal();
+    }
+
+    public long HeroDef()
+    {
+        return (long)(ArmorOrigin() * TotalDefPer()) + defbufftotal();
+    }
+
+    /// <summary>
+    /// The hero walks to the next monster (WalkTime at 100% move speed), then both strike: the hero
+    /// every 1 / totalAtkSpeed s from the first moment, the monster each second after it.
+    /// </summary>
+    void Fight()
+    {
+        if (walk > 0f)
+        {
+            walk -= Time.deltaTime * totalMoveSpeed();
+            if (walk <= 0f) Spawn();
+            return;
+        }
+        atkTime -= Time.deltaTime;
+        if (atkTime <= 0f)
+        {
+            atkTime += 1f / totalAtkSpeed();
+            HeroStrike();
+        }
+        if (MonHP <= 0)
+        {
+            Kill();
+            return;
+        }
+        monAtkTime -= Time.deltaTime;
+        if (monAtkTime <= 0f)
+        {
+            monAtkTime += 1f;
+            MonsterStrike();
+        }
+    }
+
+    void NextMonster()
+    {
+        MonHP = 0;
+        walk = WalkTime;
+        MonsterRenderer.gameObject.SetActive(false);
+    }
+
+    void Spawn()
+    {
+        MonMaxHP = MonsterHP(myData.StageNum, isBoss);
+        MonHP = MonMaxHP;
+        atkTime = 0f;
+        monAtkTime = 1f;
+        MonsterRenderer.gameObject.SetActive(true);
+        if (isBoss) GM.RandomBGM();
+    }
+
+    void HeroStrike()
+    {
+        long dmg = HeroAtk();
+        bool cri = UnityEngine.Random.value < CriticalValue();
+        if (cri)
+        {
+            dmg = dmg * CriticalDmgValue() / 10000;
+            GM.CriSound();
+        }
+        else
+        {
+            GM.HitSound();
+        }
+        HitMonster(dmg, cri ? Color.yellow : Color.white);
+    }
+
+    void HitMonster(long dmg, Color color)
+    {
+        MonHP -= dmg;
+        ShowHud(MonsterRenderer.transform.position, dmg, color);
+    }
+
+    void MonsterStrike()
+    {
+        long dmg = Math.Max(1, MonsterAtk(myData.StageNum, isBoss) - HeroDef());
+        CurrentHP -= dmg;
+        GM.AttackedSound();
+        ShowHud(transform.position, dmg, Color.red);
+        if (CurrentHP <= 0) Dead();
+    }
+
+    void ShowHud(Vector3 pos, long value, Color color)
+    {
+        GameObject g;
+        if (!HudPool.TryGetNextObject(pos, Quaternion.identity, out g)) return;
+        TextMeshPro label = g.GetComponent<Hud>().label;
+        label.text = GameManager.ToKMB(value);
+        label.color = color;
+    }
+
+    /// <summary>
+    /// A monster down: the hunt count, coins (the boss's five times), maybe a material and the free
+    /// gift button, then the next sub-stage or, after the boss, the next stage.
+    /// </summary>
+    void Kill()
+    {
+        bool boss = isBoss;
+        Vector3 pos = MonsterRenderer.transform.position;
+        MonsterRenderer.gameObject.SetActive(false);
+        myData.Quest_Hunt += 1;
+        GM.MonDeadSound();
+        GM.Hurt_Mon_Sound();
+        long gold = (long)(baseMonCoin() * (1f + gold_research() * 0.01f));
+        coin.GenCoin(pos, boss ? 10 : 3, boss ? gold * 5 : gold);
+        if (UnityEngine.Random.value < MaterialChance + mat_research() * 0.01f)
+        {
+            GameObject g;
+            if (MaterialPool.TryGetNextObject(pos, Quaternion.identity, out g))
+            {
+                // Any material but the bottles, which the store sells.
+                g.GetComponent<AlchemyMaterials>().Init(UnityEngine.Random.Range(1, GM.MaterialImgs.Length));
+            }
+        }
+        if (UnityEngine.Random.value < GiftChance) EventManager.TriggerEvent(MyEvent.ShowGift);
+        if (boss)
+        {
+            StartCoroutine(StageClear());
+        }
+        else
+        {
+            myData.SubStageNum += 1;
+            NextMonster();
+        }
+    }
+
+    /// <summary>
+    /// The boss is down: the record and the statistics now, the next stage after the clear popup's
+    /// moment (UIManager hides the stage label on NewStage and shows it when the stage changes).
+    /// </summary>
+    IEnumerator StageClear()
+    {
+        isWait = true;
+        long next = myData.StageNum + 1;
+        if (myData.MaxStage < next) myData.MaxStage = (int)next;
+        GM.UpdateStatistic(new List<StatisticUpdate>
+        {
+            new StatisticUpdate { StatisticName = "Max Stage", Value = myData.MaxStage },
+            new StatisticUpdate { StatisticName = "Cumulative Stage", Value = 1 }
+        });
+        EventManager.TriggerEvent(MyEvent.NewStage);
+        yield return new WaitForSeconds(ClearTime);
+        myData.StageNum = next;
+        myData.SubStageNum = 0;
+        CurrentHP = MaxHP();
+        NextMonster();
+        isWait = false;
+        EventManager.TriggerEvent(MyEvent.NewStageStart);
+        EventManager.TriggerEvent(MyEvent.PlayerBorn);
+        GM.RandomBGM();
+        // Every fifth stage offers the free red gems.
+        if (next % 5 == 0) UM.ShowRedGemBtn();
+        GM.Save();
+    }
+
+    void Dead()
+    {
+        CurrentHP = 0;
+        isDead = true;
+        myData.player_dead += 1;
+        GM.Hurt_Man_Sound();
+        EventManager.TriggerEvent(MyEvent.PlayerDead);
+        StartCoroutine(Rebirth());
+    }
+
+    /// <summary>
+    /// After UIManager's death fade, the hero starts the same stage again from its first monster.
+    /// </summary>
+    IEnumerator Rebirth()
+    {
+        yield return new WaitForSeconds(DeadTime);
+        myData.SubStageNum = 0;
+        CurrentHP = MaxHP();
+        NextMonster();
+        isDead = false;
+        EventManager.TriggerEvent(MyEvent.PlayerBorn);
+        GM.RandomBGM();
+    }
+
+    // ---------------------------------------------------------------- quick bar, buffs, play time
+
+    /// <summary>
+    /// Uses one potion or scroll of that CraftType when there is one and its cooldown is over.
+    /// The cooldown is CoolTimeBase less the main laboratory level and the cooldown artifact (s);
+    /// a buff lasts BuffTimeBase plus MainResearchper per main laboratory level and the buff artifact (s).
+    /// </summary>
+    public void UseItem(int type)
+    {
+        if (myData.CraftItemNum[type] <= 0 || myData.BuffTimer[type] > 0f) return;
+        myData.CraftItemNum[type] -= 1;
+        float cool = Mathf.Max(0.5f, CoolTimeBase - myData.MainResearchLv - Ad_ArtiStats(8));
+        myData.BuffTimerDefault[type] = cool;
+        myData.BuffTimer[type] = cool;
+
+        CraftType t = (CraftType)type;
+        if (t == CraftType.Heal)
+        {
+            long max = MaxHP();
+            CurrentHP = Math.Min(max, CurrentHP + HealPoint1() + (long)(max * (10f + healPer * myData.CraftLevel[type]) * 0.01f));
+            GM.DrinkSound();
+        }
+        else if (t <= CraftType.AtkSpeed)
+        {
+            BuffRemain[type] = BuffTimeBase + myData.MainResearchLv * MainResearchper + ArtiStats(8);
+            SetBuff(t, true);
+            GM.BuffSound();
+        }
+        else
+        {
+            HitMonster(MagicDmg1(t) + (long)(HeroAtk() * magicPer(t)), Color.green);
+            GM.BuffSound2();
+        }
+
+        myData.Quest_UsingItem += 1;
+        myData.quest_data_daily[(int)quest_type.UseItem]++;
+        EventManager.TriggerEvent(MyEvent.QuestUpdate);
+        EventManager.TriggerEvent(MyEvent.CraftUpdate);
+        EventManager.TriggerEvent(MyEvent.UseItem);
+    }
+
+    void SetBuff(CraftType t, bool on)
+    {
+        switch (t)
+        {
+            case CraftType.Atk: AtkUp = on; break;
+            case CraftType.Def: DefUp = on; break;
+            case CraftType.MoveSpeed: MoveSpeedUp = on; break;
+            case CraftType.AtkSpeed: AtkSpeedUp = on; break;
+        }
+    }
+
+    void CountBuffs()
+    {
+        float[] cool = myData.BuffTimer;
+        for (int i = 0; i < cool.Length; i++)
+        {
+            if (cool[i] <= 0f) continue;
+            cool[i] -= Time.deltaTime;
+            if (cool[i] <= 0f)
+            {
+                cool[i] = 0f;
+                EventManager.TriggerEvent(MyEvent.CoolTimeOver);
+            }
+        }
+        for (int i = 0; i < BuffRemain.Length; i++)
+        {
+            if (BuffRemain[i] <= 0f) continue;
+            BuffRemain[i] -= Time.deltaTime;
+            if (BuffRemain[i] <= 0f)
+            {
+                BuffRemain[i] = 0f;
+                SetBuff((CraftType)i, false);
+                EventManager.TriggerEvent(MyEvent.BuffOver);
+            }
+        }
+    }
+
+    void CountPlayTime()
+    {
+        playSec += Time.deltaTime;
+        while (playSec >= 1f)
+        {
+            playSec -= 1f;
+            myData.Quest_PlayTime += 1;
+            myData.playtime_all += 1;
+        }
     }
 
     // ---------------------------------------------------------------- day and time
@@ -107,13 +459,14 @@ public class PlayerManager : MonoBehaviour
         }
     }
 
-    static void SyncTime()
+    static void SyncTime(Action done = null)
     {
         timeAsked = true;
         PlayFabClientAPI.GetTime(new GetTimeRequest(), result =>
         {
             serverTime = result.Time;
             syncTime = Time.realtimeSinceStartup;
+            if (done != null) done();
         }, error => { timeAsked = false; });
     }
 
@@ -140,11 +493,19 @@ public class PlayerManager : MonoBehaviour
     public float remainNextAds { get { return (float)(myData.AdsTime - Now).TotalSeconds; } }
 
     /// <summary>
-    /// Asks the server's time again; today and the countdowns follow it.
+    /// Asks the server's time again; today and the countdowns follow it. On a new day the daily
+    /// quests start over and DayOver fires.
     /// </summary>
     public void CheckDay()
     {
-        SyncTime();
+        SyncTime(() =>
+        {
+            if (myData.QuestDay == today) return;
+            for (int i = 0; i < myData.quest_data_daily.Length; i++) myData.quest_data_daily[i] = 0;
+            for (int i = 0; i < myData.QuestProgressDaily.Length; i++) myData.QuestProgressDaily[i] = 0;
+            myData.QuestDay = today;
+            EventManager.TriggerEvent(MyEvent.DayOver);
+        });
     }
 
     // ---------------------------------------------------------------- gold and red gem upgrades
@@ -460,6 +821,7 @@ public class PlayerManager : MonoBehaviour
         GM.AddRedGem(reward);
         isDead = false;
         CurrentHP = MaxHP();
+        NextMonster();
         EventManager.TriggerEvent(MyEvent.QuestUpdate);
         EventManager.TriggerEvent(MyEvent.NewStageStart);
         EventManager.TriggerEvent(MyEvent.PlayerBorn);
