@@ -91,6 +91,9 @@ namespace PlayFab
 
         public static void LogOut() { State.Current = null; }
 
+        /// <summary>Sets a title data value (e.g. "Google_version").</summary>
+        public static void SetTitleData(string key, string value) { State.Title.TitleData[key] = value; }
+
         // ---- server work ----
 
         internal static string NewId() { return (State.NextId++).ToString("X16"); }

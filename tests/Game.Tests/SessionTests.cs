@@ -1,0 +1,204 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class SessionTests
+{
+    [Fact]
+    public void CheatDetectedReloadsSaveRecordsCheatAndSendsToTitle()
+    {
+        Boot.InMain();
+        var gm = Boot.GM;
+        Boot.My.Gold = 500;
+        gm.MaterialImgs[3].Value = 4;
+        gm.Save();
+        Engine.Step();
+        Boot.My.Gold = 999999;
+        gm.MaterialImgs[3].Value = 99;
+
+        gm.OnCheaterDetected("Memory");
+        Engine.Step();
+        Assert.Equal(500L, (long)Boot.My.Gold);
+        Assert.Equal(4, (int)gm.MaterialImgs[3].Value);
+        var account = PlayFabServer.Player();
+        Assert.Contains("title.DBFB.Cheater", account.Tags);
+        Assert.Contains("\"Type\":\"Memory\"", account.PublisherData["cheatdata"].Value);
+        Assert.True(account.PublisherData.ContainsKey("Memory"));
+        Assert.Contains(account.Events, e => e.EventName == "Memory_cheating_detected");
+        var ui = Boot.Find<UIManager>();
+        Assert.True(ui.loadhomeObj_cheat.activeSelf);
+
+        ui.loadHome();
+        Engine.Step();
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DuplicateSessionIsStoppedAndSentToTitle()
+    {
+        var pm = Boot.InMain();
+        var ui = Boot.Find<UIManager>();
+        long redGem = Boot.My.RedGem;
+        // The same account logs in on another device.
+        PlayFabServer.Player().Data["LastLogIn"] = new UserDataRecord { Value = "elsewhere" };
+
+        ui.ShowFreeRedGemPop();
+        ui.AddFreeRedGem();
+        Engine.Step();
+        Assert.True(ui.loadhomeObj.activeSelf);
+        Assert.True(pm.isStopGame);
+        Assert.Equal(redGem, (long)Boot.My.RedGem);
+
+        ui.loadHome();
+        Engine.Step();
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>Each new stage checks the server's version (client 1.0.0); a newer one stops the game with the update popup.</summary>
+    [Fact]
+    public void NewVersionOnServerWhilePlayingStopsGameWithUpdatePopup()
+    {
+        var pm = Boot.InMain();
+        var ui = Boot.Find<UIManager>();
+        foreach (var (server, outdated) in new[] { ("1.0.0", false), ("0.9", false), ("1", false), ("1.0.1", true), ("1.1", true) })
+        {
+            PlayFabServer.SetTitleData("Google_version", server);
+            pm.isStopGame = false;
+            EventManager.TriggerEvent(MyEvent.NewStage);
+            Assert.Equal(outdated, ui.VersionPop.activeSelf);
+            Assert.Equal(outdated, pm.isStopGame);
+        }
+        ui.UpdateToStore();
+        Assert.StartsWith("https://play.google.com/store/apps/details?id=", Application.LastOpenedURL);
+    }
+
+    [Fact]
+    public void TutorialStepsThroughArrowsAndTabsThenCloses()
+    {
+        Boot.InMain();
+        var tuto = Boot.Find<TutorialManager>();
+        Assert.True(tuto.TutoObj.activeSelf);
+        Assert.True(tuto.Arrows[0].activeSelf);
+        Assert.StartsWith("Welcome, alchemist!", tuto.tutodesc.text);
+        int[] tabOfStep = { -1, 0, -1, 1, 2, 5, -1, -1 };
+        for (int step = 1; step < 8; step++)
+        {
+            tuto.NextTuto();
+            Assert.Equal(step, Boot.My.tutorial);
+            Assert.True(tuto.Arrows[step].activeSelf);
+            Assert.Equal(1, tuto.Arrows.Count(a => a.activeSelf));
+            Assert.DoesNotContain("tutodesc", tuto.tutodesc.text);
+            if (tabOfStep[step] >= 0) Assert.True(tuto.taps.tap[tabOfStep[step]].activeSelf);
+            Assert.Equal(1, tuto.taps.tap.Count(t => t.activeSelf));
+        }
+        tuto.NextTuto();
+        Assert.False(tuto.TutoObj.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void LoadingOverlayClosesOnLoadingOffOrAfterTenSeconds()
+    {
+        Boot.Title();
+        var panel = Boot.Find<CustomLoader>().panel;
+        Assert.False(panel.activeSelf);
+        EventManager.TriggerEvent(MyEvent.LoadingOn);
+        Assert.True(panel.activeSelf);
+        EventManager.TriggerEvent(MyEvent.LoadingOff);
+        Assert.False(panel.activeSelf);
+
+        // The limit counts real time, so a paused game cannot hold it open; a new LoadingOn restarts it.
+        Time.timeScale = 0f;
+        EventManager.TriggerEvent(MyEvent.LoadingOn);
+        Engine.Run(5f);
+        EventManager.TriggerEvent(MyEvent.LoadingOn);
+        Engine.Run(9.8f);
+        Assert.True(panel.activeSelf);
+        Engine.Run(0.3f);
+        Assert.False(panel.activeSelf);
+    }
+
+    [Fact]
+    public void DiamondPurchaseWaitsForOkDiaAndChargesOnlyThen()
+    {
+        var pm = Boot.InMain();
+        var ui = Boot.Find<UIManager>();
+        var account = PlayFabServer.Player();
+        account.VirtualCurrency["DI"] = 500;
+        long gold = Boot.My.Gold;
+
+        ui.BuyGold(0);
+        Engine.Step();
+        Assert.True(ui.PopUpAskDia.activeSelf);
+        Assert.Equal("100", ui.PopUpAskDiaLabel.text);
+        Assert.Equal(500, account.VirtualCurrency["DI"]);
+        Assert.Equal(gold, (long)Boot.My.Gold);
+
+        Boot.OkDia();
+        Engine.Step();
+        Assert.Equal(400, account.VirtualCurrency["DI"]);
+        Assert.Equal(400, (int)Boot.GM.Diamond);
+        Assert.Equal(gold + pm.baseMonCoin() * 100, (long)Boot.My.Gold);
+        Assert.False(ui.PopUpAskDia.activeSelf);
+
+        // Too few diamonds: no question, no charge.
+        account.VirtualCurrency["DI"] = 50;
+        ui.BuyGold(0);
+        Engine.Step();
+        Assert.False(ui.PopUpAskDia.activeSelf);
+        Assert.Equal(50, account.VirtualCurrency["DI"]);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>Arrays of a save from an older build (shorter, or with NaN timers) grow to today's lengths, keeping their values.</summary>
+    [Fact]
+    public void ArrayCheckingGrowsShortSavedArrays()
+    {
+        Boot.Title();
+        var d = Boot.My;
+        var lengths = new (Array, int)[] {
+            (d.CraftItemNum, 8), (d.CraftLevel, 8), (d.ResearchLevel, 6), (d.SummonsLv, 4), (d.ArtifactsLevel, 11),
+            (d.Ad_ArtifactsLevel, 9), (d.QuestProgress, 12), (d.QuestProgressDaily, 5), (d.quest_data_daily, 5),
+            (d.PurchaseItem, 10), (d.BuffTimerDefault, 8), (d.BuffTimer, 8), (d.Cos_hair, 38), (d.Cos_face, 10),
+            (d.Cos_body, 23), (d.Cos_Mount, 18) };
+        foreach (var (array, n) in lengths) Assert.Equal(n, array.Length);
+
+        d.ResearchLevel = new ObscuredInt[] { 3, 1 };
+        d.Cos_hair = new ObscuredBool[] { false, true };
+        d.BuffTimer = new float[] { float.NaN, 2f };
+        Boot.GM.ArrayChecking();
+        Assert.Equal(new[] { 3, 1, 0, 0, 0, 0 }, d.ResearchLevel.Select(x => (int)x));
+        Assert.Equal(38, d.Cos_hair.Length);
+        Assert.True(d.Cos_hair[1]);
+        Assert.Equal(new[] { 0f, 2f, 0f, 0f, 0f, 0f, 0f, 0f }, d.BuffTimer);
+    }
+
+    [Theory]
+    [InlineData(0L, "0")]
+    [InlineData(-5L, "0")]
+    [InlineData(999L, "999")]
+    [InlineData(1234L, "1.23A")]
+    [InlineData(1999L, "2A")]
+    [InlineData(12345L, "12.3A")]
+    [InlineData(123456L, "123A")]
+    [InlineData(1234567L, "1.23B")]
+    [InlineData(12345678901L, "12.3C")]
+    [InlineData(long.MaxValue, "9.22F")]
+    public void ChangeMoneyShowsThousandsUnits(long gold, string shown)
+    {
+        var old = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.Equal(shown, GameManager.ChangeMoney(gold));
+        }
+        finally { CultureInfo.CurrentCulture = old; }
+    }
+}
