@@ -121,9 +121,7 @@ static class Program
         throw new ArgumentException("cannot convert '" + a + "' to " + t.Name);
     }
 
-    // The host's list of root objects, active or not, those kept by DontDestroyOnLoad included.
-    static IEnumerable<GameObject> Roots() =>
-        (IEnumerable<GameObject>)typeof(Engine).GetProperty("Roots", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+    static IEnumerable<GameObject> Roots() => Engine.Roots;
 
     static GameObject Find(string path)
     {

@@ -105,7 +105,8 @@ namespace UnityEngine
 
         // ---- objects ----
         internal static IEnumerable<GameObject> AllObjects => objects.Where(g => !g.destroyed);
-        internal static IEnumerable<GameObject> Roots => AllObjects.Where(g => g.transform.parent == null);
+        // The root objects, active or not, those kept by DontDestroyOnLoad included (the player lists them).
+        public static IEnumerable<GameObject> Roots => AllObjects.Where(g => g.transform.parent == null);
 
         internal static void Register(GameObject go)
         {
