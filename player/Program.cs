@@ -57,7 +57,8 @@ static class Program
         var args = w.Skip(2).ToArray();
         if (w[1] == "click")
         {
-            // A tap: every click handler on the object answers, as for a real touch.
+            // A tap: every click handler on the object answers, as for a real touch; hidden objects take none.
+            if (!go.activeInHierarchy) throw new ArgumentException(w[0] + " is not on screen");
             foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(null);
             return true;
         }
