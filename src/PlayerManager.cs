@@ -116,14 +116,14 @@ public class PlayerManager : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        // A new save starts at stage 1.
+        if (myData.StageNum == 0) myData.StageNum = 1;
     }
 
     void Start()
     {
         coin = FindObjectOfType<GetCoin>();
         UM = FindObjectOfType<UIManager>();
-        // A new save starts at stage 1.
-        if (myData.StageNum == 0) myData.StageNum = 1;
         CurrentHP = MaxHP();
         NextMonster();
         ShowCos();

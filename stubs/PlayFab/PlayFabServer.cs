@@ -44,6 +44,8 @@ namespace PlayFab
             public Dictionary<string, Account> Logins = new Dictionary<string, Account>(); // "<kind>:<id>"
             public Account Current;
             public TimeSpan ClockOffset;
+            // The clock runs on the engine's time, so the game and the server see the same day.
+            public DateTime Origin = DateTime.UtcNow.AddSeconds(-UnityEngine.Time.realtimeSinceStartup);
             public long NextId = 1;
         }
 
@@ -54,9 +56,9 @@ namespace PlayFab
         // ---- console (stand-in only) ----
 
         /// <summary>The server's clock (UTC).</summary>
-        public static DateTime Now { get { return DateTime.UtcNow + State.ClockOffset; } }
+        public static DateTime Now { get { return State.Origin.AddSeconds(UnityEngine.Time.realtimeSinceStartup) + State.ClockOffset; } }
         /// <summary>Sets the server clock to this UTC time; it runs on from there.</summary>
-        public static void SetTime(DateTime utc) { State.ClockOffset = utc - DateTime.UtcNow; }
+        public static void SetTime(DateTime utc) { State.ClockOffset += utc - Now; }
         public static void ShiftTime(TimeSpan by) { State.ClockOffset += by; }
 
         /// <summary>The logged-in player (null: none), or the player with that id.</summary>
