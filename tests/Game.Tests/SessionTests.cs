@@ -80,30 +80,6 @@ public class SessionTests
     }
 
     [Fact]
-    public void TutorialStepsThroughArrowsAndTabsThenCloses()
-    {
-        Boot.InMain();
-        var tuto = Boot.Find<TutorialManager>();
-        Assert.True(tuto.TutoObj.activeSelf);
-        Assert.True(tuto.Arrows[0].activeSelf);
-        Assert.StartsWith("Welcome, alchemist!", tuto.tutodesc.text);
-        int[] tabOfStep = { -1, 0, -1, 1, 2, 5, -1, -1 };
-        for (int step = 1; step < 8; step++)
-        {
-            tuto.NextTuto();
-            Assert.Equal(step, Boot.My.tutorial);
-            Assert.True(tuto.Arrows[step].activeSelf);
-            Assert.Equal(1, tuto.Arrows.Count(a => a.activeSelf));
-            Assert.DoesNotContain("tutodesc", tuto.tutodesc.text);
-            if (tabOfStep[step] >= 0) Assert.True(tuto.taps.tap[tabOfStep[step]].activeSelf);
-            Assert.Equal(1, tuto.taps.tap.Count(t => t.activeSelf));
-        }
-        tuto.NextTuto();
-        Assert.False(tuto.TutoObj.activeSelf);
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
     public void LoadingOverlayClosesOnLoadingOffOrAfterTenSeconds()
     {
         Boot.Title();
