@@ -46,7 +46,7 @@ namespace PlayFab
         static void Answer<T>(Action<T> callback, T arg)
         {
             if (callback == null) return;
-            try { callback(arg); } catch (Exception e) { UnityEngine.Debug.LogError(e.ToString()); }
+            try { callback(arg); } catch (Exception e) { UnityEngine.Engine.Report(e); }
         }
 
         static LoginResult Login(string kind, string id, bool? create)
