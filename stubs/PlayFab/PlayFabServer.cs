@@ -91,8 +91,6 @@ namespace PlayFab
             if (!a.Tags.Contains(tag)) a.Tags.Add(tag);
         }
 
-        public static void LogOut() { State.Current = null; }
-
         /// <summary>Sets a title data value (e.g. "Google_version").</summary>
         public static void SetTitleData(string key, string value) { State.Title.TitleData[key] = value; }
 
