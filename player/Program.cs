@@ -48,11 +48,12 @@ static class Program
             case "key": Engine.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); return true;
             case "wait": Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return true;
             case "gift": Console.WriteLine(PlayFab.PlayFabServer.GrantItem(w[1])); return true;
+            case "titledata": PlayFab.PlayFabServer.SetTitleData(w[1], w[2]); return true;
             case "show":
                 foreach (var root in w.Length > 1 ? new[] { Find(w[1]) } : Roots().Where(r => r.activeSelf).ToArray()) Show(root, 0);
                 return true;
         }
-        if (w.Length < 2) throw new ArgumentException("usage: PATH MEMBER [ARG...] | key NAME | wait SECONDS | show [PATH] | gift ITEMID | quit");
+        if (w.Length < 2) throw new ArgumentException("usage: PATH MEMBER [ARG...] | key NAME | wait SECONDS | show [PATH] | gift ITEMID | titledata KEY VALUE | quit");
         var go = Find(w[0]);
         var args = w.Skip(2).ToArray();
         if (w[1] == "click")
