@@ -53,14 +53,18 @@ static class Program
                 foreach (var root in w.Length > 1 ? new[] { Find(w[1]) } : Roots().Where(r => r.activeSelf).ToArray()) Show(root, 0);
                 return true;
         }
-        if (w.Length < 2) throw new ArgumentException("usage: PATH MEMBER [ARG...] | key NAME | wait SECONDS | show [PATH] | gift ITEMID | titledata KEY VALUE | quit");
+        if (w.Length < 2) throw new ArgumentException("usage: PATH MEMBER [ARG...] | PATH click | PATH hold SECONDS | key NAME | wait SECONDS | show [PATH] | gift ITEMID | titledata KEY VALUE | quit");
         var go = Find(w[0]);
         var args = w.Skip(2).ToArray();
-        if (w[1] == "click")
+        if (w[1] == "click" || w[1] == "hold")
         {
-            // A tap: every click handler on the object answers, as for a real touch; hidden objects take none.
+            // A touch: pointer down, the game runs while it is held, pointer up, then the click; hidden
+            // objects take none, and a lock drawn over the object takes it instead.
             if (!go.activeInHierarchy) throw new ArgumentException(w[0] + " is not on screen");
-            foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(null);
+            var cover = EventSystem.Press(go);
+            if (cover != null) Console.WriteLine("covered by " + cover.name);
+            if (w[1] == "hold") Engine.Run(float.Parse(w[2], CultureInfo.InvariantCulture));
+            EventSystem.Release();
             return true;
         }
         var path = w[1].Split('.');

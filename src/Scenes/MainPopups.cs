@@ -54,6 +54,7 @@ public static partial class Scenes
                 q.complete[i] = Go("complete", q.tap_cell[i].gameObject);
             }
             else Btn("Claim", q.tap_cell[i].gameObject, () => q.GetRewardRepeat(k - 6));
+            q.tap_cell[i].Lock = Lock("Lock", q.tap_cell[i].gameObject);
         }
         q.tap_cell_daily = new Cell_Quest[5];
         q.complete_daily = new GameObject[5];
@@ -63,6 +64,7 @@ public static partial class Scenes
             q.tap_cell_daily[i] = Add<Cell_Quest>("Quest" + i, q.tap[2]);
             Btn("Claim", q.tap_cell_daily[i].gameObject, () => q.GetRewardDaily(k));
             q.complete_daily[i] = Go("complete", q.tap_cell_daily[i].gameObject);
+            q.tap_cell_daily[i].Lock = Lock("Lock", q.tap_cell_daily[i].gameObject);
         }
         q.nextresetLabel = Add<TextMeshProUGUI>("nextresetLabel", q.tap[2]);
         return q.gameObject;
@@ -85,11 +87,12 @@ public static partial class Scenes
     static GameObject Return()
     {
         var r = Add<Popup_Return>("Popup_Return", null, false);
-        Close(r.gameObject);
-        r.Lock = Go("Lock", r.gameObject);
-        r.lock2 = Go("lock2", r.gameObject);
         Btn("Return", r.gameObject, r.GetReward);
         Btn("ReturnDouble", r.gameObject, r.GetRewardDouble);
+        // The locks cover both claim buttons; the close button is drawn over them.
+        r.Lock = Lock("Lock", r.gameObject);
+        r.lock2 = Lock("lock2", r.gameObject);
+        Close(r.gameObject);
         return r.gameObject;
     }
 
@@ -165,6 +168,7 @@ public static partial class Scenes
         foreach (var c in Many<EqBookCell>("Cell", 24, grid))
         {
             c.gameObject.AddComponent<Button>().onClick.AddListener(c.OpenPop);
+            c.lockobj = Lock("lockobj", c.gameObject);
             b.cells.Add(c.gameObject);
         }
         b.infoPop = Pop("infoPop", b.gameObject);
@@ -179,8 +183,8 @@ public static partial class Scenes
         m.cellgift = Many<cell_gift>("Gift", 5, m.gameObject);
         m.cellgiftobj = Objs(m.cellgift);
         foreach (var c in m.cellgift) Btn("Open", c.gameObject, c.UnLock);
-        m.lockBefore = Go("lock", Btn("Before", m.gameObject, m.BeforePage));
-        m.lockNext = Go("lock", Btn("Next", m.gameObject, m.NextPage));
+        m.lockBefore = Lock("lock", Btn("Before", m.gameObject, m.BeforePage));
+        m.lockNext = Lock("lock", Btn("Next", m.gameObject, m.NextPage));
         return m.gameObject;
     }
 

@@ -220,10 +220,10 @@ public static partial class Scenes
     {
         var te = Add<Tap_Equipment>("Equipment", null);
         var p = te.gameObject;
-        Btn("UpAtk", p, te.UpgradeAtk);
-        Btn("UpHp", p, te.UpgradeHp);
-        Btn("RedUpAtk", p, te.RedUpgradeAtk);
-        Btn("RedUpHp", p, te.RedUpgradeHp);
+        te.lock1 = Lock("lock1", Hold("UpAtk", p, te.PressAtk, te.UpAtk));
+        te.lock2 = Lock("lock2", Hold("UpHp", p, te.PressHp, te.UpHp));
+        te.Redlock1 = Lock("Redlock1", Hold("RedUpAtk", p, te.RedPressAtk, te.RedUpAtk));
+        te.Redlock2 = Lock("Redlock2", Hold("RedUpHp", p, te.RedPressHp, te.RedUpHp));
         te.Stat_values = new TextMeshProUGUI[7];
         te.stat_icons = new Sprite[4];
         te.taps = new GameObject[4];
@@ -247,9 +247,9 @@ public static partial class Scenes
 
         te.eqPop = Pop("eqPop", p);
         Kids(te, te.eqPop, "eqPop_staticon", "eqPop_rank", "eqPop_name", "eqPop_value", "eqPop_ehchant", "eqPop_icon", "eqPop_back");
-        te.eqLock = Go("eqLock", Btn("Equip", te.eqPop, te.EquipCurrentItem));
-        te.enchantLock = Go("enchantLock", Btn("Enchant", te.eqPop, te.OpenEnPop));
-        te.disasLock = Go("disasLock", Btn("Disassemble", te.eqPop, te.OpenDisPop));
+        te.eqLock = Lock("eqLock", Btn("Equip", te.eqPop, te.EquipCurrentItem));
+        te.enchantLock = Lock("enchantLock", Btn("Enchant", te.eqPop, te.OpenEnPop));
+        te.disasLock = Lock("disasLock", Btn("Disassemble", te.eqPop, te.OpenDisPop));
 
         te.EnchantPop = Pop("EnchantPop", p);
         Kids(te, te.EnchantPop, "EnPop_Rank", "EnPop_Name", "EnPop_Per", "EnPop_Val", "EnPop_enVal1", "EnPop_enVal2",
@@ -279,8 +279,12 @@ public static partial class Scenes
             al.isEnoughAlert[i] = Go("alert", item);
             if (i < 5) al.selpotions[i] = Add<Image>("icon", item);
         }
-        Btn("CraftBtn", al.gameObject, al.CraftItem);
-        Btn("CraftAll", al.gameObject, al.CraftAll);
+        // The lock of a type above the stage reached covers both craft buttons.
+        var make = Go("Make", al.gameObject);
+        Hold("CraftBtn", make, al.Press, al.Up);
+        Btn("CraftAll", make, al.CraftAll);
+        al.Lock = Lock("Lock", make);
+        al.lockLabel = Txt("lockLabel", al.Lock);
 
         var sell = Add<Tap_Sell>("Sell", null);
         sell.selected = new GameObject[8];
@@ -294,9 +298,9 @@ public static partial class Scenes
             sell.selected[i] = Go("selected", item);
             if (i < 5) sell.selpotions[i] = Add<Image>("icon", item);
         }
-        Btn("Add", sell.gameObject, sell.AddNum);
-        Btn("Sub", sell.gameObject, sell.SubNum);
-        sell.Lock_obj = Go("Lock_obj", Btn("SellBtn", sell.gameObject, sell.Sell));
+        Hold("Add", sell.gameObject, sell.PressAdd, sell.UpAdd);
+        Hold("Sub", sell.gameObject, sell.PressSub, sell.UpSub);
+        sell.Lock_obj = Lock("Lock_obj", Btn("SellBtn", sell.gameObject, sell.Sell));
         return TwoTabs("Alchemy", al.gameObject, sell.gameObject);
     }
 
@@ -319,6 +323,7 @@ public static partial class Scenes
             int k = i;
             lab.cells_other[i] = Add<Cell_Lab>("Cell" + i, lab.taps[0]);
             Btn("Up", lab.cells_other[i].gameObject, () => lab.Upgrade_Research(k));
+            lab.cells_other[i].MaxLock = Lock("MaxLock", lab.cells_other[i].gameObject);
         }
         lab.cells_alche = new Cell_Lab[8];
         lab.locks = new GameObject[8];
@@ -327,7 +332,8 @@ public static partial class Scenes
             int k = i;
             lab.cells_alche[i] = Add<Cell_Lab>("Cell" + i, lab.taps[i < 5 ? 1 : 2]);
             Btn("Up", lab.cells_alche[i].gameObject, () => lab.Upgrade_Craft(k));
-            lab.locks[i] = Go("lock", lab.cells_alche[i].gameObject);
+            lab.cells_alche[i].MaxLock = Lock("MaxLock", lab.cells_alche[i].gameObject);
+            lab.locks[i] = Lock("lock", lab.cells_alche[i].gameObject);
         }
         return p;
     }
@@ -342,9 +348,9 @@ public static partial class Scenes
             int k = i;
             art.cells[i] = Add<Cell_Arti>("Cell" + i, art.gameObject);
             Btn("Up", art.cells[i].gameObject, () => art.Upgrade(k));
-            art.cells[i].MaxLock = Go("MaxLock", art.cells[i].gameObject, false);
+            art.cells[i].MaxLock = Lock("MaxLock", art.cells[i].gameObject, false);
         }
-        art.maxlockTotal = Go("maxlockTotal", Btn("Discover", art.gameObject, art.DiscoverArti));
+        art.maxlockTotal = Lock("maxlockTotal", Btn("Discover", art.gameObject, art.DiscoverArti));
         art.resultPop = Pop("resultPop", art.gameObject);
         Kids(art, art.resultPop, "result_title", "result_desc", "result_icon");
 
@@ -356,6 +362,7 @@ public static partial class Scenes
             int k = i;
             adv.cells[i] = Add<Cell_Arti>("Cell" + i, adv.gameObject);
             Btn("Up", adv.cells[i].gameObject, () => adv.Upgrade(k));
+            adv.cells[i].MaxLock = Lock("MaxLock", adv.cells[i].gameObject, false);
         }
         return TwoTabs("Artifacts", art.gameObject, adv.gameObject);
     }
@@ -370,9 +377,10 @@ public static partial class Scenes
         {
             int k = i;
             sum.cells[i] = Add<Cell_Summons>("Cell" + i, sum.gameObject);
+            // An unowned summon's lock greys its cell under the button that buys it; the max lock covers the button.
+            sum.locks[i] = Lock("lock", sum.cells[i].gameObject);
             Btn("Up", sum.cells[i].gameObject, () => sum.UpgradeSummon(k));
-            sum.locks[i] = Go("lock", sum.cells[i].gameObject);
-            sum.maxlock[i] = Go("maxlock", sum.cells[i].gameObject);
+            sum.maxlock[i] = Lock("maxlock", sum.cells[i].gameObject);
         }
         return sum.gameObject;
     }
@@ -410,7 +418,7 @@ public static partial class Scenes
         cell.BuyObj = Btn("Buy", cell.gameObject, cell.Buy);
         cell.EquipObj = Btn("Mount", cell.gameObject, cell.Mount);
         cell.EquippedObj = Btn("UnMount", cell.gameObject, cell.UnMount);
-        cell.LockObj = Go("LockObj", cell.gameObject);
+        cell.LockObj = Lock("LockObj", cell.gameObject);
         Txt("desc", cell.LockObj);
         return cell;
     }
@@ -431,11 +439,11 @@ public static partial class Scenes
             Btn(((ItemType)i).ToString(), box, () => ui.GetEquip(k));
             Btn(((ItemType)i).ToString(), ads, () => ui.GetEquipAds(k));
         }
-        st.eqlockobj = Go("eqlockobj", box);
-        st.eqlockobj2 = Go("eqlockobj2", ads);
-        st.timeLock = Go("timeLock", ads);
+        st.eqlockobj = Lock("eqlockobj", box);
+        st.eqlockobj2 = Lock("eqlockobj2", ads);
+        st.timeLock = Lock("timeLock", ads);
         st.nextresetLabel = Add<TextMeshProUGUI>("nextresetLabel", st.timeLock);
-        st.waitobj = Go("waitobj", p);
+        st.waitobj = Lock("waitobj", p);
         return p;
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -57,10 +58,41 @@ public static partial class Scenes
     static GameObject Btn(string name, GameObject parent, UnityAction onClick, bool active = true, bool tab = false)
     {
         var b = Add<Button>(name, parent, active);
-        b.onClick.AddListener(onClick);
+        if (onClick != null) b.onClick.AddListener(onClick);
         if (tab) b.gameObject.AddComponent<ButtonTransition2>().target = b.transform;
         else b.gameObject.AddComponent<ButtonTransition>();
         return b.gameObject;
+    }
+
+    /// <summary>
+    /// A button that acts while held: its EventTrigger joins pointer down and up to press and up, as
+    /// the scene's trigger would; a tap is a press and a release.
+    /// </summary>
+    static GameObject Hold(string name, GameObject parent, UnityAction press, UnityAction up)
+    {
+        var b = Btn(name, parent, null);
+        var trigger = b.AddComponent<EventTrigger>();
+        foreach (var (id, call) in new[] { (EventTriggerType.PointerDown, press), (EventTriggerType.PointerUp, up) })
+        {
+            var entry = new EventTrigger.Entry { eventID = id };
+            entry.callback.AddListener(data => call());
+            trigger.triggers.Add(entry);
+        }
+        return b;
+    }
+
+    /// <summary>
+    /// A lock drawn over what it locks: the last child of over, an image stretched across it with a
+    /// button of its own, so a touch there stops at the lock while it shows.
+    /// </summary>
+    static GameObject Lock(string name, GameObject over, bool active = true)
+    {
+        var img = Add<Image>(name, over, active);
+        var rect = (RectTransform)img.transform;
+        rect.anchorMin = Vector2.zero;
+        rect.anchorMax = new Vector2(1f, 1f);
+        img.gameObject.AddComponent<Button>();
+        return img.gameObject;
     }
 
     /// <summary>A button that hides the popup it sits in.</summary>

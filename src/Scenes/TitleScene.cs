@@ -66,8 +66,7 @@ public static partial class Scenes
         rule.tog2 = Add<Toggle>("tog2", rule.gameObject);
         Btn("Policy", rule.gameObject, rule.ShowPolicy);
         Btn("Terms", rule.gameObject, rule.ShowTerms);
-        Btn("Ok", rule.gameObject, auth.RuleOk);
-        rule.lockobj = Go("lockobj", rule.gameObject);
+        rule.lockobj = Lock("lockobj", Btn("Ok", rule.gameObject, auth.RuleOk));
 
         auth.NickNameObj = Go("NickNameObj", ui);
         auth.NickNameInput = Add<InputField>("NickNameInput", auth.NickNameObj);

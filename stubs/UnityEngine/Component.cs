@@ -132,6 +132,12 @@ namespace UnityEngine
             => position += relativeTo == Space.Self ? rotation * translation : translation;
     }
 
-    // Every object's transform is a RectTransform here, so UI code finds one wherever it looks.
-    public class RectTransform : Transform { }
+    // Every object's transform is a RectTransform here, so UI code finds one wherever it looks. Its
+    // anchors tell only whether it is stretched over its parent, which is what a touch asks of it.
+    public class RectTransform : Transform
+    {
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        internal bool stretched => anchorMin.x == 0f && anchorMin.y == 0f && anchorMax.x == 1f && anchorMax.y == 1f;
+    }
 }

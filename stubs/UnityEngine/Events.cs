@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent, UnityAction) and UnityEngine.EventSystems (pointer events).
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent, UnityAction) and UnityEngine.EventSystems
+// (pointer events, EventTrigger, and the input module's touch).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
@@ -49,11 +51,107 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
 
-    public class EventSystem : UIBehaviour { }
-
-    public class PointerEventData
+    public class EventSystem : UIBehaviour
     {
-        public PointerEventData(EventSystem eventSystem) { }
+        static GameObject over, pressed;
+
+        /// <summary>
+        /// A finger down on go, as the input module sends it: the top-most raycast target there takes the
+        /// touch, and pointer down goes up its parents to the first object that handles it (else the first
+        /// that handles a click). Returns the object over go that took the touch from it, or null.
+        /// </summary>
+        public static GameObject Press(GameObject go)
+        {
+            over = Raycast(go);
+            pressed = Pressed(over);
+            Send<IPointerDownHandler>(pressed, h => h.OnPointerDown(new PointerEventData(null)));
+            return pressed == Pressed(go) ? null : over;
+        }
+
+        /// <summary>The finger lifted: pointer up to the pressed object, then a click if it also handles the click there.</summary>
+        public static void Release()
+        {
+            Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(new PointerEventData(null)));
+            if (pressed != null && pressed == Handler<IPointerClickHandler>(over))
+                Send<IPointerClickHandler>(pressed, h => h.OnPointerClick(new PointerEventData(null)));
+            over = pressed = null;
+        }
+
+        static GameObject Pressed(GameObject g) => Handler<IPointerDownHandler>(g) ?? Handler<IPointerClickHandler>(g);
+
+        static GameObject Handler<T>(GameObject g)
+        {
+            for (var t = g == null ? null : g.transform; t != null; t = t.parent)
+                if (t.gameObject.GetComponents<T>().Any(h => !(h is Behaviour b) || b.isActiveAndEnabled)) return t.gameObject;
+            return null;
+        }
+
+        static void Send<T>(GameObject g, Action<T> call)
+        {
+            if (g == null) return;
+            foreach (var h in g.GetComponents<T>().ToList())
+                if (!(h is Behaviour b) || b.isActiveAndEnabled) call(h);
+        }
+
+        // The top-most raycast target over go: the last active graphic drawn after it (children and later
+        // siblings draw on top) that is stretched, with its parents, over one of go's parents or go; else go.
+        static GameObject Raycast(GameObject go)
+        {
+            GameObject top = go;
+            bool after = false;
+            void Walk(Transform t)
+            {
+                if (!t.gameObject.activeSelf) return;
+                if (t.gameObject == go) after = true;
+                else if (after && t.gameObject.GetComponents<UI.Graphic>().Any(g => g.enabled && g.raycastTarget) && Covers(t, go.transform)) top = t.gameObject;
+                foreach (var c in t.children.ToList()) Walk(c);
+            }
+            Walk(go.transform.root);
+            return top;
+        }
+
+        static bool Covers(Transform t, Transform target)
+        {
+            for (; t.parent != null && ((RectTransform)t).stretched; t = t.parent)
+                for (var p = target; p != null; p = p.parent)
+                    if (p == t.parent) return true;
+            return false;
+        }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+
+    public enum EventTriggerType { PointerDown = 2, PointerUp = 3 }
+
+    // Calls the callbacks of its entries for the pointer events it is sent.
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers { get; set; } = new List<Entry>();
+
+        public void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var e in triggers.Where(e => e.eventID == id)) e.callback.Invoke(eventData);
+        }
     }
 
     public abstract class UIBehaviour : MonoBehaviour { }

@@ -8,6 +8,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
     }
 
     public class Image : Graphic
@@ -23,9 +24,12 @@ namespace UnityEngine.UI
         public string text { get => value; set => this.value = value ?? ""; }
     }
 
-    public class Selectable : UIBehaviour
+    // Takes the pointer down and up of a touch (the pressed look, not drawn here), so a touch stops at it.
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         public bool interactable { get; set; } = true;
+        public void OnPointerDown(PointerEventData eventData) { }
+        public void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler

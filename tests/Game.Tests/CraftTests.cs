@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>Jobs 16-18: crafting potions and scrolls, selling them, the laboratory.</summary>
@@ -37,7 +38,10 @@ public class CraftTests
         Assert.Equal("8/1", al.MaterialNum1.text);
         Assert.True(al.isEnoughAlert[0].activeSelf);
 
-        al.CraftItem();
+        // A tap is a press and a release: one craft.
+        var craft = al.transform.Find("Make/CraftBtn").gameObject;
+        EventSystem.Press(craft);
+        EventSystem.Release();
         Assert.Equal(1, (int)my.CraftItemNum[0]);
         Assert.Equal(new[] { 7, 14, 14 }, Stock(0, 2, 3));
         Assert.Equal(1, (int)my.Quest_CraftNum);
@@ -45,7 +49,7 @@ public class CraftTests
         Assert.Equal("7/1", al.MaterialNum1.text);
 
         // Held: one at once, then one every 0.1 s after 0.5 s, until the materials run out.
-        al.Press();
+        EventSystem.Press(craft);
         Engine.Run(0.3f);
         Assert.Equal(2, (int)my.CraftItemNum[0]);
         Engine.Run(1.2f);
@@ -54,7 +58,7 @@ public class CraftTests
         Assert.True(al.nomat.activeSelf);
         HealMaterials(3, 6, 7);
         Engine.Run(0.3f);
-        al.Up();
+        EventSystem.Release();
         Assert.Equal(8, (int)my.CraftItemNum[0]);
 
         al.CraftAll();
@@ -76,9 +80,9 @@ public class CraftTests
         Assert.False(al.isEnoughAlert[0].activeSelf);
         al.CraftItem();
         al.CraftAll();
-        al.Press();
+        EventSystem.Press(al.transform.Find("Make/CraftBtn").gameObject);
         Engine.Run(0.7f);
-        al.Up();
+        EventSystem.Release();
         Assert.Equal(new[] { 5, 5, 1 }, Stock(0, 2, 3));
         Assert.Equal(0, (int)Boot.My.CraftItemNum[0]);
         Assert.Equal(0, (int)Boot.My.Quest_CraftNum);

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>Jobs 10-12: the quick bar, gold and red gem upgrades, and the hero's totals.</summary>
@@ -50,7 +51,10 @@ public class HeroTests
         var pm = Boot.InMain();
         var te = Boot.Find<Tap_Equipment>();
         Boot.My.Gold = 20 + 20;
-        te.UpgradeAtk();
+        Engine.Step();
+        // A tap is a press and a release: one upgrade.
+        EventSystem.Press(te.transform.Find("UpAtk").gameObject);
+        EventSystem.Release();
         long hp = pm.CurrentHP;
         te.UpgradeHp();
         Assert.Equal(1, (int)Boot.My.AtkLv);
@@ -66,13 +70,14 @@ public class HeroTests
 
         // Levels 1..3 cost 30, 40, 50; level 4 costs 61, more than is left.
         Boot.My.Gold = 30 + 40 + 50 + 60;
-        te.PressAtk();
+        Engine.Step();
+        Assert.Null(EventSystem.Press(te.transform.Find("UpAtk").gameObject));
         Engine.Run(1.5f);
         Assert.Equal(4, (int)Boot.My.AtkLv);
         Assert.Equal(60L, (long)Boot.My.Gold);
         Boot.My.Gold = 1000;
         Engine.Run(0.5f);
-        te.UpAtk();
+        EventSystem.Release();
         Assert.Equal(4, (int)Boot.My.AtkLv);
         Assert.Empty(Engine.Exceptions);
     }
@@ -90,9 +95,10 @@ public class HeroTests
 
         // HP levels cost 10, 15, 20; the fourth (25) is more than is left.
         Boot.My.RedGem = 10 + 15 + 20 + 5;
-        te.RedPressHp();
+        Engine.Step();
+        EventSystem.Press(te.transform.Find("RedUpHp").gameObject);
         Engine.Run(1.5f);
-        te.RedUpHp();
+        EventSystem.Release();
         Assert.Equal(3, (int)Boot.My.Red_HpLv);
         Assert.Equal(5L, (long)Boot.My.RedGem);
         Assert.Equal("Lv.3", te.RedLabel_HpLv.text);

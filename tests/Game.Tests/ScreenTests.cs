@@ -144,27 +144,52 @@ public class ScreenTests
     public void ButtonsScaleWhilePressedAndReturnOnRelease()
     {
         Boot.InMain();
-        var data = new PointerEventData(null);
         var button = Boot.Find<UIManager>().transform.Find("Menu/Quest").GetComponent<ButtonTransition>();
-        button.OnPointerDown(data);
+        EventSystem.Press(button.gameObject);
         Engine.Run(0.35f);
         Assert.Equal(1.2f, button.transform.localScale.x, 3);
-        button.OnPointerUp(data);
+        EventSystem.Release();
         Engine.Run(0.25f);
         Assert.Equal(1f, button.transform.localScale.x, 3);
-        button.OnPointerDown(data);
+        Assert.True(Boot.Find<Popup_Quest>() != null);
+        EventSystem.Press(button.gameObject);
         Engine.Run(0.35f);
-        button.OnPointerExit(data);
+        button.OnPointerExit(new PointerEventData(null));
         Engine.Run(0.25f);
         Assert.Equal(1f, button.transform.localScale.x, 3);
 
         var tab = Boot.Find<Tap_Select0>().transform.Find("Bar/Store").GetComponent<ButtonTransition2>();
-        tab.OnPointerDown(data);
+        EventSystem.Press(tab.gameObject);
         Engine.Run(0.35f);
         Assert.Equal(0.9f, tab.transform.localScale.x, 3);
-        tab.OnPointerClick(data);
+        EventSystem.Release();
         Engine.Run(0.25f);
         Assert.Equal(1f, tab.transform.localScale.x, 3);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>A shown lock takes the touch from the control under it: the terms Ok, the worn item's disassemble.</summary>
+    [Fact]
+    public void ShownLockTakesTheTouchFromTheControlUnderIt()
+    {
+        static GameObject Touch(GameObject go) { var cover = EventSystem.Press(go); EventSystem.Release(); Engine.Step(); return cover; }
+        var auth = Boot.Title();
+        Touch(auth.GuestBtn);
+        var rule = auth.rulePop.GetComponent<pop_rule>();
+        var ok = rule.transform.Find("Ok").gameObject;
+        Touch(rule.tog1.gameObject);
+        Assert.Equal(rule.lockobj, Touch(ok));
+        Assert.True(auth.rulePop.activeSelf);
+        Touch(rule.tog2.gameObject);
+        Assert.Null(Touch(ok));
+        Assert.False(auth.rulePop.activeSelf);
+
+        Boot.InMain();
+        var te = Boot.Find<Tap_Equipment>();
+        Touch(te.CurrentEq[0].gameObject);
+        Assert.True(te.disasLock.activeSelf);
+        Assert.Equal(te.disasLock, Touch(te.eqPop.transform.Find("Disassemble").gameObject));
+        Assert.False(te.disPop.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
