@@ -1,3 +1,4 @@
+using CodeStage.AntiCheat.Detectors;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,14 +11,16 @@ public static partial class Scenes
     };
 
     /// <summary>
-    /// Title: the persistent managers (GameManager with AdsManager, EventManager, CustomLoader,
-    /// LocalizeManager, GooglePlayGame) and the login screen (PlayfabAuth with the terms popup,
-    /// nickname popup and login buttons; FadeLoad that loads Main).
+    /// Title: the persistent managers (GameManager with AdsManager and the cheating detector,
+    /// EventManager, CustomLoader, LocalizeManager, GooglePlayGame) and the login screen (PlayfabAuth
+    /// with the terms popup, nickname popup and login buttons; FadeLoad that loads Main).
     /// </summary>
     static void BuildTitle()
     {
         var gm = Add<GameManager>("GameManager", null);
         gm.gameObject.AddComponent<AdsManager>();
+        // Anti-Cheat Toolkit's detector, its detection event set in the inspector.
+        gm.gameObject.AddComponent<ObscuredCheatingDetector>().detectionEvent.AddListener(() => gm.OnCheaterDetected("Memory"));
         gm.MaterialImgs = new MaterialData[18];
         for (int i = 0; i < 18; i++)
             gm.MaterialImgs[i] = new MaterialData { Name = MaterialNames[i], NeedValue = i < 2 ? 1 : 2 };

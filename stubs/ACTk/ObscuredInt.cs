@@ -1,23 +1,26 @@
 // Stands in for Anti-Cheat Toolkit (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt).
 using System;
+using CodeStage.AntiCheat.Detectors;
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    /// <summary>An int kept XOR-ed with a per-instance random key; reads, converts and compares as the plain value.</summary>
+    /// <summary>An int kept XOR-ed with a per-instance random key, beside a plain decoy copy (checked on read); reads, converts and compares as the plain value.</summary>
     [Serializable]
     public struct ObscuredInt : IEquatable<ObscuredInt>, IComparable<ObscuredInt>, IComparable, IFormattable
     {
         [SerializeField] private int currentCryptoKey;
         [SerializeField] private int hiddenValue;
+        [SerializeField] private int fakeValue;
 
         private ObscuredInt(int value)
         {
             currentCryptoKey = System.Random.Shared.Next(1, int.MaxValue);
             hiddenValue = value ^ currentCryptoKey;
+            fakeValue = value;
         }
 
-        private int Value => hiddenValue ^ currentCryptoKey;
+        private int Value => ObscuredCheatingDetector.Checked(hiddenValue ^ currentCryptoKey, fakeValue);
 
         public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
         public static implicit operator int(ObscuredInt value) => value.Value;

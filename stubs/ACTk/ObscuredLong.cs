@@ -1,23 +1,26 @@
 // Stands in for Anti-Cheat Toolkit (CodeStage.AntiCheat.ObscuredTypes.ObscuredLong).
 using System;
+using CodeStage.AntiCheat.Detectors;
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    /// <summary>A long kept XOR-ed with a per-instance random key; reads, converts and compares as the plain value.</summary>
+    /// <summary>A long kept XOR-ed with a per-instance random key, beside a plain decoy copy (checked on read); reads, converts and compares as the plain value.</summary>
     [Serializable]
     public struct ObscuredLong : IEquatable<ObscuredLong>, IComparable<ObscuredLong>, IComparable, IFormattable
     {
         [SerializeField] private long currentCryptoKey;
         [SerializeField] private long hiddenValue;
+        [SerializeField] private long fakeValue;
 
         private ObscuredLong(long value)
         {
             currentCryptoKey = System.Random.Shared.NextInt64(1, long.MaxValue);
             hiddenValue = value ^ currentCryptoKey;
+            fakeValue = value;
         }
 
-        private long Value => hiddenValue ^ currentCryptoKey;
+        private long Value => ObscuredCheatingDetector.Checked(hiddenValue ^ currentCryptoKey, fakeValue);
 
         public static implicit operator ObscuredLong(long value) => new ObscuredLong(value);
         public static implicit operator long(ObscuredLong value) => value.Value;

@@ -1,5 +1,5 @@
 // Stands in for Anti-Cheat Toolkit (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs) and names the
-// toolkit's Detectors and Common namespaces, which src/ only imports.
+// toolkit's Common namespace, which src/ only imports.
 using System;
 using System.Text;
 using UnityEngine;
@@ -45,12 +45,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return data;
         }
     }
-}
-
-namespace CodeStage.AntiCheat.Detectors
-{
-    /// <summary>Placeholder: src/ only names this namespace.</summary>
-    internal static class NamespacePlaceholder { }
 }
 
 namespace CodeStage.AntiCheat.Common

@@ -1,18 +1,20 @@
 // Stands in for Anti-Cheat Toolkit (CodeStage.AntiCheat.ObscuredTypes.ObscuredString).
 using System;
+using CodeStage.AntiCheat.Detectors;
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     /// <summary>
-    /// A string kept as its chars XOR-ed with a per-instance random key. A new instance made
-    /// without a value (as scene loading does) reads "".
+    /// A string kept as its chars XOR-ed with a per-instance random key, beside a plain decoy copy
+    /// (checked on read). A new instance made without a value (as scene loading does) reads "".
     /// </summary>
     [Serializable]
     public sealed class ObscuredString : IEquatable<ObscuredString>, IComparable<ObscuredString>
     {
         [SerializeField] private int currentCryptoKey;
         [SerializeField] private int[] hiddenChars;
+        [SerializeField] private string fakeValue;
 
         public ObscuredString() : this(string.Empty) { }
 
@@ -21,6 +23,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             currentCryptoKey = System.Random.Shared.Next(1, int.MaxValue);
             hiddenChars = new int[value.Length];
             for (int i = 0; i < value.Length; i++) hiddenChars[i] = value[i] ^ currentCryptoKey;
+            fakeValue = value;
         }
 
         private string Value
@@ -30,7 +33,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
                 if (hiddenChars == null) return string.Empty;
                 var chars = new char[hiddenChars.Length];
                 for (int i = 0; i < chars.Length; i++) chars[i] = (char)(hiddenChars[i] ^ currentCryptoKey);
-                return new string(chars);
+                return ObscuredCheatingDetector.Checked(new string(chars), fakeValue);
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -22,17 +23,19 @@ public class SessionTests
         Boot.My.Gold = 999999;
         gm.MaterialImgs[3].Value = 99;
 
-        gm.OnCheaterDetected("Memory");
-        Engine.Step();
+        // A memory editor finds the gold's plain decoy and changes it; the game reads gold and the detector fires.
+        object gold = Boot.My.Gold;
+        gold.GetType().GetField("fakeValue", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gold, 99999999L);
+        Boot.My.Gold = (ObscuredLong)gold;
+        var account = PlayFabServer.Player();
+        var ui = Boot.Find<UIManager>();
+        Assert.True(Boot.Until(() => ui.loadhomeObj_cheat.activeSelf && account.PublisherData.ContainsKey("cheatdata")));
         Assert.Equal(500L, (long)Boot.My.Gold);
         Assert.Equal(4, (int)gm.MaterialImgs[3].Value);
-        var account = PlayFabServer.Player();
         Assert.Contains("title.DBFB.Cheater", account.Tags);
         Assert.Contains("\"Type\":\"Memory\"", account.PublisherData["cheatdata"].Value);
         Assert.True(account.PublisherData.ContainsKey("Memory"));
         Assert.Contains(account.Events, e => e.EventName == "Memory_cheating_detected");
-        var ui = Boot.Find<UIManager>();
-        Assert.True(ui.loadhomeObj_cheat.activeSelf);
 
         ui.loadHome();
         Engine.Step();
