@@ -65,14 +65,20 @@ static class Program
         var path = w[1].Split('.');
         var target = new object[] { go }.Concat(go.GetComponents<Component>())
             .FirstOrDefault(c => Member(c.GetType(), path[0]) != null) ?? throw new ArgumentException("no member " + path[0] + " on " + w[0]);
-        for (int i = 0; i < path.Length - 1; i++) target = Get(target, path[i]);
+        var chain = new List<object> { target };
+        for (int i = 0; i < path.Length - 1; i++) chain.Add(target = Get(target, path[i]));
         var name = path[path.Length - 1];
         var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length == args.Length).FirstOrDefault();
         if (method != null) Print(method.Invoke(target, Convert(args, method.GetParameters().Select(p => p.ParameterType))), method.ReturnType);
         else if (args.Length == 0 && Get(target, name) is UnityEngine.Events.UnityEvent e) e.Invoke();
         else if (args.Length == 0) Print(Get(target, name), typeof(object));
-        else Set(target, name, args[0]);
+        else
+        {
+            Set(target, name, args[0]);
+            // A struct on the way was a copy: write it back up to the object that holds it.
+            for (int i = path.Length - 1; i > 0 && chain[i].GetType().IsValueType; i--) Set(chain[i - 1], path[i - 1], chain[i]);
+        }
         return true;
     }
 
@@ -89,18 +95,21 @@ static class Program
         return p.GetValue(o);
     }
 
-    static void Set(object o, string name, string arg)
+    /// <summary>Sets the member to arg: text converted to its type, any other value as it is.</summary>
+    static void Set(object o, string name, object arg)
     {
         if (o is System.Collections.IList l && int.TryParse(name, out int i))
         {
-            l[i] = To(arg, o.GetType().IsArray ? o.GetType().GetElementType() : o.GetType().GetGenericArguments()[0]);
+            l[i] = Value(arg, o.GetType().IsArray ? o.GetType().GetElementType() : o.GetType().GetGenericArguments()[0]);
             return;
         }
         var f = o.GetType().GetField(name, Members);
-        if (f != null) { f.SetValue(o, Convert(new[] { arg }, new[] { f.FieldType })[0]); return; }
+        if (f != null) { f.SetValue(o, Value(arg, f.FieldType)); return; }
         var p = o.GetType().GetProperty(name, Members) ?? throw new ArgumentException("no member " + name);
-        p.SetValue(o, Convert(new[] { arg }, new[] { p.PropertyType })[0]);
+        p.SetValue(o, Value(arg, p.PropertyType));
     }
+
+    static object Value(object arg, Type t) => arg is string a ? To(a, t) : arg;
 
     static void Print(object value, Type type)
     {
