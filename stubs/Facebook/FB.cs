@@ -41,19 +41,13 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>How many times ActivateApp was called (an app launch event).</summary>
-        public static int ActivateCount { get; private set; }
-
         public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp()
-        {
-            ActivateCount++;
-        }
+        public static void ActivateApp() { }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {

@@ -1,7 +1,6 @@
 // Stands in for Firebase for Unity (Firebase, Firebase.Analytics): the dependency check succeeds and
-// analytics keeps what it was told.
+// analytics takes what it is told.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Firebase
@@ -22,26 +21,10 @@ namespace Firebase.Analytics
 {
     public static class FirebaseAnalytics
     {
-        public class LoggedEvent
-        {
-            public string Name;
-            public string ParameterName;
-            public object ParameterValue;
-        }
+        public static void SetAnalyticsCollectionEnabled(bool enabled) { }
+        public static void SetMinimumSessionDuration(TimeSpan timeSpan) { }
+        public static void SetSessionTimeoutDuration(TimeSpan timeSpan) { }
 
-        /// <summary>Every event logged, in order.</summary>
-        public static List<LoggedEvent> LoggedEvents = new List<LoggedEvent>();
-        public static bool AnalyticsCollectionEnabled = true;
-        public static TimeSpan MinimumSessionDuration = TimeSpan.FromSeconds(10);
-        public static TimeSpan SessionTimeoutDuration = TimeSpan.FromMinutes(30);
-
-        public static void SetAnalyticsCollectionEnabled(bool enabled) => AnalyticsCollectionEnabled = enabled;
-        public static void SetMinimumSessionDuration(TimeSpan timeSpan) => MinimumSessionDuration = timeSpan;
-        public static void SetSessionTimeoutDuration(TimeSpan timeSpan) => SessionTimeoutDuration = timeSpan;
-
-        public static void LogEvent(string name, string parameterName, int parameterValue)
-        {
-            LoggedEvents.Add(new LoggedEvent { Name = name, ParameterName = parameterName, ParameterValue = parameterValue });
-        }
+        public static void LogEvent(string name, string parameterName, int parameterValue) { }
     }
 }

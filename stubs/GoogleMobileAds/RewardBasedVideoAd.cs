@@ -6,12 +6,8 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        /// <summary>The app id given to Initialize; null before.</summary>
-        public static string AppId;
-        public static bool PauseOnBackground;
-
-        public static void Initialize(string appId) => AppId = appId;
-        public static void SetiOSAppPauseOnBackground(bool pause) => PauseOnBackground = pause;
+        public static void Initialize(string appId) { }
+        public static void SetiOSAppPauseOnBackground(bool pause) { }
     }
 
     public class AdRequest
@@ -22,16 +18,9 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message { get; set; }
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+    public class Reward : EventArgs { }
 
     /// <summary>
     /// The rewarded video singleton. LoadAd makes an ad ready and raises OnAdLoaded; Show plays it
@@ -54,17 +43,10 @@ namespace GoogleMobileAds.Api
 
         bool loaded;
 
-        /// <summary>The ad unit of the last load; null before.</summary>
-        public string AdUnitId { get; private set; }
-        public int LoadCount { get; private set; }
-        public int ShowCount { get; private set; }
-
         RewardBasedVideoAd() { }
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            AdUnitId = adUnitId;
-            LoadCount++;
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -75,10 +57,9 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
-            ShowCount++;
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

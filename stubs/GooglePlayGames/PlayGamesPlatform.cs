@@ -1,47 +1,17 @@
 // Stands in for Google Play Games plugin for Unity (GooglePlayGames, GooglePlayGames.BasicApi): a
 // sign-in service whose user signs in, with a server auth code fixed for this device.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames.BasicApi
 {
     public struct PlayGamesClientConfiguration
     {
-        public static readonly PlayGamesClientConfiguration DefaultConfiguration = new Builder().Build();
-
-        public string[] Scopes { get; private set; }
-        public bool IsRequestingAuthCode { get; private set; }
-        public bool IsForcingRefresh { get; private set; }
-
         public class Builder
         {
-            readonly List<string> scopes = new List<string>();
-            bool requestAuthCode;
-            bool forceRefresh;
-
-            public Builder AddOauthScope(string scope)
-            {
-                scopes.Add(scope);
-                return this;
-            }
-
-            public Builder RequestServerAuthCode(bool forceRefresh)
-            {
-                requestAuthCode = true;
-                this.forceRefresh = forceRefresh;
-                return this;
-            }
-
-            public PlayGamesClientConfiguration Build()
-            {
-                return new PlayGamesClientConfiguration
-                {
-                    Scopes = scopes.ToArray(),
-                    IsRequestingAuthCode = requestAuthCode,
-                    IsForcingRefresh = forceRefresh
-                };
-            }
+            public Builder AddOauthScope(string scope) => this;
+            public Builder RequestServerAuthCode(bool forceRefresh) => this;
+            public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
         }
     }
 }
@@ -56,22 +26,15 @@ namespace GooglePlayGames
 
         public static bool DebugLogEnabled { get; set; }
 
-        public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform(PlayGamesClientConfiguration.DefaultConfiguration);
-
-        public PlayGamesClientConfiguration Configuration { get; }
+        public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
 
         readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
-
-        PlayGamesPlatform(PlayGamesClientConfiguration configuration)
-        {
-            Configuration = configuration;
-        }
 
         public ILocalUser localUser => user;
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            instance = new PlayGamesPlatform(configuration);
+            instance = new PlayGamesPlatform();
         }
 
         /// <summary>Makes this plugin the platform behind UnityEngine.Social.</summary>

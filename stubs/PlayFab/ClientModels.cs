@@ -11,23 +11,23 @@ namespace PlayFab.ClientModels
     [Serializable] public class LoginWithGoogleAccountRequest { public string TitleId; public string ServerAuthCode; public bool? CreateAccount; }
     [Serializable] public class LoginWithGameCenterRequest { public string TitleId; public string PlayerId; public bool? CreateAccount; }
     [Serializable] public class LoginWithFacebookRequest { public string TitleId; public string AccessToken; public bool? CreateAccount; }
-    [Serializable] public class LoginResult { public string PlayFabId; public bool NewlyCreated; }
+    [Serializable] public class LoginResult { public string PlayFabId; }
     [Serializable] public class LinkFacebookAccountRequest { public string AccessToken; public bool? ForceLink; }
     [Serializable] public class LinkFacebookAccountResult { }
     [Serializable] public class GetAccountInfoRequest { public string TitleDisplayName; }
     [Serializable] public class GetAccountInfoResult { public UserAccountInfo AccountInfo; }
-    [Serializable] public class UserAccountInfo { public string PlayFabId; public UserTitleInfo TitleInfo; public UserFacebookInfo FacebookInfo; }
+    [Serializable] public class UserAccountInfo { public UserTitleInfo TitleInfo; public UserFacebookInfo FacebookInfo; }
     [Serializable] public class UserTitleInfo { public string DisplayName; }
     [Serializable] public class UserFacebookInfo { }
     [Serializable] public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
     [Serializable] public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
     [Serializable] public class GetPlayerTagsRequest { public string PlayFabId; }
-    [Serializable] public class GetPlayerTagsResult { public string PlayFabId; public List<string> Tags; }
+    [Serializable] public class GetPlayerTagsResult { public List<string> Tags; }
 
     // Player data (user data and publisher data use the same models)
     [Serializable] public class GetUserDataRequest { public string PlayFabId; }
     [Serializable] public class GetUserDataResult { public Dictionary<string, UserDataRecord> Data; }
-    [Serializable] public class UserDataRecord { public string Value; public UserDataPermission? Permission; public DateTime LastUpdated; }
+    [Serializable] public class UserDataRecord { public string Value; public UserDataPermission? Permission; }
     [Serializable] public class UpdateUserDataRequest { public Dictionary<string, string> Data; public UserDataPermission? Permission; }
     [Serializable] public class UpdateUserDataResult { }
 
@@ -37,11 +37,11 @@ namespace PlayFab.ClientModels
     [Serializable] public class ItemInstance { public string ItemId; public string ItemInstanceId; public string ItemClass; public string DisplayName; public DateTime? PurchaseDate; }
     [Serializable] public class AddUserVirtualCurrencyRequest { public string VirtualCurrency; public int Amount; }
     [Serializable] public class SubtractUserVirtualCurrencyRequest { public string VirtualCurrency; public int Amount; }
-    [Serializable] public class ModifyUserVirtualCurrencyResult { public string VirtualCurrency; public int BalanceChange; public int Balance; }
+    [Serializable] public class ModifyUserVirtualCurrencyResult { public int Balance; }
     [Serializable] public class ConsumeItemRequest { public string ItemInstanceId; public int ConsumeCount; }
-    [Serializable] public class ConsumeItemResult { public string ItemInstanceId; public int RemainingUses; }
+    [Serializable] public class ConsumeItemResult { }
     [Serializable] public class UnlockContainerInstanceRequest { public string ContainerItemInstanceId; }
-    [Serializable] public class UnlockContainerItemResult { public string UnlockedItemInstanceId; public Dictionary<string, uint> VirtualCurrency; }
+    [Serializable] public class UnlockContainerItemResult { public Dictionary<string, uint> VirtualCurrency; }
     [Serializable] public class GetCatalogItemsRequest { }
     [Serializable] public class GetCatalogItemsResult { public List<CatalogItem> Catalog; }
     [Serializable] public class CatalogItem { public string ItemId; public string ItemClass; public string DisplayName; public string CustomData; public CatalogItemContainerInfo Container; }
@@ -63,7 +63,7 @@ namespace PlayFab.ClientModels
 
     // Friends
     [Serializable] public class AddFriendRequest { public string FriendTitleDisplayName; }
-    [Serializable] public class AddFriendResult { public bool Created; }
+    [Serializable] public class AddFriendResult { }
     [Serializable] public class RemoveFriendRequest { public string FriendPlayFabId; }
     [Serializable] public class RemoveFriendResult { }
 
@@ -72,10 +72,10 @@ namespace PlayFab.ClientModels
     [Serializable] public class GetTitleDataResult { public Dictionary<string, string> Data; }
     [Serializable] public class GetTimeRequest { }
     [Serializable] public class GetTimeResult { public DateTime Time; }
-    [Serializable] public class WriteClientPlayerEventRequest { public string EventName; public Dictionary<string, object> Body; public DateTime? Timestamp; }
-    [Serializable] public class WriteEventResponse { public string EventId; }
+    [Serializable] public class WriteClientPlayerEventRequest { public string EventName; public Dictionary<string, object> Body; }
+    [Serializable] public class WriteEventResponse { }
     [Serializable] public class ExecuteCloudScriptRequest { public string FunctionName; public object FunctionParameter; public bool? GeneratePlayStreamEvent; }
-    [Serializable] public class ExecuteCloudScriptResult { public string FunctionName; public object FunctionResult; }
+    [Serializable] public class ExecuteCloudScriptResult { public object FunctionResult; }
 }
 
 namespace PlayFab.ProfilesModels

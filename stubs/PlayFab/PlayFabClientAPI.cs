@@ -51,9 +51,7 @@ namespace PlayFab
 
         static LoginResult Login(string kind, string id, bool? create)
         {
-            int count = State.Accounts.Count;
-            Account a = PlayFabServer.Login(kind, id, create);
-            return new LoginResult { PlayFabId = a.PlayFabId, NewlyCreated = State.Accounts.Count > count };
+            return new LoginResult { PlayFabId = PlayFabServer.Login(kind, id, create).PlayFabId };
         }
 
         // Accounts
@@ -97,7 +95,6 @@ namespace PlayFab
             Call(resultCallback, errorCallback, p => {
                 Account a = request.TitleDisplayName == null ? p : ByName(request.TitleDisplayName) ?? throw new Fail("User not found");
                 return new GetAccountInfoResult { AccountInfo = new UserAccountInfo {
-                    PlayFabId = a.PlayFabId,
                     TitleInfo = new UserTitleInfo { DisplayName = a.DisplayName },
                     FacebookInfo = a.FacebookToken != null ? new UserFacebookInfo() : null } };
             });
@@ -118,7 +115,7 @@ namespace PlayFab
         {
             Call(resultCallback, errorCallback, p => {
                 Account a = Find(request.PlayFabId);
-                return new GetPlayerTagsResult { PlayFabId = a.PlayFabId, Tags = new List<string>(a.Tags) };
+                return new GetPlayerTagsResult { Tags = new List<string>(a.Tags) };
             });
         }
 
@@ -154,7 +151,7 @@ namespace PlayFab
             if (currency == null || !p.VirtualCurrency.ContainsKey(currency)) throw new Fail("Invalid virtual currency: " + currency);
             if (p.VirtualCurrency[currency] + change < 0) throw new Fail("Insufficient funds");
             p.VirtualCurrency[currency] += change;
-            return new ModifyUserVirtualCurrencyResult { VirtualCurrency = currency, BalanceChange = change, Balance = p.VirtualCurrency[currency] };
+            return new ModifyUserVirtualCurrencyResult { Balance = p.VirtualCurrency[currency] };
         }
 
         public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -171,7 +168,7 @@ namespace PlayFab
         {
             Call(resultCallback, errorCallback, p => {
                 if (p.Inventory.RemoveAll(i => i.ItemInstanceId == request.ItemInstanceId) == 0) throw new Fail("Item not found: " + request.ItemInstanceId);
-                return new ConsumeItemResult { ItemInstanceId = request.ItemInstanceId, RemainingUses = 0 };
+                return new ConsumeItemResult();
             });
         }
 
@@ -184,7 +181,7 @@ namespace PlayFab
                 p.Inventory.Remove(box);
                 var currency = new Dictionary<string, uint>(c.Container.VirtualCurrencyContents ?? new Dictionary<string, uint>());
                 foreach (var v in currency) p.VirtualCurrency[v.Key] = (p.VirtualCurrency.TryGetValue(v.Key, out int b) ? b : 0) + (int) v.Value;
-                return new UnlockContainerItemResult { UnlockedItemInstanceId = box.ItemInstanceId, VirtualCurrency = currency };
+                return new UnlockContainerItemResult { VirtualCurrency = currency };
             });
         }
 
@@ -241,7 +238,7 @@ namespace PlayFab
                 Account f = ByName(request.FriendTitleDisplayName) ?? throw new Fail("User not found");
                 if (p.Friends.Contains(f.PlayFabId)) throw new Fail("Users are already friends");
                 p.Friends.Add(f.PlayFabId);
-                return new AddFriendResult { Created = true };
+                return new AddFriendResult();
             });
         }
 
@@ -267,15 +264,14 @@ namespace PlayFab
         public static void WritePlayerEvent(WriteClientPlayerEventRequest request, Action<WriteEventResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             Call(resultCallback, errorCallback, p => {
-                p.Events.Add(new WriteClientPlayerEventRequest { EventName = request.EventName, Body = request.Body, Timestamp = request.Timestamp ?? Now });
-                return new WriteEventResponse { EventId = NewId() };
+                p.Events.Add(new WriteClientPlayerEventRequest { EventName = request.EventName, Body = request.Body });
+                return new WriteEventResponse();
             });
         }
 
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(resultCallback, errorCallback, p => new ExecuteCloudScriptResult {
-                FunctionName = request.FunctionName, FunctionResult = CloudScript(p, request.FunctionName, request.FunctionParameter) });
+            Call(resultCallback, errorCallback, p => new ExecuteCloudScriptResult { FunctionResult = CloudScript(p, request.FunctionName, request.FunctionParameter) });
         }
     }
 
@@ -283,7 +279,7 @@ namespace PlayFab
     {
         public static void SetProfileLanguage(SetProfileLanguageRequest request, Action<SetProfileLanguageResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            PlayFabClientAPI.Call(resultCallback, errorCallback, p => { p.Language = request.Language; return new SetProfileLanguageResponse(); }, path: "/Profile/");
+            PlayFabClientAPI.Call(resultCallback, errorCallback, p => new SetProfileLanguageResponse(), path: "/Profile/");
         }
     }
 }

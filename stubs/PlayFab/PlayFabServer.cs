@@ -15,7 +15,7 @@ namespace PlayFab
     {
         public class Account
         {
-            public string PlayFabId, DisplayName, FacebookToken, Language;
+            public string PlayFabId, DisplayName, FacebookToken;
             public Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
             public Dictionary<string, UserDataRecord> PublisherData = new Dictionary<string, UserDataRecord>();
             public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
@@ -153,7 +153,7 @@ namespace PlayFab
             foreach (var d in r.Data)
             {
                 if (d.Value == null) data.Remove(d.Key);
-                else data[d.Key] = new UserDataRecord { Value = d.Value, Permission = r.Permission ?? UserDataPermission.Private, LastUpdated = Now };
+                else data[d.Key] = new UserDataRecord { Value = d.Value, Permission = r.Permission ?? UserDataPermission.Private };
             }
         }
 

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour, Transform and RectTransform.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,21 +15,6 @@ namespace UnityEngine
         public override string name { get => owner?.name ?? ""; set { if (owner != null) owner.name = value; } }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        // Depth first, this object first; inactive objects only when asked.
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            if (!includeInactive && !owner.activeInHierarchy) return default;
-            var c = owner.GetComponent<T>();
-            if (c != null) return c;
-            foreach (var child in transform.children)
-            {
-                c = child.GetComponentInChildren<T>(includeInactive);
-                if (c != null) return c;
-            }
-            return default;
-        }
         public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
@@ -59,8 +43,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.routine == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
         public static void print(object message) => Debug.Log(message);
     }

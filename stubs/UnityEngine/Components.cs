@@ -21,9 +21,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string CurrentState { get; private set; }
-        public float CurrentTime { get; private set; }
-        public void Play(string stateName, int layer, float normalizedTime) { CurrentState = stateName; CurrentTime = normalizedTime; }
+        public void Play(string stateName, int layer, float normalizedTime) { }
     }
 
     public class ParticleSystem : Component
@@ -56,13 +54,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool mute;
-        public bool isPlaying { get; private set; }
-        // Every clip played (Play and PlayOneShot), oldest first, with its volume scale.
-        public List<(AudioClip clip, float volumeScale)> Played { get; } = new List<(AudioClip, float)>();
-        public void Play() { isPlaying = clip != null; Played.Add((clip, 1f)); }
-        public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale) => Played.Add((clip, volumeScale));
+        public void Play() { }
+        public void Stop() { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class CanvasGroup : Behaviour

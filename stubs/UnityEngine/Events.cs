@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -15,7 +14,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) => listeners.Add(d);
         // Removes every registration of that listener.
         protected void Remove(Delegate d) => listeners.RemoveAll(x => x.Equals(d));
-        public void RemoveAllListeners() => listeners.Clear();
         protected IEnumerable<T> Calls<T>() where T : Delegate => listeners.ToList().Cast<T>();
         internal UnityEventBase Copy()
         {
@@ -31,14 +29,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (var c in Calls<UnityAction>()) c(); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0) { foreach (var c in Calls<UnityAction<T0>>()) c(arg0); }
     }
 }
 

@@ -50,10 +50,6 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
-
-        // First active object with that name.
-        public static GameObject Find(string name) => Engine.AllObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float deltaTime => inFixed ? fixedDeltaTime : unscaledDeltaTime * timeScale;
         public static float unscaledDeltaTime => frameCount == 0 ? 0f : Engine.FrameTime;
         public static float time => inFixed ? (float)fixedClock : (float)t;
-        public static float unscaledTime => (float)unscaled;
         public static float realtimeSinceStartup => (float)unscaled;
 
         internal static void BeginFrame()
@@ -42,7 +41,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
@@ -57,7 +55,6 @@ namespace UnityEngine
             : throw new ArgumentException("Input Key named: " + name + " is unknown");
     }
 
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage
     {
@@ -83,7 +80,6 @@ namespace UnityEngine
             }
         }
         public static string productName => Game?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? "";
-        public static RuntimePlatform platform = RuntimePlatform.Android;
         public static int targetFrameRate = -1;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -110,9 +106,8 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width = 1080, height = 1920;
-        public static bool fullScreen = true;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class QualitySettings { public static int vSyncCount = 1; }

@@ -43,7 +43,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.FindObjects(type).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
     }
 
     // Assets: src/ only passes them around; a missing one is a blank placeholder.

@@ -106,7 +106,10 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    // What loading a scene file gives the fields a builder left unset (see DESIGN.md).
+    // What loading a scene file gives the serialized fields a builder left unset: strings "", arrays and lists
+    // empty, UnityEvents and [Serializable] classes new (filled the same way), a GameObject or engine component a
+    // blank child named after the field, a game MonoBehaviour the one a builder made when there is exactly one (else a
+    // blank child with it), each null element of a sized array or list a blank child "field[i]", an asset a placeholder.
     static class SceneFill
     {
         static readonly Assembly Stubs = typeof(Engine).Assembly;

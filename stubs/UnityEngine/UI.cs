@@ -23,36 +23,26 @@ namespace UnityEngine.UI
         public string text { get => value; set => this.value = value ?? ""; }
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
+    public class Selectable : UIBehaviour { }
 
     public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        // A tap: fires onClick when the button is active, enabled and interactable.
+        // A tap: fires onClick when the button is active and enabled.
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) onClick.Invoke();
+            if (isActiveAndEnabled) onClick.Invoke();
         }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        bool on;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public bool isOn
-        {
-            get => on;
-            set { if (on == value) return; on = value; onValueChanged.Invoke(on); }
-        }
+        public bool isOn { get; set; }
         // A tap flips it.
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) isOn = !isOn;
+            if (isActiveAndEnabled) isOn = !isOn;
         }
     }
 
