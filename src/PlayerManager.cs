@@ -23,8 +23,6 @@ public class MountSprite
 /// </summary>
 public class PlayerManager : MonoBehaviour
 {
-    public static PlayerManager Instance;
-
     [Header("Costume sprites (set by the scene)")]
     public Sprite[] Cos_Hair;       // 38, by Cos_Current_hair
     public Sprite[] Cos_Face;       // 10, by Cos_Current_face
@@ -110,12 +108,13 @@ public class PlayerManager : MonoBehaviour
     float playSec;
     DateTime shownDay;
 
-    GameManager GM { get { return GameManager.Instance; } }
-    Data myData { get { return GameManager.Instance.myData; } }
+    GameManager GM;
+    Data myData;
 
     void Awake()
     {
-        Instance = this;
+        GM = GameManager.Instance;
+        myData = GM.myData;
         // A new save starts at stage 1.
         if (myData.StageNum == 0) myData.StageNum = 1;
     }
@@ -145,8 +144,6 @@ public class PlayerManager : MonoBehaviour
         if (isStopGame || isDead || isWait) return;
         Fight();
     }
-
-    // ---------------------------------------------------------------- the stage battle
 
     /// <summary>
     /// Monster HP at a stage: 25 x (1 + 2 + ... + stage), the boss three times as much.
@@ -358,16 +355,15 @@ public class PlayerManager : MonoBehaviour
         GM.RandomBGM();
     }
 
-    // ---------------------------------------------------------------- quick bar, buffs, play time
-
     /// <summary>
-    /// Uses one potion or scroll of that CraftType when there is one and its cooldown is over.
+    /// Uses one potion or scroll of that CraftType when there is one and its cooldown is over (a
+    /// scroll only while a monster stands).
     /// The cooldown is CoolTimeBase less the main laboratory level and the cooldown artifact (s);
     /// a buff lasts BuffTimeBase plus MainResearchper per main laboratory level and the buff artifact (s).
     /// </summary>
     public void UseItem(int type)
     {
-        if (myData.CraftItemNum[type] <= 0 || myData.BuffTimer[type] > 0f) return;
+        if (myData.CraftItemNum[type] <= 0 || myData.BuffTimer[type] > 0f || (type > (int)CraftType.AtkSpeed && MonHP <= 0)) return;
         myData.CraftItemNum[type] -= 1;
         float cool = Mathf.Max(0.5f, CoolTimeBase - myData.MainResearchLv - Ad_ArtiStats(8));
         myData.BuffTimerDefault[type] = cool;
@@ -447,8 +443,6 @@ public class PlayerManager : MonoBehaviour
         }
     }
 
-    // ---------------------------------------------------------------- day and time
-
     static DateTime Now
     {
         get
@@ -508,8 +502,6 @@ public class PlayerManager : MonoBehaviour
         });
     }
 
-    // ---------------------------------------------------------------- gold and red gem upgrades
-
     public long UpgradeCost(int lv)
     {
         return 20 + 10L * lv + (long)lv * lv / 10;
@@ -556,8 +548,6 @@ public class PlayerManager : MonoBehaviour
         myData.Red_HpLv += 1;
         CurrentHP += MaxHP() - before;
     }
-
-    // ---------------------------------------------------------------- totals
 
     public long MyAtk0()
     {
@@ -685,8 +675,6 @@ public class PlayerManager : MonoBehaviour
         return (long)(DefBuff1() + ArmorOrigin() * defbuffPer * myData.CraftLevel[(int)CraftType.Def] * 0.01f);
     }
 
-    // ---------------------------------------------------------------- research, artifacts, pets
-
     public float Hp_Research() { return myData.ResearchLevel[0] * Researchper[0]; }
     public float Def_Research() { return myData.ResearchLevel[1] * Researchper[1]; }
     public float gold_research() { return myData.ResearchLevel[2] * Researchper[2]; }
@@ -708,8 +696,6 @@ public class PlayerManager : MonoBehaviour
     {
         return (myData.SummonsLv[i] + add) * SummonPer[i];
     }
-
-    // ---------------------------------------------------------------- potions and scrolls
 
     /// <summary>
     /// Flat HP of the heal potion; it also heals 10% + healPer per level of the hero's HP.
@@ -758,8 +744,6 @@ public class PlayerManager : MonoBehaviour
         return b + 0.02f * myData.CraftLevel[(int)type];
     }
 
-    // ---------------------------------------------------------------- enchant, disassemble, coins
-
     /// <summary>
     /// Enchant chance 0..1: 90% at rank 0 and +0, less 5% per rank and 3.5% per enchant, at least 5%.
     /// </summary>
@@ -791,8 +775,6 @@ public class PlayerManager : MonoBehaviour
     {
         return 10L * (myData.StageNum + 1);
     }
-
-    // ---------------------------------------------------------------- actions
 
     /// <summary>
     /// One more of that material, and a second one with the material research chance.

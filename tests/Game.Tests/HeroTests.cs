@@ -15,6 +15,10 @@ public class HeroTests
         // Shorter cooldown and buff than the scene's 60 s and 30 s, to keep the test fast.
         pm.CoolTimeBase = 3f;
         pm.BuffTimeBase = 2f;
+        // No monster stands yet: a scroll is kept.
+        my.CraftItemNum[5] = 1;
+        ui.transform.Find("QuickBar/Slot5").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(1, (int)my.CraftItemNum[5]);
         my.CraftItemNum[1] = 2;
         var slot = ui.transform.Find("QuickBar/Slot1").GetComponent<UnityEngine.UI.Button>();
         slot.onClick.Invoke();
