@@ -58,14 +58,13 @@ public class LocalizeManager : MonoBehaviour
         {
             string[] cols = lines[i].TrimEnd('\r').Split('\t');
             if (cols[0] == string.Empty) continue;
-            if (en > 0 && en < cols.Length) english[cols[0]] = cols[en];
-            if (cur > 0 && cur < cols.Length && cols[cur] != string.Empty) current[cols[0]] = cols[cur];
+            english[cols[0]] = cols[en];
+            if (cur > 0 && cols[cur] != string.Empty) current[cols[0]] = cols[cur];
         }
     }
 
     public string translate(string key)
     {
-        if (english == null) init();
         string text;
         if (current.TryGetValue(key, out text)) return text;
         if (english.TryGetValue(key, out text)) return text;
