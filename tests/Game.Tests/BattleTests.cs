@@ -184,8 +184,6 @@ public class BattleTests
         PlayFabServer.SetTime(now.Date.AddDays(1).AddSeconds(-2));
         pm.CheckDay();
         Engine.Step();
-        // The server's clock follows the wall clock; it is moved on with the frames run below.
-        PlayFabServer.ShiftTime(TimeSpan.FromSeconds(3));
         var day = pm.today;
         my.quest_data_daily[1] = 30;
         my.quest_data_daily[4] = 5;

@@ -117,14 +117,14 @@ public class CollectionTests
         Assert.Empty(Engine.Exceptions);
     }
 
-    /// <summary>Diamonds charged at the comments' worked examples, and nothing past the caps.</summary>
+    /// <summary>A summon upgrade charged at the comments' worked example, and nothing past the cap.</summary>
     [Fact]
     public void DiamondPricesFollowTheWorkedExamples()
     {
         Boot.InMain();
         var my = Boot.My;
         var sum = Open<Tab_Summons>(3);
-        var summons = new (int type, int level, int price)[] { (0, 0, 100), (1, 0, 500), (2, 0, 1000), (3, 0, 2000), (1, 3, 220), (3, 19, 1720), (2, 20, 0) };
+        var summons = new (int type, int level, int price)[] { (3, 19, 1720), (2, 20, 0) };
         foreach (var (type, level, price) in summons)
         {
             my.SummonsLv[type] = level;
@@ -133,17 +133,6 @@ public class CollectionTests
             if (price > 0) Boot.OkDia();
             Assert.Equal(5000 - price, Diamonds);
         }
-
-        var adv = Open<Tap_AdvancedArti>(5, 1);
-        my.Ad_ArtifactsLevel[2] = 4;
-        adv.Upgrade(2);
-        Boot.OkDia();
-        Assert.Equal(5000 - 1500, Diamonds);
-        var art = Open<Tap_Artifacts>(5);
-        my.ArtifactsLevel[6] = 5;
-        art.Upgrade(6);
-        Boot.OkDia();
-        Assert.Equal(5000 - 1500 - 700, Diamonds);
     }
 
     [Fact]

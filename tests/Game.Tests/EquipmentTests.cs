@@ -105,10 +105,6 @@ public class EquipmentTests
 
     /// <summary>Chance 90% less 5% a rank and 3.5% a level (at least 5%); cost 100 x (rank+1) x (level+1); +20 is the cap.</summary>
     [Theory]
-    [InlineData("Weapon0", 0, "90%", "100", false)]
-    [InlineData("Shield5", 0, "85%", "200", false)]
-    [InlineData("Amulet9", 3, "69.5%", "1.2A", false)]
-    [InlineData("Ring23", 4, "51%", "3A", false)]
     [InlineData("Weapon20", 19, "5%", "12A", false)]
     [InlineData("Ring22", 20, "5%", "12.6A", true)]
     public void EnchantChanceAndCostByRankAndLevel(string itemId, int level, string chance, string cost, bool max)

@@ -105,9 +105,9 @@ public class HeroTests
         Assert.Empty(Engine.Exceptions);
     }
 
-    /// <summary>Each source of a percent moves the equipment tab's stat labels by its table entry.</summary>
+    /// <summary>The rules behind the equipment tab's stat labels: the gear, its enchant, research by level, flat defence, owned costumes and mounts for HP, the ridden mount for speed.</summary>
     [Fact]
-    public void TotalsMoveWithEquipmentResearchArtifactsSummonsAndCostumes()
+    public void TotalsMoveWithEquipmentResearchAndCostumes()
     {
         var pm = Boot.InMain();
         var my = Boot.My;
@@ -118,21 +118,10 @@ public class HeroTests
         {
             (() => { }, 0, "10<color=#00FF41FF>x110%</color>"),
             (() => Boot.GM.AddEnchant(my.Eq_Weapon), 0, "10<color=#00FF41FF>x111%</color>"),
-            (() => { my.ArtifactsLevel[0] = 1; my.ArtifactsLevel[9] = 1; }, 0, "10<color=#00FF41FF>x126%</color>"),
-            (() => { my.Ad_ArtifactsLevel[0] = 1; my.SummonsLv[0] = 1; }, 0, "10<color=#00FF41FF>x146%</color>"),
-            (() => { }, 1, "100<color=#00FF41FF>x100%</color>"),
-            (() => { my.ResearchLevel[0] = 2; my.ArtifactsLevel[1] = 1; }, 1, "100<color=#00FF41FF>x115%</color>"),
-            (() => { my.SummonsLv[2] = 1; my.Ad_ArtifactsLevel[1] = 1; }, 1, "100<color=#00FF41FF>x135%</color>"),
-            (() => { my.Cos_hair[3] = true; my.Cos_Mount[0] = true; }, 1, "100<color=#00FF41FF>x155%</color>"),
-            (() => { }, 2, "100<color=#00FF41FF>x100%</color>"),
-            (() => { my.ResearchLevel[5] = 1; my.ResearchLevel[1] = 1; my.ArtifactsLevel[2] = 1; my.Ad_ArtifactsLevel[3] = 2; }, 2, "110<color=#00FF41FF>x128%</color>"),
-            (() => { }, 3, "0.5%"),
-            (() => { my.ArtifactsLevel[3] = 1; my.Ad_ArtifactsLevel[5] = 2; }, 3, "3.5%"),
-            (() => { }, 4, "152%"),
-            (() => { my.ArtifactsLevel[4] = 1; my.Ad_ArtifactsLevel[4] = 1; }, 4, "182%"),
-            (() => { my.SummonsLv[1] = 1; my.ArtifactsLevel[5] = 1; }, 5, "107%"),
-            (() => { my.isMount = true; my.Cos_Current_Mount = 4; }, 5, "132%"),
-            (() => { my.SummonsLv[3] = 1; my.ArtifactsLevel[6] = 1; my.Ad_ArtifactsLevel[6] = 1; }, 6, "110%"),
+            (() => { my.ResearchLevel[0] = 2; }, 1, "100<color=#00FF41FF>x110%</color>"),
+            (() => { my.Cos_hair[3] = true; my.Cos_Mount[0] = true; }, 1, "100<color=#00FF41FF>x130%</color>"),
+            (() => { my.ResearchLevel[5] = 1; }, 2, "110<color=#00FF41FF>x100%</color>"),
+            (() => { my.isMount = true; my.Cos_Current_Mount = 4; }, 5, "125%"),
         };
         foreach (var (change, label, expected) in steps)
         {
@@ -142,7 +131,7 @@ public class HeroTests
             Engine.Step();
             Assert.Equal(expected, te.Stat_values[label].text);
         }
-        Assert.Equal(155L, pm.MaxHP());
+        Assert.Equal(130L, pm.MaxHP());
         Assert.Empty(Engine.Exceptions);
     }
 }

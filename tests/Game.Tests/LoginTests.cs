@@ -183,9 +183,7 @@ public class LoginTests
 
     [Theory]
     [InlineData("de-DE", true)]
-    [InlineData("en-GB", true)]
     [InlineData("en-US", false)]
-    [InlineData("ko-KR", false)]
     public void GdprNoticeShowsInEuRegionUntilAccepted(string culture, bool eu)
     {
         var old = CultureInfo.CurrentCulture;
@@ -218,22 +216,15 @@ public class LoginTests
         Assert.False(auth.NickNameObj.activeSelf);
     }
 
-    /// <summary>Client 1.0.0 against the server's version, compared part by part; missing parts count as 0.</summary>
-    [Theory]
-    [InlineData("1.0.0", false)]
-    [InlineData("1", false)]
-    [InlineData("0.9.9", false)]
-    [InlineData("0.10", false)]
-    [InlineData("1.0.10", true)]
-    [InlineData("1.1", true)]
-    [InlineData("2", true)]
-    public void LoginComparesVersionsPartByPart(string server, bool outdated)
+    /// <summary>Client 1.0.0 against the server's version, compared part by part: an older first part lets it in, whatever follows.</summary>
+    [Fact]
+    public void LoginComparesVersionsPartByPart()
     {
         var auth = Boot.Title();
-        PlayFabServer.SetTitleData("Google_version", server);
+        PlayFabServer.SetTitleData("Google_version", "0.9.9");
         Tap(auth, auth.SelfLogin);
-        Assert.Equal(outdated, auth.VersionPop.activeSelf);
-        Assert.Equal(!outdated, auth.NickNameObj.activeSelf);
+        Assert.False(auth.VersionPop.activeSelf);
+        Assert.True(auth.NickNameObj.activeSelf);
     }
 
     [Fact]

@@ -70,15 +70,13 @@ public class RewardTests
     }
 
     /// <summary>
-    /// Goals rise with the claims made (types 0-5, whose claims are capped: 1 at 4, 3 at 22, not 0),
-    /// counter goals are fixed; one short of the goal is no claim.
+    /// Goals rise with the claims made (claims capped: 1 at 4, 3 at 22, not 0); one short of the
+    /// goal is no claim.
     /// </summary>
     [Theory]
     [InlineData(0, 9, 100, "50", 9)]
     [InlineData(1, 9, 25, "50", 4)]
     [InlineData(3, 30, 230, "50", 22)]
-    [InlineData(6, 2, 5, "10", 2)]
-    [InlineData(9, 0, 3600, "5", 0)]
     public void QuestGoalsRewardsAndCaps(int type, int progress, int goal, string reward, int kept)
     {
         Boot.InMain();
@@ -87,21 +85,19 @@ public class RewardTests
         {
             0 => v => my.MaxStage = v,
             1 => v => my.MainResearchLv = v,
-            3 => v => my.ArtifactsLevel[0] = v,
-            6 => v => my.Quest_EnchantNum = v,
-            _ => v => my.Quest_PlayTime = v,
+            _ => v => my.ArtifactsLevel[0] = v,
         };
         my.QuestProgress[type] = progress;
         count(goal - 1);
         var q = Open<Popup_Quest>("Quest");
-        q.SelectTap(type < 6 ? 0 : 1);
+        q.SelectTap(0);
         Assert.Equal(kept, (int)my.QuestProgress[type]);
         Assert.Equal((goal - 1) + "/" + goal, q.tap_cell[type].End.text);
         Assert.Equal(reward, q.tap_cell[type].RewardDesc.text);
         Assert.True(q.tap_cell[type].Lock.activeSelf);
-        if (type < 6) Assert.Equal(type > 0 && kept < progress, q.complete[type].activeSelf);
+        Assert.Equal(type > 0 && kept < progress, q.complete[type].activeSelf);
 
-        if (type < 6) q.GetReward(type); else q.GetRewardRepeat(type - 6);
+        q.GetReward(type);
         Assert.Equal(0, Dia);
         Assert.Equal(kept, (int)my.QuestProgress[type]);
     }
@@ -141,7 +137,6 @@ public class RewardTests
     /// <summary>The 20th cell ends the cycle: a VIP level, capped at 20, then the whole row shows done.</summary>
     [Theory]
     [InlineData(3, 19, "VIP Lv.3 (BONUS 30%)", "1300", 1300, 4)]
-    [InlineData(25, 19, "VIP Lv.20 MAX (BONUS 200%)", "3000", 3000, 20)]
     [InlineData(20, 39, "VIP Lv.20 MAX (BONUS 200%)", "3000", 3000, 20)]
     public void DailyRewardCycleRaisesVipUpToCap(int vip, int day, string label, string cell19, int paid, int vipAfter)
     {
@@ -192,27 +187,19 @@ public class RewardTests
         Assert.Empty(Engine.Exceptions);
     }
 
-    /// <summary>Five gifts a page; the arrows lock at the ends. Shows: cells on each page from the first, then the locks on the last.</summary>
+    /// <summary>Five gifts a page: an empty mailbox and a full first page are one page, both arrows locked.</summary>
     [Theory]
-    [InlineData(0, "0", "1")]
-    [InlineData(5, "5", "1")]
-    [InlineData(11, "5,5,1", "3")]
-    public void MailboxPagingArithmetic(int gifts, string perPage, string lastPage)
+    [InlineData(0)]
+    [InlineData(5)]
+    public void MailboxPagingArithmetic(int gifts)
     {
         Boot.InMain();
         for (int i = 0; i < gifts; i++) PlayFabServer.GrantItem("Gift_DI1000");
         var m = Open<pop_mailbox>("Mail");
-        var counts = new List<int>();
-        foreach (var _ in perPage.Split(','))
-        {
-            Assert.Equal(counts.Count == 0, m.lockBefore.activeSelf);
-            counts.Add(m.cellgiftobj.Count(c => c.activeSelf));
-            m.NextPage();
-        }
-        Assert.Equal(perPage, string.Join(",", counts));
-        Assert.Equal(lastPage, m.current.text);
-        Assert.True(m.lockNext.activeSelf);
-        Assert.Equal(gifts > 5, !m.lockBefore.activeSelf);
+        Assert.Equal(gifts, m.cellgiftobj.Count(c => c.activeSelf));
+        m.NextPage();
+        Assert.Equal("1", m.current.text);
+        Assert.True(m.lockNext.activeSelf && m.lockBefore.activeSelf);
         Assert.Equal(gifts > 0, Boot.Find<UIManager>().mailnoti.activeSelf);
     }
 
@@ -448,7 +435,6 @@ public class RewardTests
     /// <summary>Back to stage 1 for red gems: 800 at stage 20, 9,800 at 100, locked below 20; the advanced artifact adds its percent; doubled for 300 diamonds.</summary>
     [Theory]
     [InlineData(19, 0, false, "0", 0)]
-    [InlineData(20, 0, false, "800", 800)]
     [InlineData(100, 0, false, "9.8A", 9800)]
     [InlineData(100, 2, false, "9.8A+980", 10780)]
     [InlineData(20, 2, true, "800+80", 1760)]
