@@ -17,7 +17,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) => listeners.Add(d);
         // Removes every registration of that listener.
         protected void Remove(Delegate d) => listeners.RemoveAll(x => x.Equals(d));
-        public void RemoveAllListeners() => listeners.Clear();
         protected IEnumerable<T> Calls<T>() where T : Delegate => listeners.ToList().Cast<T>();
         internal UnityEventBase Copy()
         {
@@ -39,7 +38,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (var c in Calls<UnityAction<T0>>()) c(arg0); }
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
     // Takes the pointer down and up of a touch (the pressed look, not drawn here), so a touch stops at it.
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
-        public bool interactable { get; set; } = true;
         public void OnPointerDown(PointerEventData eventData) { }
         public void OnPointerUp(PointerEventData eventData) { }
     }
@@ -36,27 +35,20 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        // A tap: fires onClick when the button is active, enabled and interactable.
+        // A tap: fires onClick when the button is active and enabled.
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) onClick.Invoke();
+            if (isActiveAndEnabled) onClick.Invoke();
         }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        bool on;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public bool isOn
-        {
-            get => on;
-            set { if (on == value) return; on = value; onValueChanged.Invoke(on); }
-        }
+        public bool isOn { get; set; }
         // A tap flips it.
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) isOn = !isOn;
+            if (isActiveAndEnabled) isOn = !isOn;
         }
     }
 
