@@ -35,6 +35,8 @@ static class Program
                 Console.WriteLine("error: " + (e is TargetInvocationException t ? t.InnerException : e).Message);
             }
             if (!Engine.QuitRequested) Engine.Step();
+            // More frames while a call to the server is on its way (at most 10 s, the loading overlay's limit).
+            for (int i = 0; i < 600 && Engine.Waiting && !Engine.QuitRequested; i++) Engine.Step();
         }
         Console.WriteLine(Engine.QuitRequested ? "player: the game quit (Application.Quit)" : end);
     }

@@ -1,5 +1,5 @@
-// Stands in for the PlayFab Unity SDK: the client and profiles APIs, answered at once by the
-// in-memory server (PlayFabServer).
+// Stands in for the PlayFab Unity SDK: the client and profiles APIs, answered on the next frame by
+// the in-memory server (PlayFabServer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,28 +25,24 @@ namespace PlayFab
 
     public static class PlayFabClientAPI
     {
-        /// <summary>Runs one call for the logged-in player (or for a login) and answers through the callbacks.</summary>
+        /// <summary>Runs one call for the logged-in player (or for a login) and answers through the callbacks, in the next frame.</summary>
         internal static void Call<T>(Action<T> resultCallback, Action<PlayFabError> errorCallback, Func<Account, T> work, bool login = false, [CallerMemberName] string api = null, string path = "/Client/")
         {
-            T result;
-            try
-            {
-                if (!login && State.Current == null) throw new Fail("Must be logged in to call this method");
-                result = work(State.Current);
-            }
-            catch (Fail f)
-            {
-                Answer(errorCallback, new PlayFabError { ApiEndpoint = path + api, ErrorMessage = f.Message });
-                return;
-            }
-            Answer(resultCallback, result);
-        }
-
-        // A callback that throws is logged, as the engine logs it, and the caller goes on.
-        static void Answer<T>(Action<T> callback, T arg)
-        {
-            if (callback == null) return;
-            try { callback(arg); } catch (Exception e) { UnityEngine.Engine.Report(e); }
+            // A callback that throws is logged by the engine, as Unity logs it, and the frame goes on.
+            UnityEngine.Engine.Later(() => {
+                T result;
+                try
+                {
+                    if (!login && State.Current == null) throw new Fail("Must be logged in to call this method");
+                    result = work(State.Current);
+                }
+                catch (Fail f)
+                {
+                    errorCallback?.Invoke(new PlayFabError { ApiEndpoint = path + api, ErrorMessage = f.Message });
+                    return;
+                }
+                resultCallback?.Invoke(result);
+            });
         }
 
         static LoginResult Login(string kind, string id, bool? create)

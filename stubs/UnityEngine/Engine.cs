@@ -17,6 +17,7 @@ namespace UnityEngine
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
+        static List<Action> later = new List<Action>();   // work for the next frame (Later)
         static bool inFrame;
         internal static int deferDestroys;   // >0 while a scene loads: its destroys happen when the load ends
         static int suspended;   // >0 while a scene is built/filled or an object cloned: no lifecycle calls yet
@@ -27,20 +28,28 @@ namespace UnityEngine
 
         public static void KeyUp(KeyCode key) => keysNext.Add(key);
 
+        /// <summary>Runs the work in the next frame, right after Update (the PlayFab stand-in's answers).</summary>
+        internal static void Later(Action work) => later.Add(work);
+        // True while such work waits (a PlayFab call on its way); the player runs frames until it is done.
+        public static bool Waiting => later.Count > 0;
+
         public static void Run(float seconds)
         {
             int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames; i++) Step();
         }
 
-        // One frame: Start (objects first seen), FixedUpdate (0.02 s steps), Update, Invokes and
-        // coroutines, LateUpdate, then destroys and a requested scene load.
+        // One frame: Start (objects first seen), FixedUpdate (0.02 s steps), Update, the work queued
+        // before this frame (Later), Invokes and coroutines, LateUpdate, then destroys and a requested
+        // scene load.
         public static void Step()
         {
             inFrame = true;
             Time.BeginFrame();
             keysUp = keysNext;
             keysNext = new HashSet<KeyCode>();
+            var due = later;
+            later = new List<Action>();
             var list = objects.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             foreach (var mb in list)
                 if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Call(mb, "Start"); }
@@ -48,6 +57,7 @@ namespace UnityEngine
                 foreach (var mb in list) if (mb.live && mb.started) Call(mb, "FixedUpdate");
             Time.EndFixedSteps();
             foreach (var mb in list) if (mb.live && mb.started) Call(mb, "Update");
+            foreach (var work in due) try { work(); } catch (Exception e) { Report(e); }
             RunInvokes();
             RunCoroutines();
             foreach (var mb in list) if (mb.live && mb.started) Call(mb, "LateUpdate");

@@ -61,7 +61,7 @@ public class BattleTests
         my.AtkLv = 100;
         pm.GiftChance = 0f;
         Assert.True(Boot.Until(() => my.SubStageNum == 10, 2f));
-        Engine.Step();
+        Engine.Run(0.05f);
         Assert.Equal("4-BOSS", ui.StageLabel.text);
         Assert.Equal(Color.red, ui.StageLabel.color);
         Assert.True(ui.bossbar.gameObject.activeSelf);
@@ -74,6 +74,7 @@ public class BattleTests
         Assert.True(ui.ClearPop.activeSelf);
         Assert.False(ui.stageObj.activeSelf);
         Assert.False(ui.bossbar.gameObject.activeSelf);
+        Engine.Step();
         var stats = PlayFabServer.Player().Statistics;
         Assert.Equal(5, stats["Max Stage"]);
         Assert.Equal(1, stats["Cumulative Stage"]);
@@ -119,7 +120,7 @@ public class BattleTests
         Assert.Equal(30L, (long)my.StageNum);
         Assert.Equal(pm.MaxHP(), pm.CurrentHP);
         Assert.False(ui.OverPop.activeSelf);
-        Engine.Step();
+        Engine.Run(0.05f);
         Assert.Equal("30-0", ui.StageLabel.text);
         Assert.True(ui.stageObj.activeSelf);
         Assert.Empty(Engine.Exceptions);
@@ -168,7 +169,7 @@ public class BattleTests
         Assert.Equal(0L, (long)Boot.My.Gold);
         PlayFabServer.Player().Data["LastConnect"] = new UserDataRecord { Value = PlayFabServer.Now.AddMinutes(-minutes).ToString() };
         SceneManager.LoadScene("Main");
-        Engine.Step();
+        Engine.Run(0.1f);
         Assert.Equal(gold, (long)Boot.My.Gold);
         Assert.True((PlayFabServer.Now - DateTime.Parse(PlayFabServer.Player().Data["LastConnect"].Value)).TotalMinutes < 1);
         Assert.Empty(Engine.Exceptions);

@@ -28,7 +28,7 @@ static class Boot
         return done();
     }
 
-    /// <summary>Guest login from Title: terms, first nickname where asked, then Main loaded.</summary>
+    /// <summary>Guest login from Title: terms, first nickname where asked, then Main loaded and its first calls answered.</summary>
     public static void Guest(PlayfabAuth auth, string nick = "Tester")
     {
         auth.SelfLogin();
@@ -38,14 +38,14 @@ static class Boot
             rule.tog1.isOn = rule.tog2.isOn = true;
             auth.RuleOk();
         }
-        Engine.Step();
+        Until(() => !auth || auth.NickNameObj.activeSelf);
         if (auth && auth.NickNameObj.activeSelf)
         {
             auth.NickNameInput.text = nick;
             auth.CheckNickName();
         }
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "Main" && Object.FindObjectOfType<PlayerManager>() != null));
-        Engine.Step();
+        Engine.Run(0.1f);
     }
 
     /// <summary>A new guest in Main.</summary>
@@ -59,6 +59,15 @@ static class Boot
     public static Data My => GameManager.Instance.myData;
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
-    /// <summary>Presses OK on the diamond confirmation popup that UIManager shows.</summary>
-    public static void OkDia() => Find<UIManager>().OkDia();
+    /// <summary>
+    /// Presses OK on the diamond confirmation popup that UIManager shows once the server has told the
+    /// balance, and runs the frames of the charge and of the calls made after it (a save, a rename).
+    /// </summary>
+    public static void OkDia()
+    {
+        var ui = Find<UIManager>();
+        Assert.True(Until(() => ui.PopUpAskDia.activeSelf, 0.1f));
+        ui.OkDia();
+        Engine.Run(0.1f);
+    }
 }

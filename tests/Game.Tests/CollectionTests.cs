@@ -27,7 +27,7 @@ public class CollectionTests
     static void Confirm(string price, Func<int> level)
     {
         var ui = Boot.Find<UIManager>();
-        Assert.True(ui.PopUpAskDia.activeSelf);
+        Assert.True(Boot.Until(() => ui.PopUpAskDia.activeSelf, 0.1f));
         Assert.Equal(price, ui.PopUpAskDiaLabel.text);
         int before = level();
         Boot.OkDia();
@@ -58,6 +58,7 @@ public class CollectionTests
         Assert.Equal("Lv.2", art.cells[k].Lv.text);
         Assert.Contains("\"ArtifactsLevel\":[" + string.Join(",", my.ArtifactsLevel.Select(l => (int)l)), PlayFabServer.Player().Data["buffjson"].Value);
         art.Upgrade(k);
+        Engine.Run(0.05f);
         Assert.False(Boot.Find<UIManager>().PopUpAskDia.activeSelf);
 
         // At 20 each the draw closes and no upgrade is offered.
@@ -65,6 +66,7 @@ public class CollectionTests
         Diamonds = 10000;
         art.DiscoverArti();
         art.Upgrade(0);
+        Engine.Run(0.05f);
         Assert.True(art.maxlockTotal.activeSelf);
         Assert.False(Boot.Find<UIManager>().PopUpAskDia.activeSelf);
         Assert.Equal(220, total());
@@ -113,6 +115,7 @@ public class CollectionTests
         Assert.Equal("70", sum.cells[0].LvUpPrice.text);
         Assert.Contains("\"SummonsLv\":[1,0,0,0]", PlayFabServer.Player().Data["buffjson"].Value);
         sum.UpgradeSummon(0);
+        Engine.Run(0.05f);
         Assert.False(Boot.Find<UIManager>().PopUpAskDia.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
@@ -171,6 +174,7 @@ public class CollectionTests
         Assert.Equal(1, (int)my.Cos_Current_hair);
         Assert.True(cell.EquipObj.activeSelf);
         cell.Equip();
+        Engine.Step();
         Assert.Equal(2, (int)my.Cos_Current_hair);
         Assert.True(cell.EquippedObj.activeSelf);
         Assert.True(tc.hair[1].EquipObj.activeSelf);

@@ -152,6 +152,7 @@ public class CraftTests
         Assert.Equal(8000L, (long)my.RedGem);
         Assert.Equal("Lv.2", lab.Total_Lab_Lv.text);
         Assert.Equal("4A", lab.Total_Lab_Lvup_Price.text);
+        Engine.Step();
         Assert.Contains("\"MainResearchLv\":2", PlayFab.PlayFabServer.Player().Data["buffjson"].Value);
 
         // Main level 2 allows research up to level 10: levels 1..10 cost 4140 together.

@@ -12,6 +12,7 @@ public class EquipmentTests
     {
         string id = PlayFabServer.GrantItem(itemId);
         Boot.Find<UIManager>().InventoryReload();
+        Assert.True(Boot.Until(() => Boot.GM.Inventory.Inventory.Exists(i => i.ItemInstanceId == id), 0.1f));
         return id;
     }
 
@@ -76,6 +77,7 @@ public class EquipmentTests
         Assert.True(te.EnchantPop.activeSelf);
         Boot.My.RedGem = 99;
         te.TryEnchant();
+        Engine.Step();
         Assert.Equal(99L, (long)Boot.My.RedGem);
         Assert.False(te.EnPop_Success.activeSelf || te.EnPop_Fail.activeSelf);
 
@@ -88,6 +90,7 @@ public class EquipmentTests
             int quest = Boot.My.quest_data_daily[2];
             te.OpenEnPop();
             te.TryEnchant();
+            Engine.Step();
             Assert.Equal(gems - 100 * (en + 1), (long)Boot.My.RedGem);
             Assert.NotEqual(te.EnPop_Success.activeSelf, te.EnPop_Fail.activeSelf);
             int now = te.EnPop_Success.activeSelf ? en + 1 : en;
@@ -142,6 +145,7 @@ public class EquipmentTests
         Assert.Equal("200", te.disassembleLabel.text);
         long gems = Boot.My.RedGem;
         te.Disassemble();
+        Engine.Run(0.1f);
         var server = PlayFabServer.Player();
         Assert.DoesNotContain(server.Inventory, i => i.ItemInstanceId == id);
         Assert.Equal(gems + 200, (long)Boot.My.RedGem);

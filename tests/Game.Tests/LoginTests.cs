@@ -22,7 +22,7 @@ public class LoginTests
             rule.tog1.isOn = rule.tog2.isOn = true;
             auth.RuleOk();
         }
-        Engine.Step();
+        Boot.Until(() => auth.NickNameObj.activeSelf || auth.VersionPop.activeSelf, 0.1f);
     }
 
     static void Nick(PlayfabAuth auth, string nick)
@@ -122,7 +122,7 @@ public class LoginTests
         Assert.True(auth.lastPop.activeSelf);
         Assert.False(auth.choosePop.activeSelf);
         auth.LastLogInMethod();
-        Engine.Step();
+        Engine.Run(0.1f);
         Assert.False(auth && auth.NickNameObj.activeSelf);
         Assert.True(Boot.Until(InMain));
 

@@ -40,6 +40,7 @@ public class RewardTests
         var claim = q.tap_cell[0].transform.Find("Claim").GetComponent<Button>();
         claim.onClick.Invoke();
         claim.onClick.Invoke();
+        Engine.Step();
         Assert.Equal(50, Dia);
         Assert.Equal("50", ui.gotDiaLabel.text);
         Assert.Equal(1, (int)my.QuestProgress[0]);
@@ -62,6 +63,7 @@ public class RewardTests
         Assert.Equal("5/5", q.tap_cell_daily[4].End.text);
         q.GetRewardDaily(4);
         q.GetRewardDaily(4);
+        Engine.Step();
         Assert.Equal(70, Dia);
         Assert.True(q.complete_daily[4].activeSelf);
         Engine.Step();
@@ -102,6 +104,7 @@ public class RewardTests
         if (type < 6) Assert.Equal(type > 0 && kept < progress, q.complete[type].activeSelf);
 
         if (type < 6) q.GetReward(type); else q.GetRewardRepeat(type - 6);
+        Engine.Step();
         Assert.Equal(0, Dia);
         Assert.Equal(kept, (int)my.QuestProgress[type]);
     }
@@ -123,6 +126,7 @@ public class RewardTests
         Assert.True(d.getobj.activeSelf);
 
         d.getobj.GetComponent<Button>().onClick.Invoke();
+        Engine.Step();
         Assert.Equal(390, Dia);
         Assert.Equal("390", Boot.Find<UIManager>().gotDiaLabel.text);
         Assert.Equal(pm.today, my.lastDay);
@@ -132,6 +136,7 @@ public class RewardTests
         Assert.False(d.getobj.activeSelf);
         Assert.True(d.nextobj.activeSelf);
         d.GetReward();
+        Engine.Step();
         Assert.Equal(390, Dia);
         Assert.Equal(5, (int)my.Day);
         Assert.Contains("\"Day\":5", PlayFabServer.Player().Data["statsjson"].Value);
@@ -154,6 +159,7 @@ public class RewardTests
         Assert.Equal(Color.yellow, d.cells[19].dayBack.color);
         Assert.Equal(Color.gray, d.cells[18].dayBack.color);
         d.GetReward();
+        Engine.Step();
         Assert.Equal(paid, Dia);
         Assert.Equal(vipAfter, (int)Boot.My.VIPLv);
         Assert.All(d.cells, c => Assert.True(c.Done.activeSelf));
@@ -169,6 +175,7 @@ public class RewardTests
         for (int i = 0; i < 6; i++) PlayFabServer.GrantItem("Gift_DI100");
         string last = PlayFabServer.GrantItem("Gift_DI500");
         var m = Open<pop_mailbox>("Mail");
+        Assert.True(Boot.Until(() => !m.loading.activeSelf, 0.1f));
         Assert.True(ui.mailnoti.activeSelf);
         Assert.Equal("1", m.current.text);
         Assert.Equal("100 Diamonds", m.cellgift[0].title.text);
@@ -180,7 +187,7 @@ public class RewardTests
         Assert.Equal(last, m.cellgift[1].ID);
 
         m.cellgift[1].transform.Find("Open").GetComponent<Button>().onClick.Invoke();
-        Engine.Step();
+        Assert.True(Boot.Until(() => ui.gifts.Count == 6, 0.1f));
         Assert.Equal(500, Dia);
         Assert.Equal((int)Boot.GM.Diamond, Dia);
         Assert.True(ui.gotDia.activeSelf);
@@ -202,6 +209,7 @@ public class RewardTests
         Boot.InMain();
         for (int i = 0; i < gifts; i++) PlayFabServer.GrantItem("Gift_DI1000");
         var m = Open<pop_mailbox>("Mail");
+        Assert.True(Boot.Until(() => !m.loading.activeSelf, 0.1f));
         var counts = new List<int>();
         foreach (var _ in perPage.Split(','))
         {
@@ -240,11 +248,12 @@ public class RewardTests
         Assert.Equal("2", r.myrankcells2.Rank.text);
 
         r.mycellobjs1.GetComponent<Button>().onClick.Invoke();
-        Assert.True(r.userInfo.activeSelf);
+        Assert.True(Boot.Until(() => r.userInfo.activeSelf, 0.1f));
         Assert.Equal("Tester", r.userName.text);
         Assert.Equal("Lv.7", r.atklv.text);
         Assert.Equal("+0", r.Eq_Echant[0].text);
         r.rankcells2[0].GetComponent<Button>().onClick.Invoke();
+        Engine.Run(0.1f);
         Assert.Equal("Ben", r.userName.text);
         Assert.Equal("1", r.currentplayer_rank_cum.text);
         Assert.Equal("3", r.currentplayer_rank_max.text);
@@ -253,14 +262,17 @@ public class RewardTests
         r.AddFriendPop();
         r.NickNameInput.text = "Nobody";
         r.AddFriend();
+        Engine.Step();
         Assert.True(r.addpop.activeSelf);
         Assert.NotEqual("", r.F_errorMsg.text);
         r.NickNameInput.text = "Ann";
         r.AddFriend();
+        Engine.Run(0.1f);
         Assert.False(r.addpop.activeSelf);
         Assert.Equal(new[] { "Ann", "Tester" }, r.rankcells3.Where(c => c.gameObject.activeSelf).Select(c => c.Name.text));
         Assert.True(r.AddBtn.activeSelf);
         r.rankcells3[0].transform.Find("Delete").GetComponent<Button>().onClick.Invoke();
+        Engine.Run(0.1f);
         Assert.Equal(new[] { "Tester" }, r.rankcells3.Where(c => c.gameObject.activeSelf).Select(c => c.Name.text));
         Assert.Empty(PlayFabServer.Player().Friends);
         Assert.Empty(Engine.Exceptions);
@@ -281,7 +293,7 @@ public class RewardTests
         SetDia(100 + 50 + 500);
 
         StoreButton("Gold0").onClick.Invoke();
-        Assert.True(ui.PopUpAskDia.activeSelf);
+        Assert.True(Boot.Until(() => ui.PopUpAskDia.activeSelf, 0.1f));
         Assert.Equal("100", ui.PopUpAskDiaLabel.text);
         Boot.OkDia();
         Assert.False(ui.PopUpAskDia.activeSelf);
@@ -357,6 +369,7 @@ public class RewardTests
         {
             for (int i = Boot.GM.ItemQuantity(); i < 50; i++) PlayFabServer.GrantItem("Weapon0");
             ui.InventoryReload();
+            Assert.True(Boot.Until(() => Boot.GM.ItemQuantity() == 50, 0.1f));
         }
         var button = boss ? ui.FreeGift2 : ui.FreeGift;
         if (boss) my.AdsBoxBoss = true; else my.AdsBox = true;
@@ -398,6 +411,7 @@ public class RewardTests
         Assert.InRange(shown, 270, 360);
         Assert.True(Boot.My.FreeRedgem);
         ui.FreeRedGem_pop.transform.Find("Ok").GetComponent<Button>().onClick.Invoke();
+        Engine.Step();
         Assert.False(ui.FreeRedGem_pop.activeSelf);
         Assert.False(Boot.My.FreeRedgem);
         Assert.Equal(shown, (long)Boot.My.RedGem);
@@ -413,7 +427,8 @@ public class RewardTests
         PlayFabServer.CreatePlayer("Taken");
         SetDia(600);
         ui.InventoryReload();
-        void Try(string name) { ui.NickNameInput.text = name; ui.TryChangeNickName(); }
+        Assert.True(Boot.Until(() => Boot.GM.Diamond == 600, 0.1f));
+        void Try(string name) { ui.NickNameInput.text = name; ui.TryChangeNickName(); Engine.Step(); }
 
         Try("ab");
         Assert.Equal("The nickname is too short.", ui.nickerror.text);
@@ -423,6 +438,7 @@ public class RewardTests
         Assert.False(ui.PopUpAskDia.activeSelf);
 
         Try("Racer");
+        Assert.True(Boot.Until(() => ui.PopUpAskDia.activeSelf, 0.1f));
         Assert.False(ui.NickNameErrorObj.activeSelf);
         Assert.Equal("500", ui.PopUpAskDiaLabel.text);
         PlayFabServer.CreatePlayer("Racer");
@@ -468,7 +484,7 @@ public class RewardTests
         Assert.False(r.lock2.activeSelf);
 
         r.transform.Find(doubled ? "ReturnDouble" : "Return").GetComponent<Button>().onClick.Invoke();
-        if (doubled) Boot.OkDia();
+        if (doubled) Boot.OkDia(); else Engine.Run(0.05f);
         Assert.Equal(gems, (long)my.RedGem);
         Assert.Equal(stage < 20, r.gameObject.activeSelf);
         Assert.Equal(doubled ? 0 : 300, Dia);

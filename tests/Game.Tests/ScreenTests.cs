@@ -64,6 +64,7 @@ public class ScreenTests
 
         Assert.True(o.FBisConnect.activeSelf);
         Tap(o, "Link");
+        Engine.Step();
         Assert.True(Boot.GM.FBLinked);
         Assert.NotNull(PlayFabServer.Player().FacebookToken);
         Assert.True(o.FBisConnected.activeSelf && !o.FBisConnect.activeSelf);
@@ -81,6 +82,7 @@ public class ScreenTests
         Assert.False(Engine.QuitRequested);
         Boot.My.Gold = 4321;
         ui.QuitObj.transform.Find("Quit").GetComponent<Button>().onClick.Invoke();
+        Engine.Step();
         Assert.True(Engine.QuitRequested);
         Assert.Contains("4321", PlayFabServer.Player().Data["statsjson"].Value);
     }

@@ -23,7 +23,7 @@ public class SessionTests
         gm.MaterialImgs[3].Value = 99;
 
         gm.OnCheaterDetected("Memory");
-        Engine.Step();
+        Engine.Run(0.1f);
         Assert.Equal(500L, (long)Boot.My.Gold);
         Assert.Equal(4, (int)gm.MaterialImgs[3].Value);
         var account = PlayFabServer.Player();
@@ -72,6 +72,7 @@ public class SessionTests
             PlayFabServer.SetTitleData("Google_version", server);
             pm.isStopGame = false;
             EventManager.TriggerEvent(MyEvent.NewStage);
+            Engine.Step();
             Assert.Equal(outdated, ui.VersionPop.activeSelf);
             Assert.Equal(outdated, pm.isStopGame);
         }
@@ -82,8 +83,14 @@ public class SessionTests
     [Fact]
     public void LoadingOverlayClosesOnLoadingOffOrAfterTenSeconds()
     {
-        Boot.Title();
+        var auth = Boot.Title();
         var panel = Boot.Find<CustomLoader>().panel;
+        Assert.False(panel.activeSelf);
+        // Up while the login is on its way, until the server's answers ask for a nickname.
+        auth.SelfLogin();
+        auth.RuleOk();
+        Assert.True(panel.activeSelf);
+        Assert.True(Boot.Until(() => auth.NickNameObj.activeSelf, 0.1f));
         Assert.False(panel.activeSelf);
         EventManager.TriggerEvent(MyEvent.LoadingOn);
         Assert.True(panel.activeSelf);
