@@ -35,9 +35,9 @@ public class pop_mailbox : MonoBehaviour
     void OnEnable()
     {
         loading.SetActive(true);
+        UM.InventoryReload();
         currentpage = 0;
         EventManager.StartListening(MyEvent.MailUpdate, updatelist);
-        UM.InventoryReload();
     }
     void OnDisable()
     {
