@@ -72,7 +72,9 @@ public class HeroTests
         Engine.Step();
         Assert.True(te.lock1.activeSelf);
 
-        // Levels 1..3 cost 30, 40, 50; level 4 costs 61, more than is left.
+        // Levels 1..3 cost 30, 40, 50; level 4 costs 61, more than is left. No fight, so no coins come in.
+        pm.isStopGame = true;
+        Engine.Run(2f);
         Boot.My.Gold = 30 + 40 + 50 + 60;
         Engine.Step();
         Assert.Null(EventSystem.Press(te.transform.Find("UpAtk").gameObject));
