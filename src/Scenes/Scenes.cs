@@ -82,8 +82,8 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A lock drawn over what it locks: the last child of over, an image stretched across it with a
-    /// button of its own, so a touch there stops at the lock while it shows.
+    /// A lock drawn over what it locks: a child of over, an image stretched across it with a button
+    /// of its own, so a touch on what was drawn before it stops at the lock while it shows.
     /// </summary>
     static GameObject Lock(string name, GameObject over, bool active = true)
     {

@@ -62,33 +62,35 @@ namespace UnityEngine.EventSystems
         {
             over = Raycast(go);
             pressed = Pressed(over);
-            Send<IPointerDownHandler>(pressed, h => h.OnPointerDown(new PointerEventData(null)));
+            Send<IPointerDownHandler>(pressed, (h, data) => h.OnPointerDown(data));
             return pressed == Pressed(go) ? null : over;
         }
 
         /// <summary>The finger lifted: pointer up to the pressed object, then a click if it also handles the click there.</summary>
         public static void Release()
         {
-            Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(new PointerEventData(null)));
+            Send<IPointerUpHandler>(pressed, (h, data) => h.OnPointerUp(data));
             if (pressed != null && pressed == Handler<IPointerClickHandler>(over))
-                Send<IPointerClickHandler>(pressed, h => h.OnPointerClick(new PointerEventData(null)));
+                Send<IPointerClickHandler>(pressed, (h, data) => h.OnPointerClick(data));
             over = pressed = null;
         }
 
         static GameObject Pressed(GameObject g) => Handler<IPointerDownHandler>(g) ?? Handler<IPointerClickHandler>(g);
 
+        // The handlers of type T on g that take events: those on active, enabled behaviours.
+        static List<T> Handlers<T>(GameObject g) => g.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+
         static GameObject Handler<T>(GameObject g)
         {
             for (var t = g == null ? null : g.transform; t != null; t = t.parent)
-                if (t.gameObject.GetComponents<T>().Any(h => !(h is Behaviour b) || b.isActiveAndEnabled)) return t.gameObject;
+                if (Handlers<T>(t.gameObject).Count > 0) return t.gameObject;
             return null;
         }
 
-        static void Send<T>(GameObject g, Action<T> call)
+        static void Send<T>(GameObject g, Action<T, PointerEventData> call)
         {
             if (g == null) return;
-            foreach (var h in g.GetComponents<T>().ToList())
-                if (!(h is Behaviour b) || b.isActiveAndEnabled) call(h);
+            foreach (var h in Handlers<T>(g)) call(h, new PointerEventData(null));
         }
 
         // The top-most raycast target over go: the last active graphic drawn after it (children and later
