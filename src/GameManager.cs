@@ -224,6 +224,7 @@ public class GameManager : MonoBehaviour {
         }, (error) => {
             Debug.Log("Got error retrieving user data:");
             Debug.Log(error.GenerateErrorReport());
+            EventManager.TriggerEvent(MyEvent.LoadingOff);
         });
     }
     public void SetData (stageData d) {
@@ -356,6 +357,10 @@ public class GameManager : MonoBehaviour {
                     EquipData e = JsonUtility.FromJson<EquipData>(result.Data["equipjson"].Value);
                     SetData(e);
                 }
+                if (result.Data.ContainsKey("cosjson")) {
+                    CosData c = JsonUtility.FromJson<CosData>(result.Data["cosjson"].Value);
+                    SetData(c);
+                }
                 if (result.Data.ContainsKey("statsjson")) {
                     StatsData d = JsonUtility.FromJson<StatsData>(result.Data["statsjson"].Value);
                     SetData(d);
@@ -426,7 +431,7 @@ public class GameManager : MonoBehaviour {
     }
     void CurrencyInit () {
         EventManager.TriggerEvent(MyEvent.LoadingOn);
-        PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), CurrencyInitResult, null);
+        PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), CurrencyInitResult, CurrencyFail);
     }
     public void CurrencyInitResult (GetUserInventoryResult result) {
         EventManager.TriggerEvent(MyEvent.LoadingOff);
@@ -461,7 +466,7 @@ public class GameManager : MonoBehaviour {
                 GemSound();
                 if (Successresult != null) Successresult ();
                 EventManager.TriggerEvent(MyEvent.LoadingOff);
-            }, (error) => {}, null);
+            }, CurrencyFail, null);
         } else if (Value < 0) {
             SubtractUserVirtualCurrencyRequest request = new SubtractUserVirtualCurrencyRequest() {
                 Amount = (int) - Value,
@@ -471,7 +476,9 @@ public class GameManager : MonoBehaviour {
                 CoinSound(0);
                 Diamond = result.Balance;
                 EventManager.TriggerEvent(MyEvent.LoadingOff);
-            }, (error) => {}, null);
+            }, CurrencyFail, null);
+        } else {
+            EventManager.TriggerEvent(MyEvent.LoadingOff);
         }
     }
     public bool EnoughGold (long value) {
@@ -510,9 +517,11 @@ public class GameManager : MonoBehaviour {
                         EventManager.TriggerEvent(MyEvent.LoadingOff);
                         CoinSound(1);
                     }
+                } else {
+                    EventManager.TriggerEvent(MyEvent.LoadingOff);
                 }
             },
-            null);
+            CurrencyFail);
     }
     public void UseDiamondReward () {
         EventManager.TriggerEvent(MyEvent.LoadingOn);
@@ -526,10 +535,11 @@ public class GameManager : MonoBehaviour {
             tempAction();
             EventManager.TriggerEvent(MyEvent.UseDiaDone);
             if (tempbool) { EventManager.TriggerEvent(MyEvent.LoadingOff); }
-        }, (error) => {}, null);
+        }, CurrencyFail, null);
     }
     void CurrencyFail (PlayFabError error) {
         Debug.Log(error.ToString());
+        EventManager.TriggerEvent(MyEvent.LoadingOff);
     }
     public void CheckLastLogin () {
         CheckCurrentLogIn(() => { EventManager.TriggerEvent(MyEvent.LogInCorrect); });

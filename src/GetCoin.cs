@@ -28,7 +28,7 @@ public class GetCoin : MonoBehaviour
         GM.CoinSound(3);
         for (int i =0; i<Num;i++)
         {
-            pool.TryGetNextObject(worldPos, Quaternion.identity, out var g);
+            if (!pool.TryGetNextObject(worldPos, Quaternion.identity, out var g)) break;
             g.SetActive(true);
             g.GetComponent<CoinMove>().Init(Target);
         }

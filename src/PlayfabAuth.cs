@@ -284,12 +284,13 @@ public class PlayfabAuth : MonoBehaviour {
                     {
                         GM.FBLinked = true;
                     }
-                }, null, null);
+                }, LoginError, null);
             }
         }, error => {
 
             Debug.Log("Got error getting titleData:");
             Debug.Log(error.GenerateErrorReport());
+            EventManager.TriggerEvent(MyEvent.LoadingOff);
         }, null);
         
     }
@@ -352,6 +353,7 @@ public class PlayfabAuth : MonoBehaviour {
         {
             if (isError)
             {
+                EventManager.TriggerEvent(MyEvent.LoadingOff);
                 yield break;
             }
             yield return null;
@@ -403,6 +405,7 @@ public class PlayfabAuth : MonoBehaviour {
         {
             if (isError)
             {
+                EventManager.TriggerEvent(MyEvent.LoadingOff);
                 yield break;
             }
             yield return null;
@@ -430,6 +433,7 @@ public class PlayfabAuth : MonoBehaviour {
         {
             if (isError)
             {
+                EventManager.TriggerEvent(MyEvent.LoadingOff);
                 yield break;
             }
             yield return null;
@@ -526,6 +530,7 @@ public class PlayfabAuth : MonoBehaviour {
         {
             if (isError)
             {
+                EventManager.TriggerEvent(MyEvent.LoadingOff);
                 yield break;
             }
             yield return null;
@@ -668,7 +673,7 @@ public class PlayfabAuth : MonoBehaviour {
         {
             SetMessage(error.ErrorMessage, true);
         }
-
+        EventManager.TriggerEvent(MyEvent.LoadingOff);
     }
 
 
@@ -743,7 +748,7 @@ public class PlayfabAuth : MonoBehaviour {
 
     private void OnFacebookLoggedIn2(ILoginResult result)
     {
-        if (result == null || string.IsNullOrEmpty(result.Error))
+        if ((result == null || string.IsNullOrEmpty(result.Error)) && AccessToken.CurrentAccessToken != null)
         {
             SetMessage("Facebook Auth Complete!", false);
             PlayFabClientAPI.LinkFacebookAccount(new LinkFacebookAccountRequest
@@ -777,11 +782,11 @@ public class PlayfabAuth : MonoBehaviour {
     }
     private void OnFacebookLoggedIn(ILoginResult result)
     {
-        if (result == null || string.IsNullOrEmpty(result.Error))
+        if ((result == null || string.IsNullOrEmpty(result.Error)) && AccessToken.CurrentAccessToken != null)
         {
             SetMessage("Facebook Auth Complete!",false) ;
             var request = new LoginWithFacebookRequest { CreateAccount = true, AccessToken = AccessToken.CurrentAccessToken.TokenString };
-            PlayFabClientAPI.LoginWithFacebook(request, LoginComplete2, null);
+            PlayFabClientAPI.LoginWithFacebook(request, LoginComplete2, LoginError);
         }
         else
         {

@@ -144,7 +144,7 @@ public class Popup_Return : MonoBehaviour
                 };
                 GM.SendEvent("Return", params_dic);
                 GM.LogEvent("Diamond_Return",
-                     "STAGE_" + myData.StageNum.ToString(), (int)myData.playtime_all);
+                     "STAGE_" + Lastest_Stage.ToString(), (int)myData.playtime_all);
                 gameObject.SetActive(false);
             },true);
         });

@@ -303,6 +303,7 @@ public class Popup_rank : MonoBehaviour {
             fri_loading.SetActive(false);
         },
         (error) => {
+            fri_loading.SetActive(false);
         });
     }
     IEnumerator loadrank() {
@@ -396,11 +397,10 @@ public class Popup_rank : MonoBehaviour {
                 isError = true;
             });
 
-        // The overlay hides only after all four callbacks succeed. After any error, the coroutine
-        // ends and the overlay stays on.
+        // The overlay hides once all four callbacks succeed, or as soon as any of them fails.
         while (don < 4) {
             if (isError) {
-                yield break;
+                break;
             }
             yield return null;
         }

@@ -663,7 +663,7 @@ public class Tap_Equipment : MonoBehaviour
     /// <summary>
     /// Order matters. The server consumes the item first, then the local enchant record is dropped,
     /// then the inventory is fetched again before the bag refreshes, gems are added and data is
-    /// saved. The loading overlay is turned off only on that full success path.
+    /// saved. Once the item is consumed, its gems are added and saved even if that fetch fails.
     /// </summary>
     public void Disassemble()
     {
@@ -692,8 +692,14 @@ public class Tap_Equipment : MonoBehaviour
                     disPop.SetActive(false);
                     GM.Save();
                     EventManager.TriggerEvent(MyEvent.LoadingOff);
-                },null);
-            },error=> { });
+                },error2=> {
+                    GM.AddRedGem(tempDisreward);
+                    eqPop.SetActive(false);
+                    disPop.SetActive(false);
+                    GM.Save();
+                    EventManager.TriggerEvent(MyEvent.LoadingOff);
+                });
+            },error=> { EventManager.TriggerEvent(MyEvent.LoadingOff); });
         });
     }
 

@@ -29,7 +29,7 @@ public class TutorialManager : MonoBehaviour
     void Start()
     {
         // Resumes the saved step on load. Arrows needs an entry for every step index shown.
-        if (myData.tutorial < 6)
+        if (myData.tutorial < 8)
         {
             int i = myData.tutorial;
             TutoObj.SetActive(true);

@@ -795,7 +795,7 @@ public class UIManager : MonoBehaviour {
                     }
                 });
             },
-            null);
+            error => EventManager.TriggerEvent(MyEvent.LoadingOff));
         }
         else
         {
@@ -881,7 +881,7 @@ public class UIManager : MonoBehaviour {
                     GrantResult grantResult = JsonUtility.FromJson<GrantResult>(GM.FunctionResult(result.FunctionResult));
                     AfterGetEquip(grantResult.ItemId, grantResult.ItemInstanceId);
                 }, (error) => {
-
+                    EventManager.TriggerEvent(MyEvent.LoadingOff);
                 });
                 break;
         }
@@ -941,12 +941,17 @@ public class UIManager : MonoBehaviour {
                     GiftCheck(Success);
                     EventManager.TriggerEvent(MyEvent.LoadingOff);
                 }, (error) => {
+                    GiftCheck();
+                    EventManager.TriggerEvent(MyEvent.LoadingOff);
                 });
             }), error => {
                 Debug.LogError(error.GenerateErrorReport());
+                GiftCheck();
                 EventManager.TriggerEvent(MyEvent.LoadingOff);
             });
         }, (error) => {
+            GiftCheck();
+            EventManager.TriggerEvent(MyEvent.LoadingOff);
         });
     }
 
@@ -1039,7 +1044,7 @@ public class UIManager : MonoBehaviour {
             GiftCheck();
             EventManager.TriggerEvent(MyEvent.LoadingOff);
             EventManager.TriggerEvent(MyEvent.BagUpdate);
-        }, null);
+        }, error => EventManager.TriggerEvent(MyEvent.LoadingOff));
     }
 
     public void BagUpdate()

@@ -33,6 +33,7 @@ namespace PlayFab
                 T result;
                 try
                 {
+                    if (State.Unreachable.Contains(api)) throw new Fail("Cannot reach the server");
                     if (!login && State.Current == null) throw new Fail("Must be logged in to call this method");
                     result = work(State.Current);
                 }

@@ -47,6 +47,7 @@ namespace PlayFab
             // The clock runs on the engine's time, so the game and the server see the same day.
             public DateTime Origin = DateTime.UtcNow.AddSeconds(-UnityEngine.Time.realtimeSinceStartup);
             public long NextId = 1;
+            public HashSet<string> Unreachable = new HashSet<string>();
         }
 
         internal static ServerState State = new ServerState();
@@ -90,6 +91,9 @@ namespace PlayFab
             Account a = Player(playFabId);
             if (!a.Tags.Contains(tag)) a.Tags.Add(tag);
         }
+
+        /// <summary>Client calls named here (e.g. "GetUserInventory") fail as on a lost network. Set by tests only.</summary>
+        public static HashSet<string> Unreachable { get { return State.Unreachable; } }
 
         /// <summary>Sets a title data value (e.g. "Google_version").</summary>
         public static void SetTitleData(string key, string value) { State.Title.TitleData[key] = value; }

@@ -49,6 +49,19 @@ public class BattleTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void CoinRewardStillPaysWhenEveryPooledCoinIsFlying()
+    {
+        var pm = Boot.InMain();
+        var coin = Boot.Find<GetCoin>();
+        pm.isStopGame = true;
+        long gold = Boot.My.Gold;
+        coin.GenCoin(Vector3.zero, coin.pool.PoolSize + 1, 100);
+        Engine.Run(0.7f);
+        Assert.Equal(gold + 100, (long)Boot.My.Gold);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     /// <summary>The boss of stage 4 falls: the clear popup, the records on the server, stage 5 after the 3 s moment, and its red gem button.</summary>
     [Fact]
     public void BossClearsStageToNextStageWithStatisticsAndRedGemButton()

@@ -55,6 +55,9 @@ static class Boot
         return Object.FindObjectOfType<PlayerManager>();
     }
 
+    /// <summary>The loading overlay is up.</summary>
+    public static bool Loading => Find<CustomLoader>().panel.activeSelf;
+
     public static GameManager GM => GameManager.Instance;
     public static Data My => GameManager.Instance.myData;
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();

@@ -155,6 +155,40 @@ public class EquipmentTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>Off the network the overlay closes; once the server has consumed the item, its gems are paid and saved even if the refresh fails.</summary>
+    [Fact]
+    public void DisassembleOffTheNetworkClosesOverlayAndPaysOnceConsumed()
+    {
+        Boot.InMain();
+        var te = Boot.Find<Tap_Equipment>();
+        string id = Grant("Shield6");
+        ShowBag(te, ItemType.Shield);
+        te.EqCells.First(c => c.Eq_ID == id).OpenPop();
+        te.OpenDisPop();
+        long gems = Boot.My.RedGem;
+        var server = PlayFabServer.Player();
+        foreach (string api in new[] { "GetUserData", "ConsumeItem" })
+        {
+            PlayFabServer.Unreachable.Add(api);
+            te.Disassemble();
+            Engine.Run(0.1f);
+            Assert.False(Boot.Loading);
+            Assert.Contains(server.Inventory, i => i.ItemInstanceId == id);
+            Assert.Equal(gems, (long)Boot.My.RedGem);
+            PlayFabServer.Unreachable.Clear();
+        }
+
+        PlayFabServer.Unreachable.Add("GetUserInventory");
+        te.Disassemble();
+        Engine.Run(0.1f);
+        Assert.False(Boot.Loading);
+        Assert.DoesNotContain(server.Inventory, i => i.ItemInstanceId == id);
+        Assert.Equal(gems + 200, (long)Boot.My.RedGem);
+        Assert.Equal(gems + 200, JsonUtility.FromJson<StatsData>(server.Data["statsjson"].Value).RedGem);
+        Assert.False(te.disPop.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void EquipmentBookShowsOwnedItemsAndLocksTheRest()
     {

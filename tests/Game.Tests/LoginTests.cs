@@ -181,6 +181,29 @@ public class LoginTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>A login whose call cannot reach the server closes the overlay, so a second tap gets in.</summary>
+    [Theory]
+    [InlineData("GuestBtn", "LoginWithCustomID")]
+    [InlineData("GuestBtn", "GetTitleData")]
+    [InlineData("GuestBtn", "GetAccountInfo")]
+    [InlineData("GuestBtn", "GetCatalogItems")]
+    [InlineData("FBBtn", "LoginWithFacebook")]
+    public void LoginOffTheNetworkClosesOverlayForASecondTap(string button, string api)
+    {
+        var auth = Boot.Title();
+        var btn = auth.choosePop.transform.Find(button).GetComponent<UnityEngine.UI.Button>();
+        PlayFabServer.Unreachable.Add(api);
+        Tap(auth, btn.onClick.Invoke);
+        if (auth.NickNameObj.activeSelf) Nick(auth, "Player");
+        Engine.Run(0.1f);
+        Assert.False(Boot.Loading);
+        Assert.False(InMain());
+        PlayFabServer.Unreachable.Clear();
+        btn.onClick.Invoke();
+        if (Boot.Until(() => auth.NickNameObj.activeSelf, 0.1f)) Nick(auth, "Player");
+        Assert.True(Boot.Until(InMain));
+    }
+
     [Theory]
     [InlineData("de-DE", true)]
     [InlineData("en-US", false)]

@@ -194,6 +194,26 @@ public class RewardTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>A reload that fails at any of its three calls closes the overlay and lists the gifts the game had.</summary>
+    [Theory]
+    [InlineData("ExecuteCloudScript")]
+    [InlineData("GetCatalogItems")]
+    [InlineData("GetUserInventory")]
+    public void MailboxOffTheNetworkKeepsItsGiftsAndClosesOverlay(string api)
+    {
+        Boot.InMain();
+        PlayFabServer.GrantItem("Gift_DI100");
+        Boot.Find<UIManager>().InventoryReload();
+        Engine.Run(0.1f);
+        PlayFabServer.Unreachable.Add(api);
+        var m = Open<pop_mailbox>("Mail");
+        Engine.Run(0.1f);
+        Assert.False(Boot.Loading);
+        Assert.False(m.loading.activeSelf);
+        Assert.Equal("100 Diamonds", m.cellgift[0].title.text);
+        Assert.Single(Boot.Find<UIManager>().gifts);
+    }
+
     /// <summary>Five gifts a page: an empty mailbox and a full first page are one page, both arrows locked.</summary>
     [Theory]
     [InlineData(0)]
@@ -265,6 +285,18 @@ public class RewardTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void RankingOffTheNetworkHidesItsLoadingMarks()
+    {
+        Boot.InMain();
+        PlayFabServer.Unreachable.Add("GetLeaderboard");
+        PlayFabServer.Unreachable.Add("GetFriendLeaderboard");
+        var r = Open<Popup_rank>("Rank");
+        Engine.Run(0.1f);
+        Assert.False(r.loading.activeSelf);
+        Assert.False(r.fri_loading.activeSelf);
+    }
+
     static Button StoreButton(string path) => Boot.Find<Tap_Select0>().transform.Find("Store/" + path).GetComponent<Button>();
 
     [Fact]
@@ -317,6 +349,23 @@ public class RewardTests
         Engine.Run(0.05f);
         Assert.False(store.timeLock.activeSelf);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>The ad's equipment off the network, at the server's time, the granting script or the inventory after it: the overlay closes.</summary>
+    [Theory]
+    [InlineData("GetTime")]
+    [InlineData("ExecuteCloudScript")]
+    [InlineData("GetUserInventory")]
+    public void AdEquipmentOffTheNetworkClosesOverlay(string api)
+    {
+        Boot.InMain();
+        Boot.Find<Tap_Select0>().SelectTap(6);
+        Engine.Run(0.05f);
+        PlayFabServer.Unreachable.Add(api);
+        StoreButton("EquipAds/Shield").onClick.Invoke();
+        Engine.Run(0.1f);
+        Assert.False(Boot.Loading);
+        Assert.False(Boot.Find<UIManager>().GetItemPop.activeSelf);
     }
 
     /// <summary>Random.value draws the next roll; the seed that gives a roll in [lo, hi) is found and set.</summary>

@@ -125,6 +125,39 @@ public class SessionTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>Off the network the diamond calls close the overlay and change nothing: the balance check, the charge, a grant.</summary>
+    [Fact]
+    public void DiamondCallsOffTheNetworkCloseOverlayAndChangeNothing()
+    {
+        var pm = Boot.InMain();
+        var ui = Boot.Find<UIManager>();
+        var account = PlayFabServer.Player();
+        account.VirtualCurrency["DI"] = 100;
+        PlayFabServer.Unreachable.Add("GetUserInventory");
+        ui.BuyGold(0);
+        Engine.Step();
+        Assert.False(Boot.Loading);
+        Assert.False(ui.PopUpAskDia.activeSelf);
+
+        PlayFabServer.Unreachable.Clear();
+        PlayFabServer.Unreachable.Add("SubtractUserVirtualCurrency");
+        ui.BuyGold(0);
+        Boot.OkDia();
+        Assert.False(Boot.Loading);
+        Assert.Equal(0L, (long)Boot.My.Gold);
+        Assert.Equal(100, account.VirtualCurrency["DI"]);
+
+        // The daily reward's grant: unclaimed, so a later tap can claim it.
+        PlayFabServer.Unreachable.Add("AddUserVirtualCurrency");
+        ui.transform.Find("Menu/Daily").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Step();
+        Boot.Find<Pop_daily>().getobj.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Step();
+        Assert.False(Boot.Loading);
+        Assert.Equal(100, account.VirtualCurrency["DI"]);
+        Assert.NotEqual(pm.today, Boot.My.lastDay);
+    }
+
     /// <summary>Arrays of a save from an older build (shorter, or with NaN timers) grow to today's lengths, keeping their values.</summary>
     [Fact]
     public void ArrayCheckingGrowsShortSavedArrays()
