@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 9 and 41: the stage battle, the boss and the new stage, death and rebirth, the free gift and red gem buttons, the offline reward, the day change.</summary>
+/// <summary>The stage battle, the boss and the new stage, death and rebirth, the free gift and red gem buttons, the offline reward, the day change.</summary>
 public class BattleTests
 {
     static int Active(EZObjectPools.EZObjectPool pool) => pool.ObjectList.Count(g => g.activeSelf);

@@ -4,7 +4,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 19-22: artifacts, advanced artifacts, summons, costumes and mounts, all bought with diamonds.</summary>
+/// <summary>Artifacts, advanced artifacts, summons, costumes and mounts, all bought with diamonds.</summary>
 public class CollectionTests
 {
     /// <summary>Opens a tab of the tab bar (3 summons, 4 costumes, 5 artifacts) and its sub-tab (1 advanced).</summary>

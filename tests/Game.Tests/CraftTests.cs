@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Jobs 16-18: crafting potions and scrolls, selling them, the laboratory.</summary>
+/// <summary>Crafting potions and scrolls, selling them, the laboratory.</summary>
 public class CraftTests
 {
     /// <summary>Opens a tab of the tab bar (1 alchemy, 2 laboratory) and, for alchemy, its sub-tab (1 sell).</summary>

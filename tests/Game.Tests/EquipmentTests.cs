@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 13-15 and 27: the bag, the item popup, equip, enchant, disassemble, the equipment book.</summary>
+/// <summary>The bag, the item popup, equip, enchant, disassemble, the equipment book.</summary>
 public class EquipmentTests
 {
     /// <summary>An item granted on the server, then the game's inventory reloaded as the mailbox does.</summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Jobs 10-12: the quick bar, gold and red gem upgrades, and the hero's totals.</summary>
+/// <summary>The quick bar, gold and red gem upgrades, and the hero's totals.</summary>
 public class HeroTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 23-32: quests, daily reward, mailbox, ranking, store, ad gifts, free red gems, nickname change, return.</summary>
+/// <summary>Quests, daily reward, mailbox, ranking, store, ad gifts, free red gems, nickname change, return.</summary>
 public class RewardTests
 {
     /// <summary>Taps a menu button of the main screen; returns the popup it opened.</summary>

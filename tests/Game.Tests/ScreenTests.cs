@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 33, 34, 38, 42, 43: options, save and quit, the tutorial, the status bar and frame counter, screen effects.</summary>
+/// <summary>Options, save and quit, the tutorial, the status bar and frame counter, screen effects.</summary>
 public class ScreenTests
 {
     static pop_option OpenOptions()
