@@ -80,14 +80,12 @@ public class PlayfabAuth : MonoBehaviour {
 
     private int[] versionNum(string version)
     {
-        string targetVer = version;
-        char ch = '.';
-        string[] temp = targetVer.Split(ch);
+        string[] parts = version.Split('.');
         int[] verNum = new int[3];
 
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < parts.Length; i++)
         {
-            verNum[i] = Convert.ToInt32(temp[i]);
+            verNum[i] = Convert.ToInt32(parts[i]);
         }
         return verNum;
     }
@@ -108,7 +106,7 @@ public class PlayfabAuth : MonoBehaviour {
         }
     }
 
-    void goGameCenterLogin(bool success)
+    void HandleGameCenterAuthenticated(bool success)
     {
         if (success)
         {
@@ -202,8 +200,7 @@ public class PlayfabAuth : MonoBehaviour {
     public void CheckNickName()
     {
         NickNameErrorObj.SetActive(false);
-        string targetst = NickNameInput.text;
-        if (targetst.Length < 3)
+        if (NickNameInput.text.Length < 3)
         {
             NickNameErrorObj.SetActive(true);
             nickerror.text = LocalizeManager.Instance.translate("tooshort");
@@ -239,14 +236,14 @@ public class PlayfabAuth : MonoBehaviour {
         VersionPop.SetActive(false);
         string keyname = "Google_version";
         int[] clientversion = versionNum(Application.version);
-        PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), result00 => {
-            if (result00.Data == null || !result00.Data.ContainsKey(keyname))
+        PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), titleResult => {
+            if (titleResult.Data == null || !titleResult.Data.ContainsKey(keyname))
             {
                 Debug.Log("No Version");
             }
             else
             {
-                int[] savedversion = versionNum(result00.Data[keyname]);
+                int[] savedversion = versionNum(titleResult.Data[keyname]);
                 for (int i = 0; i < savedversion.Length; i++)
                 {
                     if (savedversion[i] < clientversion[i])
@@ -261,15 +258,15 @@ public class PlayfabAuth : MonoBehaviour {
 
                     }
                 }
-                if (result00.Data.ContainsKey("RefundList") && result00.Data["RefundList"] != null)
+                if (titleResult.Data.ContainsKey("RefundList") && titleResult.Data["RefundList"] != null)
                 {
-                    GM.RefundIDs = result00.Data["RefundList"].Split(',');
+                    GM.RefundIDs = titleResult.Data["RefundList"].Split(',');
                 }
                 EventManager.TriggerEvent(MyEvent.LoadingOn);
                 PlayFabClientAPI.GetAccountInfo(new GetAccountInfoRequest(), result => {
-                    string temp = result.AccountInfo.TitleInfo.DisplayName;
+                    string displayName = result.AccountInfo.TitleInfo.DisplayName;
                     
-                    if (temp == string.Empty || temp == null)
+                    if (displayName == string.Empty || displayName == null)
                     {
                         EventManager.TriggerEvent(MyEvent.LoadingOff);
                         NickNameObj.SetActive(true);
@@ -277,7 +274,7 @@ public class PlayfabAuth : MonoBehaviour {
                     }
                     else
                     {
-                        GM.UserDisplayName = temp;
+                        GM.UserDisplayName = displayName;
                         StartCoroutine(LoginProccess());
                     }
                     if(result.AccountInfo.FacebookInfo != null)
@@ -359,7 +356,7 @@ public class PlayfabAuth : MonoBehaviour {
             yield return null;
         }
 
-        GetUserDataResult tempresult = new GetUserDataResult();
+        GetUserDataResult userData = new GetUserDataResult();
         done = false;
         isError = false;
         
@@ -367,7 +364,7 @@ public class PlayfabAuth : MonoBehaviour {
         PlayFabProfilesAPI.SetProfileLanguage(new SetProfileLanguageRequest { Language = lang2 }, null, null);
         PlayFabClientAPI.GetUserData(new GetUserDataRequest(), result =>
         {
-            tempresult = result;
+            userData = result;
             if (result.Data.ContainsKey("stagejson"))
             {
                 stageData stagedata = JsonUtility.FromJson<stageData>(result.Data["stagejson"].Value);
@@ -536,9 +533,9 @@ public class PlayfabAuth : MonoBehaviour {
             yield return null;
         }
 
-        if (tempresult.Data.ContainsKey("equipjson"))
+        if (userData.Data.ContainsKey("equipjson"))
         {
-            EquipData savedequip = JsonUtility.FromJson<EquipData>(tempresult.Data["equipjson"].Value);
+            EquipData savedequip = JsonUtility.FromJson<EquipData>(userData.Data["equipjson"].Value);
             GM.SetData(savedequip);
         }
 
@@ -597,12 +594,12 @@ public class PlayfabAuth : MonoBehaviour {
             EventManager.TriggerEvent(MyEvent.LoadingOn);
             if (!Social.localUser.authenticated)
             {
-                Social.localUser.Authenticate(goGameCenterLogin);
+                Social.localUser.Authenticate(HandleGameCenterAuthenticated);
                 return;
             }
             var request = new LoginWithGameCenterRequest { CreateAccount = true, PlayerId = Social.localUser.id };
             SetMessage("Logging In With Game Center", false);
-            PlayFabClientAPI.LoginWithGameCenter(request, LoginComplete, error => {
+            PlayFabClientAPI.LoginWithGameCenter(request, LoginCompleteGameCenter, error => {
                 LoginError(error);
             });
         }
@@ -616,7 +613,7 @@ public class PlayfabAuth : MonoBehaviour {
             if(AccessToken.CurrentAccessToken!= null)
             {
                 var request = new LoginWithFacebookRequest { CreateAccount = true, AccessToken = AccessToken.CurrentAccessToken.TokenString };
-                PlayFabClientAPI.LoginWithFacebook(request, LoginComplete2, OnPlayfabFacebookAuthFailed);
+                PlayFabClientAPI.LoginWithFacebook(request, LoginCompleteFacebook, OnPlayfabFacebookAuthFailed);
             }
             else
             {
@@ -628,8 +625,7 @@ public class PlayfabAuth : MonoBehaviour {
 
     bool CheckAgree(UnityAction action = null)
     {
-        bool tempcheck = ObscuredPrefs.GetBool("agree");
-        if (tempcheck)
+        if (ObscuredPrefs.GetBool("agree"))
         {
             return true;
         }
@@ -653,7 +649,7 @@ public class PlayfabAuth : MonoBehaviour {
             string customid = ObscuredPrefs.GetString("customid", SystemInfo.deviceUniqueIdentifier);
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { TitleId = "YOUR_PLAYFAB_TITLE_ID", CustomId = customid, CreateAccount = true }, result =>
             {
-                LoginComplete3(result);
+                LoginCompleteGuest(result);
                 ObscuredPrefs.SetString("customid", customid);
             },
                 error =>
@@ -677,7 +673,7 @@ public class PlayfabAuth : MonoBehaviour {
     }
 
 
-    void LoginComplete(LoginResult result)
+    void LoginCompleteGameCenter(LoginResult result)
     {
         updateLoginSession(result);
 
@@ -687,7 +683,7 @@ public class PlayfabAuth : MonoBehaviour {
         AfterLogin();
     }
 
-    void LoginComplete2(LoginResult result)
+    void LoginCompleteFacebook(LoginResult result)
     {
         CurrentLogin = LoginType.FACEBOOK;
         ObscuredPrefs.SetInt("logintype", (int)CurrentLogin);
@@ -698,7 +694,7 @@ public class PlayfabAuth : MonoBehaviour {
 
     }
 
-    void LoginComplete3(LoginResult result)
+    void LoginCompleteGuest(LoginResult result)
     {
         updateLoginSession(result);
 
@@ -742,11 +738,11 @@ public class PlayfabAuth : MonoBehaviour {
         }
         else
         {
-            FB.LogInWithReadPermissions(null, OnFacebookLoggedIn2);
+            FB.LogInWithReadPermissions(null, OnFacebookLoggedInForLink);
         }
     }
 
-    private void OnFacebookLoggedIn2(ILoginResult result)
+    private void OnFacebookLoggedInForLink(ILoginResult result)
     {
         if ((result == null || string.IsNullOrEmpty(result.Error)) && AccessToken.CurrentAccessToken != null)
         {
@@ -786,7 +782,7 @@ public class PlayfabAuth : MonoBehaviour {
         {
             SetMessage("Facebook Auth Complete!",false) ;
             var request = new LoginWithFacebookRequest { CreateAccount = true, AccessToken = AccessToken.CurrentAccessToken.TokenString };
-            PlayFabClientAPI.LoginWithFacebook(request, LoginComplete2, LoginError);
+            PlayFabClientAPI.LoginWithFacebook(request, LoginCompleteFacebook, LoginError);
         }
         else
         {

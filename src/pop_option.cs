@@ -199,7 +199,7 @@ public class pop_option : MonoBehaviour
             }, LinkComplete, LinkError);
         }
         else {
-            FB.LogInWithReadPermissions(callback: OnFacebookLoggedIn2);
+            FB.LogInWithReadPermissions(callback: OnFacebookLoggedInForLink);
         }
     }
 
@@ -217,7 +217,7 @@ public class pop_option : MonoBehaviour
         EventManager.TriggerEvent(MyEvent.LoadingOff);
         Debug.Log("PlayFab Facebook 링크 실패 Auth Failed: " + error.GenerateErrorReport());
     }
-    void OnFacebookLoggedIn2(ILoginResult result)
+    void OnFacebookLoggedInForLink(ILoginResult result)
     {
         // A null result is treated like a success, so the link is attempted with whatever token is
         // current.
