@@ -173,7 +173,7 @@ public class UIManager : MonoBehaviour {
         Init();
     }
 
-    private void DiaToGoldLableUpdate()
+    private void DiaToGoldLabelUpdate()
     {
         DiaToGoldLabel0.text = GameManager.ToKMB(DiaToGold(0));
         DiaToGoldLabel1.text = GameManager.ToKMB(DiaToGold(1));
@@ -280,10 +280,10 @@ public class UIManager : MonoBehaviour {
         EventManager.StartListening (MyEvent.LogInDuplicate, ShowLoadHome);
         EventManager.StartListening (MyEvent.UseOkDia, ShowAskDia);
         EventManager.StartListening (MyEvent.UseDiaDone, HideAskDia);
-        EventManager.StartListening(MyEvent.NewStageStart, DiaToGoldLableUpdate);
+        EventManager.StartListening(MyEvent.NewStageStart, DiaToGoldLabelUpdate);
 
         InventoryReload();
-        DiaToGoldLableUpdate();
+        DiaToGoldLabelUpdate();
     }
 
     void OnDisable()
@@ -299,7 +299,7 @@ public class UIManager : MonoBehaviour {
         EventManager.StopListening (MyEvent.LogInDuplicate, ShowLoadHome);
         EventManager.StopListening(MyEvent.UseOkDia, ShowAskDia);
         EventManager.StopListening(MyEvent.UseDiaDone, HideAskDia);
-        EventManager.StopListening(MyEvent.NewStageStart, DiaToGoldLableUpdate);
+        EventManager.StopListening(MyEvent.NewStageStart, DiaToGoldLabelUpdate);
     }
 
     void ShowAskDia()
@@ -360,7 +360,7 @@ public class UIManager : MonoBehaviour {
                     playerName.text = GM.UserDisplayName;
                     NickNameObj.SetActive(false);
                     EventManager.TriggerEvent(MyEvent.LoadingOff);
-                    GM.LogEvent("NickName_Change", "STAGE_" + myData.StageNum, (int)(myData.playtime_all));
+                    GM.LogEvent("NickName_Change", "STAGE_" + myData.StageNum, myData.playtime_all);
                 }, error2 =>
                 {
                     NickNameErrorObj.SetActive(true);
@@ -423,14 +423,14 @@ public class UIManager : MonoBehaviour {
         // must use the same dotted form as Application.version.
         int[] clientversion = versionNum(Application.version);
 
-        PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), result00 => {
-            if (result00.Data == null || !result00.Data.ContainsKey(keyname))
+        PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), titleResult => {
+            if (titleResult.Data == null || !titleResult.Data.ContainsKey(keyname))
             {
                 Debug.Log("No Version");
             }
             else
             {
-                int[] serverversion = versionNum(result00.Data[keyname]);
+                int[] serverversion = versionNum(titleResult.Data[keyname]);
 
                 // Parts compare from major to minor, and the first unequal part decides. Client
                 // 1.2.5 against server 1.3.0 stops at the second part and shows the update prompt,
@@ -455,20 +455,18 @@ public class UIManager : MonoBehaviour {
 
     int[] versionNum(string version)
     {
-        string str = version;
-        char delimiter = '.';
-        string[] arr = str.Split(delimiter);
+        string[] parts = version.Split('.');
 
         // Missing parts stay zero, so "1.2" reads as 1.2.0. Each part must be a plain integer, or
         // Convert.ToInt32 throws.
-        int[] inner = new int[3];
+        int[] verNum = new int[3];
 
-        for(int i = 0; i < arr.Length; i++)
+        for(int i = 0; i < parts.Length; i++)
         {
-            inner[i] = System.Convert.ToInt32(arr[i]);
+            verNum[i] = System.Convert.ToInt32(parts[i]);
         }
 
-        return inner;
+        return verNum;
     }
 
     public void ShowRedGemBtn()
@@ -579,11 +577,8 @@ public class UIManager : MonoBehaviour {
     {
         // The keys run from "talk0" to "talk16", because the upper bound is exclusive.
         int r = Random.Range(0, 17);
-        string Talk = string.Empty;
-        
-        Talk = LM.translate("talk" + r);
 
-        return Talk;
+        return LM.translate("talk" + r);
     }
 
     public void ShowVideoPop()
@@ -628,8 +623,8 @@ public class UIManager : MonoBehaviour {
     {
         // The amount is rolled once when the popup opens and kept until claimed, so the amount
         // shown is the amount granted. Stage 500 gives (200 + 100) × 0.9–1.2, that is 270–360.
-        freeRedGemReward = (int)((200 + (long)myData.StageNum / 5) * Random.Range(0.9f, 1.2f));
-        FreeRedGemLabel.text = GameManager.ToKMB((int)freeRedGemReward);
+        freeRedGemReward = (int)((200 + myData.StageNum / 5) * Random.Range(0.9f, 1.2f));
+        FreeRedGemLabel.text = GameManager.ToKMB(freeRedGemReward);
         FreeRedGem_pop.SetActive(true);
     }
 
@@ -645,7 +640,7 @@ public class UIManager : MonoBehaviour {
             myData.FreeRedgem = false;
 
             EventManager.TriggerEvent(MyEvent.LoadingOff);
-            GM.AddRedGem((int)freeRedGemReward);
+            GM.AddRedGem(freeRedGemReward);
         });
     }
 
@@ -681,7 +676,7 @@ public class UIManager : MonoBehaviour {
         {
             // Integer Random.Range excludes its maximum, so the multiplier is 3 or 4. Stage 100
             // gives 500 or 600.
-            tempReward = (200 + Random.Range(3,5) * (long)myData.StageNum);
+            tempReward = (200 + Random.Range(3,5) * myData.StageNum);
             GiftObj_RedGem.SetActive(true);
             GiftLabel_RedGem.text = GameManager.ToKMB(tempReward);
 
@@ -850,18 +845,18 @@ public class UIManager : MonoBehaviour {
             // Gold gifts fall under default.
             default:
                 EventManager.TriggerEvent(MyEvent.LoadingOff);
-                GM.AddGold((long)tempReward);
-                ShowGotReward(giftType, (long)tempReward);
+                GM.AddGold(tempReward);
+                ShowGotReward(giftType, tempReward);
                 break;
             case GiftType.RedGem:
                 EventManager.TriggerEvent(MyEvent.LoadingOff);
-                GM.AddRedGem((long)tempReward);
-                ShowGotReward(giftType, (long)tempReward);
+                GM.AddRedGem(tempReward);
+                ShowGotReward(giftType, tempReward);
                 break;
             case GiftType.Dia:
                 // The reward popup waits for the diamond grant to complete.
-                GM.AddDia((long)tempReward,()=> {
-                    ShowGotReward(giftType, (long)tempReward);
+                GM.AddDia(tempReward,()=> {
+                    ShowGotReward(giftType, tempReward);
                 });
                 break;
             case GiftType.Equip:
@@ -1008,28 +1003,28 @@ public class UIManager : MonoBehaviour {
         GetItemName.color = GM.Item_Rank_Color[rank];
         GetItemRank.color = GM.Item_Rank_Color[rank];
 
-        string val1 = string.Empty;
+        string valueText = string.Empty;
         int value = item.Value;
 
         // Amulet values are stored in tenths, so 125 shows as "12.5%". Shields show a plain
         // number, and every other type shows a percent.
         if(type == ItemType.Amulet)
         {
-            val1 = (value * 0.1f).ToString("0.#");
+            valueText = (value * 0.1f).ToString("0.#");
         }
         else
         {
-            val1 = GameManager.ToKMB(value);
+            valueText = GameManager.ToKMB(value);
         }
 
-        string val2 = "%";
+        string unit = "%";
 
         if(type == ItemType.Shield)
         {
-            val2 = string.Empty;
+            unit = string.Empty;
         }
 
-        GetItemValue.text =val1 + val2;
+        GetItemValue.text =valueText + unit;
         ParticleSystem.MainModule main = GetItemParticle.main;
         main.startColor = GM.Item_Rank_Color[rank];
         GetItemImg.sprite = item.Image;
@@ -1151,11 +1146,11 @@ public class UIManager : MonoBehaviour {
 
     void LateUpdate()
     {
-		GoldLabel.text = GameManager.ToKMB ((long)myData.Gold);
+		GoldLabel.text = GameManager.ToKMB (myData.Gold);
         // Diamonds are read from GameManager, which InventoryReload sets from the server. Gold and
         // red gems come from saved data.
-        DiaLabel.text = GameManager.ToKMB((int)GM.Diamond);
-        RedGemLabel.text = GameManager.ToKMB((long)myData.RedGem);
+        DiaLabel.text = GameManager.ToKMB(GM.Diamond);
+        RedGemLabel.text = GameManager.ToKMB(myData.RedGem);
 
         // These indices are shared with QuestGoal, QuestReward and GetResultQuest: 0–5 are level
         // totals, 6–11 are counters. quest_data must keep its 12 entries to match.
@@ -1173,9 +1168,9 @@ public class UIManager : MonoBehaviour {
         quest_data[11] = myData.Quest_UsingItem;
 
         QuestNoti.SetActive(CheckQuest());
-        QuestNoti1.SetActive(CheckQuest1());
-        QuestNoti2.SetActive(CheckQuest2());
-        QuestNoti3.SetActive(CheckQuest3());
+        QuestNoti1.SetActive(CheckLevelQuest());
+        QuestNoti2.SetActive(CheckCountQuest());
+        QuestNoti3.SetActive(CheckDailyQuest());
 
         mailnoti.SetActive(gifts.Count > 0);
 
@@ -1199,14 +1194,14 @@ public class UIManager : MonoBehaviour {
             }
         }
         // The main badge also lights for a claimable daily quest.
-        if(CheckQuest3())
+        if(CheckDailyQuest())
         {
             b = true;
         }
         return b;
     }
 
-    private bool CheckQuest3()
+    private bool CheckDailyQuest()
     {
         bool b = false;
         // Only the five daily quests not yet claimed (daily progress below 1) can raise this
@@ -1224,7 +1219,7 @@ public class UIManager : MonoBehaviour {
         return b;
     }
 
-    private bool CheckQuest1()
+    private bool CheckLevelQuest()
     {
         bool b = false;
         // Level-total quests, indices 0–5.
@@ -1238,7 +1233,7 @@ public class UIManager : MonoBehaviour {
         return b;
     }
 
-    private bool CheckQuest2()
+    private bool CheckCountQuest()
     {
         bool b = false;
         // Counter quests, indices 6 to the end of quest_data.
@@ -1378,7 +1373,7 @@ public class UIManager : MonoBehaviour {
     public int QuestGoal(int type,int i =1)
     {
         int g = 0;
-        int p = (int)myData.QuestProgress[type];
+        int p = myData.QuestProgress[type];
 
 
         // Types 1–5 have a claim cap in questLimit. Progress above the cap is written back down to
