@@ -34,13 +34,13 @@ public class Tap_Equipment : MonoBehaviour
 
     private Data myData;
 
-    private bool isPress1;
+    private bool isPressAtk;
 
-    private bool isPress2;
+    private bool isPressHp;
 
-    private Coroutine goCo1;
+    private Coroutine goCoAtk;
 
-    private Coroutine goCo2;
+    private Coroutine goCoHp;
 
     public TextMeshProUGUI Label_AtkLv;
 
@@ -58,13 +58,13 @@ public class Tap_Equipment : MonoBehaviour
 
     public GameObject Redlock2;
 
-    private bool RedisPress1;
+    private bool RedisPressAtk;
 
-    private bool RedisPress2;
+    private bool RedisPressHp;
 
-    private Coroutine RedgoCo1;
+    private Coroutine RedgoCoAtk;
 
-    private Coroutine RedgoCo2;
+    private Coroutine RedgoCoHp;
 
     public TextMeshProUGUI RedLabel_AtkLv;
 
@@ -122,7 +122,7 @@ public class Tap_Equipment : MonoBehaviour
 
     public GameObject EnPop_Max;
 
-    private InvenInfo tempinfo2;
+    private InvenInfo enchantInfo;
 
     public GameObject EnPop_Success;
 
@@ -146,9 +146,9 @@ public class Tap_Equipment : MonoBehaviour
 
     public GameObject lock2;
 
-    private string tempatk;
+    private string atkBuffText;
 
-    private string tempdef;
+    private string defBuffText;
 
     public GameObject[] taps;
 
@@ -222,30 +222,30 @@ public class Tap_Equipment : MonoBehaviour
         EnchantPop.SetActive(false);
         // Clears any hold-repeat left from before the tab was hidden, so a press whose release
         // never arrived does not keep spending.
-        if (goCo1 != null)
+        if (goCoAtk != null)
         {
-            StopCoroutine(goCo1);
+            StopCoroutine(goCoAtk);
         }
 
-        if (goCo2 != null)
+        if (goCoHp != null)
         {
-            StopCoroutine(goCo2);
+            StopCoroutine(goCoHp);
         }
 
-        isPress1 = false;
-        isPress2 = false;
-        if (RedgoCo1 != null)
+        isPressAtk = false;
+        isPressHp = false;
+        if (RedgoCoAtk != null)
         {
-            StopCoroutine(RedgoCo1);
+            StopCoroutine(RedgoCoAtk);
         }
 
-        if (RedgoCo2 != null)
+        if (RedgoCoHp != null)
         {
-            StopCoroutine(RedgoCo2);
+            StopCoroutine(RedgoCoHp);
         }
 
-        RedisPress1 = false;
-        RedisPress2 = false;
+        RedisPressAtk = false;
+        RedisPressHp = false;
     }
 
     private void OnDisable()
@@ -272,18 +272,18 @@ public class Tap_Equipment : MonoBehaviour
         }
         else
         {
-            if (goCo1 != null)
+            if (goCoAtk != null)
             {
-                StopCoroutine(goCo1);
+                StopCoroutine(goCoAtk);
             }
 
-            if (goCo2 != null)
+            if (goCoHp != null)
             {
-                StopCoroutine(goCo2);
+                StopCoroutine(goCoHp);
             }
 
-            isPress1 = false;
-            isPress2 = false;
+            isPressAtk = false;
+            isPressHp = false;
         }
     }
 
@@ -302,18 +302,18 @@ public class Tap_Equipment : MonoBehaviour
         }
         else
         {
-            if (goCo1 != null)
+            if (goCoAtk != null)
             {
-                StopCoroutine(goCo1);
+                StopCoroutine(goCoAtk);
             }
 
-            if (goCo2 != null)
+            if (goCoHp != null)
             {
-                StopCoroutine(goCo2);
+                StopCoroutine(goCoHp);
             }
 
-            isPress1 = false;
-            isPress2 = false;
+            isPressAtk = false;
+            isPressHp = false;
         }
     }
 
@@ -322,39 +322,39 @@ public class Tap_Equipment : MonoBehaviour
         // The flag is set before starting because the loop reads it after the first delay.
         // Starting the attack repeat cancels the HP repeat, so only one gold button repeats at a
         // time.
-        isPress1 = true;
-        isPress2 = false;
-        if (goCo2 != null)
+        isPressAtk = true;
+        isPressHp = false;
+        if (goCoHp != null)
         {
-            StopCoroutine(goCo2);
+            StopCoroutine(goCoHp);
         }
 
-        goCo1 = StartCoroutine(pressAtk());
+        goCoAtk = StartCoroutine(pressAtk());
     }
 
     public void UpAtk()
     {
-        isPress1 = false;
-        // Expects PressAtk to have run first so goCo1 is set.
-        StopCoroutine(goCo1);
+        isPressAtk = false;
+        // Expects PressAtk to have run first so goCoAtk is set.
+        StopCoroutine(goCoAtk);
     }
 
     public void PressHp()
     {
-        isPress1 = false;
-        isPress2 = true;
-        if (goCo1 != null)
+        isPressAtk = false;
+        isPressHp = true;
+        if (goCoAtk != null)
         {
-            StopCoroutine(goCo1);
+            StopCoroutine(goCoAtk);
         }
 
-        goCo2 = StartCoroutine(pressHp());
+        goCoHp = StartCoroutine(pressHp());
     }
 
     public void UpHp()
     {
-        isPress2 = false;
-        StopCoroutine(goCo2);
+        isPressHp = false;
+        StopCoroutine(goCoHp);
     }
 
     /// <summary>
@@ -365,7 +365,7 @@ public class Tap_Equipment : MonoBehaviour
     {
         UpgradeAtk();
         yield return new WaitForSeconds(0.5f);
-        while (isPress1)
+        while (isPressAtk)
         {
             UpgradeAtk();
             yield return ms;
@@ -376,7 +376,7 @@ public class Tap_Equipment : MonoBehaviour
     {
         UpgradeHp();
         yield return new WaitForSeconds(0.5f);
-        while (isPress2)
+        while (isPressHp)
         {
             UpgradeHp();
             yield return ms;
@@ -400,18 +400,18 @@ public class Tap_Equipment : MonoBehaviour
         }
         else
         {
-            if (RedgoCo1 != null)
+            if (RedgoCoAtk != null)
             {
-                StopCoroutine(RedgoCo1);
+                StopCoroutine(RedgoCoAtk);
             }
 
-            if (RedgoCo2 != null)
+            if (RedgoCoHp != null)
             {
-                StopCoroutine(RedgoCo2);
+                StopCoroutine(RedgoCoHp);
             }
 
-            RedisPress1 = false;
-            RedisPress2 = false;
+            RedisPressAtk = false;
+            RedisPressHp = false;
         }
     }
 
@@ -429,62 +429,62 @@ public class Tap_Equipment : MonoBehaviour
         }
         else
         {
-            if (RedgoCo1 != null)
+            if (RedgoCoAtk != null)
             {
-                StopCoroutine(RedgoCo1);
+                StopCoroutine(RedgoCoAtk);
             }
 
-            if (RedgoCo2 != null)
+            if (RedgoCoHp != null)
             {
-                StopCoroutine(RedgoCo2);
+                StopCoroutine(RedgoCoHp);
             }
 
-            RedisPress1 = false;
-            RedisPress2 = false;
+            RedisPressAtk = false;
+            RedisPressHp = false;
         }
     }
 
     public void RedPressAtk()
     {
-        RedisPress1 = true;
-        RedisPress2 = false;
-        if (RedgoCo2 != null)
+        RedisPressAtk = true;
+        RedisPressHp = false;
+        if (RedgoCoHp != null)
         {
-            StopCoroutine(RedgoCo2);
+            StopCoroutine(RedgoCoHp);
         }
 
-        RedgoCo1 = StartCoroutine(RedpressAtk());
+        RedgoCoAtk = StartCoroutine(RedpressAtk());
     }
 
     public void RedUpAtk()
     {
-        RedisPress1 = false;
-        StopCoroutine(RedgoCo1);
+        RedisPressAtk = false;
+        StopCoroutine(RedgoCoAtk);
     }
 
     public void RedPressHp()
     {
-        RedisPress1 = false;
-        RedisPress2 = true;
-        if (RedgoCo1 != null)
+        RedisPressAtk = false;
+        RedisPressHp = true;
+        if (RedgoCoAtk != null)
         {
-            StopCoroutine(RedgoCo1);
+            StopCoroutine(RedgoCoAtk);
         }
 
-        RedgoCo2 = StartCoroutine(RedpressHp());
+        RedgoCoHp = StartCoroutine(RedpressHp());
     }
 
     public void RedUpHp()
     {
-        RedisPress2 = false;
-        StopCoroutine(RedgoCo2);
+        RedisPressHp = false;
+        StopCoroutine(RedgoCoHp);
     }
 
     private IEnumerator RedpressAtk()
     {
         RedUpgradeAtk();
         yield return new WaitForSeconds(0.5f);
-        while (RedisPress1)
+        while (RedisPressAtk)
         {
             RedUpgradeAtk();
             yield return ms;
@@ -495,7 +495,7 @@ public class Tap_Equipment : MonoBehaviour
     {
         RedUpgradeHp();
         yield return new WaitForSeconds(0.5f);
-        while (RedisPress2)
+        while (RedisPressHp)
         {
             RedUpgradeHp();
             yield return ms;
@@ -610,8 +610,8 @@ public class Tap_Equipment : MonoBehaviour
     public void TryEnchant()
     {
         EventManager.TriggerEvent(MyEvent.LoadingOn);
-        tempinfo2 = GM.invenItem(CurrentItemInstanceID);
-        var price = PM.EnchantCost((int)tempinfo2.Rank, tempinfo2.EnchantValue);
+        enchantInfo = GM.invenItem(CurrentItemInstanceID);
+        var price = PM.EnchantCost((int)enchantInfo.Rank, enchantInfo.EnchantValue);
         GM.CheckCurrentLogIn(()=> {
             if (GM.EnoughRedgem(price))
             {
@@ -623,14 +623,14 @@ public class Tap_Equipment : MonoBehaviour
 
     public void EnchantResult()
     {
-        float enchantPer = PM.EnchantPer((int)tempinfo2.Rank, tempinfo2.EnchantValue);
+        float enchantPer = PM.EnchantPer((int)enchantInfo.Rank, enchantInfo.EnchantValue);
         // EnchantPer is a 0..1 chance. At 0.35, Random.value falls below it about 35% of the time.
         if (UnityEngine.Random.value < enchantPer)
         {
             GM.AddEnchant(CurrentItemInstanceID);
-            // Daily quest slot 2 counts successful enchants only. A failure changes nothing but
-            // the popup.
-            myData.quest_data_daily[2]++;
+            // The daily enchant quest counts successful enchants only. A failure changes nothing
+            // but the popup.
+            myData.quest_data_daily[(int)quest_type.Enchant]++;
             EventManager.TriggerEvent(MyEvent.QuestUpdate);
             // Eninit runs again after AddEnchant so the popup shows the next step, and it switches
             // to MAX once the level reaches 20.
@@ -710,57 +710,57 @@ public class Tap_Equipment : MonoBehaviour
     {
         if (PM.atkbufftotal() != 0)
         {
-            tempatk = MergeText("<color=#FFB300>+", GameManager.ToKMB(PM.atkbufftotal()), "</color>");
+            atkBuffText = MergeText("<color=#FFB300>+", GameManager.ToKMB(PM.atkbufftotal()), "</color>");
         }
         else
         {
-            tempatk = string.Empty;
+            atkBuffText = string.Empty;
         }
 
         if (PM.defbufftotal() != 0)
         {
-            tempdef = MergeText("<color=#FFB300>+", GameManager.ToKMB(PM.defbufftotal()), "</color>");
+            defBuffText = MergeText("<color=#FFB300>+", GameManager.ToKMB(PM.defbufftotal()), "</color>");
         }
         else
         {
-            tempdef = string.Empty;
+            defBuffText = string.Empty;
         }
 
         // Multipliers are fractions. 1.5 shows as "x150%".
-        Stat_values[0].text = MergeText(GameManager.ToKMB(PM.MyAtk0()), "<color=#00FF41FF>x", GameManager.ToKMB((int)(PM.TotalAtkPer() * 100f)), "%</color>", tempatk);
+        Stat_values[0].text = MergeText(GameManager.ToKMB(PM.MyAtk0()), "<color=#00FF41FF>x", GameManager.ToKMB((int)(PM.TotalAtkPer() * 100f)), "%</color>", atkBuffText);
         Stat_values[1].text = MergeText(GameManager.ToKMB(PM.MyHP0()), "<color=#00FF41FF>x", GameManager.ToKMB((int)(PM.TotalHPPer() * 100f)), "%</color>");
-        Stat_values[2].text = MergeText(GameManager.ToKMB(PM.ArmorOrigin()), "<color=#00FF41FF>x", GameManager.ToKMB((int)(PM.TotalDefPer() * 100f)), "%</color>", tempdef);
+        Stat_values[2].text = MergeText(GameManager.ToKMB(PM.ArmorOrigin()), "<color=#00FF41FF>x", GameManager.ToKMB((int)(PM.TotalDefPer() * 100f)), "%</color>", defBuffText);
         Stat_values[3].text = (PM.CriticalValue() * 100f).ToString("0.#") + "%";
         // The stored value is in hundredths of a percent. 15000 shows as "150%".
-        Stat_values[4].text = (float)PM.CriticalDmgValue() * 0.01f + "%";
-        LabelUpdate1();
-        LabelUpdate2();
+        Stat_values[4].text = PM.CriticalDmgValue() * 0.01f + "%";
+        GoldLabelUpdate();
+        RedLabelUpdate();
     }
 
 
-    private void LabelUpdate1()
+    private void GoldLabelUpdate()
     {
-        int tempAtklv = myData.AtkLv;
-        int tempHplv = myData.HpLv;
-        Label_AtkLv.text = "Lv." + tempAtklv;
-        Label_HpLv.text = "Lv." + tempHplv;
+        int atkLv = myData.AtkLv;
+        int hpLv = myData.HpLv;
+        Label_AtkLv.text = "Lv." + atkLv;
+        Label_HpLv.text = "Lv." + hpLv;
         // Each row previews the current level against the next one, for example "1.2K > 1.3K".
-        Label_AtkDesc.text = MergeText(GameManager.ToKMB(PM.MyAtk(tempAtklv)), " > ", GameManager.ToKMB(PM.MyAtk(tempAtklv + 1)));
-        Label_HpDesc.text = MergeText(GameManager.ToKMB(PM.MyHP2(tempHplv)), " > ", GameManager.ToKMB(PM.MyHP2(tempHplv + 1)));
-        Label_AtkCost.text = GameManager.ToKMB(PM.UpgradeCost(tempAtklv));
-        Label_HpCost.text = GameManager.ToKMB(PM.UpgradeCost(tempHplv));
+        Label_AtkDesc.text = MergeText(GameManager.ToKMB(PM.MyAtk(atkLv)), " > ", GameManager.ToKMB(PM.MyAtk(atkLv + 1)));
+        Label_HpDesc.text = MergeText(GameManager.ToKMB(PM.MyHP2(hpLv)), " > ", GameManager.ToKMB(PM.MyHP2(hpLv + 1)));
+        Label_AtkCost.text = GameManager.ToKMB(PM.UpgradeCost(atkLv));
+        Label_HpCost.text = GameManager.ToKMB(PM.UpgradeCost(hpLv));
     }
 
-    private void LabelUpdate2()
+    private void RedLabelUpdate()
     {
-        int tempAtklv = myData.Red_AtkLv;
-        int tempHplv = myData.Red_HpLv;
-        RedLabel_AtkLv.text = "Lv." + tempAtklv;
-        RedLabel_HpLv.text = "Lv." + tempHplv;
-        RedLabel_AtkDesc.text = MergeText(GameManager.ToKMB(PM.RedMyAtk(tempAtklv)), " > ", GameManager.ToKMB(PM.RedMyAtk(tempAtklv + 1)));
-        RedLabel_HpDesc.text = MergeText(GameManager.ToKMB(PM.RedMyHP(tempHplv)), " > ", GameManager.ToKMB(PM.RedMyHP(tempHplv + 1)));
-        RedLabel_AtkCost.text = GameManager.ToKMB(PM.RedUpgradeCost(tempAtklv));
-        RedLabel_HpCost.text = GameManager.ToKMB(PM.RedUpgradeCost(tempHplv));
+        int atkLv = myData.Red_AtkLv;
+        int hpLv = myData.Red_HpLv;
+        RedLabel_AtkLv.text = "Lv." + atkLv;
+        RedLabel_HpLv.text = "Lv." + hpLv;
+        RedLabel_AtkDesc.text = MergeText(GameManager.ToKMB(PM.RedMyAtk(atkLv)), " > ", GameManager.ToKMB(PM.RedMyAtk(atkLv + 1)));
+        RedLabel_HpDesc.text = MergeText(GameManager.ToKMB(PM.RedMyHP(hpLv)), " > ", GameManager.ToKMB(PM.RedMyHP(hpLv + 1)));
+        RedLabel_AtkCost.text = GameManager.ToKMB(PM.RedUpgradeCost(atkLv));
+        RedLabel_HpCost.text = GameManager.ToKMB(PM.RedUpgradeCost(hpLv));
     }
 
     /// <summary>
@@ -916,40 +916,40 @@ public class Tap_Equipment : MonoBehaviour
 
     public bool isEqItem(ItemType type, string ID)
     {
-        var tempbool = false;
+        var isEquipped = false;
         switch (type)
         {
             case ItemType.Weapon:
                 if (ID == myData.Eq_Weapon)
                 {
-                    tempbool = true;
+                    isEquipped = true;
                 }
 
                 break;
             case ItemType.Shield:
                 if (ID == myData.Eq_Shield)
                 {
-                    tempbool = true;
+                    isEquipped = true;
                 }
 
                 break;
             case ItemType.Amulet:
                 if (ID == myData.Eq_Amulet)
                 {
-                    tempbool = true;
+                    isEquipped = true;
                 }
 
                 break;
             case ItemType.Ring:
                 if (ID == myData.Eq_Ring)
                 {
-                    tempbool = true;
+                    isEquipped = true;
                 }
 
                 break;
         }
 
-        return tempbool;
+        return isEquipped;
     }
 
     /// <summary>
@@ -1004,9 +1004,8 @@ public class Tap_Equipment : MonoBehaviour
                 EqCells[i].Init(Tap_Selected_Type, bag[i].instanceID, this);
             }
         }
-        var tempq = GM.ItemQuantity();
         // The counter turns red at or over the limit, for example 50/50.
-        if(tempq >= PM.EquipLimit)
+        if(GM.ItemQuantity() >= PM.EquipLimit)
         {
             itemQuantity.color = Color.red;
         }

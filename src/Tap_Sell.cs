@@ -24,9 +24,9 @@ public class Tap_Sell : MonoBehaviour
     ObscuredInt currentNum;
     public GameObject Lock_obj;
     public Text currentItemNumLabel;
-    bool isPress1, isPress2;
-    Coroutine goCo1;
-    Coroutine goCo2;
+    bool isPressAdd, isPressSub;
+    Coroutine goCoAdd;
+    Coroutine goCoSub;
     /// <summary>
     /// Cached once so each repeat step reuses it instead of allocating a new wait.
     /// </summary>
@@ -45,10 +45,10 @@ public class Tap_Sell : MonoBehaviour
         // both on re-enable.
         currentNum = 0;
         Init();
-        if (goCo1 != null) StopCoroutine(goCo1);
-        if (goCo2 != null) StopCoroutine(goCo2);
-        isPress1 = false;
-        isPress2 = false;
+        if (goCoAdd != null) StopCoroutine(goCoAdd);
+        if (goCoSub != null) StopCoroutine(goCoSub);
+        isPressAdd = false;
+        isPressSub = false;
         EventManager.StartListening(MyEvent.MaterialUpdate, Init);
         EventManager.StartListening(MyEvent.UseItem, Init);
     }
@@ -125,10 +125,10 @@ public class Tap_Sell : MonoBehaviour
         currentType = type;
         currentNum = 0;
         Init();
-        if (goCo1 != null) StopCoroutine(goCo1);
-        if (goCo2 != null) StopCoroutine(goCo2);
-        isPress1 = false;
-        isPress2 = false;
+        if (goCoAdd != null) StopCoroutine(goCoAdd);
+        if (goCoSub != null) StopCoroutine(goCoSub);
+        isPressAdd = false;
+        isPressSub = false;
     }
     Sprite PotionSprite(int i)
     {
@@ -197,27 +197,27 @@ public class Tap_Sell : MonoBehaviour
     /// </summary>
     public void PressAdd()
     {
-        isPress1 = true;
-        isPress2 = false;
-        if (goCo2 != null) StopCoroutine(goCo2);
-        goCo1 = StartCoroutine(pressAdd());
+        isPressAdd = true;
+        isPressSub = false;
+        if (goCoSub != null) StopCoroutine(goCoSub);
+        goCoAdd = StartCoroutine(pressAdd());
     }
     public void UpAdd()
     {
-        isPress1 = false;
-        StopCoroutine(goCo1);
+        isPressAdd = false;
+        StopCoroutine(goCoAdd);
     }
     public void PressSub()
     {
-        isPress1 = false;
-        isPress2 = true;
-        if (goCo1 != null) StopCoroutine(goCo1);
-        goCo2 = StartCoroutine(pressSub());
+        isPressAdd = false;
+        isPressSub = true;
+        if (goCoAdd != null) StopCoroutine(goCoAdd);
+        goCoSub = StartCoroutine(pressSub());
     }
     public void UpSub()
     {
-        isPress2 = false;
-        StopCoroutine(goCo2);
+        isPressSub = false;
+        StopCoroutine(goCoSub);
     }
     /// <summary>
     /// One step on press, a 0.5 s pause, then a step every 0.1 s until release clears the flag.
@@ -227,7 +227,7 @@ public class Tap_Sell : MonoBehaviour
         AddNum();
         yield return new WaitForSeconds(0.5f);
         
-        while(isPress1)
+        while(isPressAdd)
         {
             AddNum();
             yield return ms;
@@ -238,7 +238,7 @@ public class Tap_Sell : MonoBehaviour
         SubNum();
         yield return new WaitForSeconds(0.5f);
 
-        while (isPress2)
+        while (isPressSub)
         {
             SubNum();
             yield return ms;
