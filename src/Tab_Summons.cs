@@ -11,7 +11,7 @@ public class Tab_Summons : MonoBehaviour
     public Cell_Summons[] cells;
     public GameObject[] locks;
     public GameObject[] maxlock;
-    string[] tempdesc = new string[4];
+    string[] summonDesc = new string[4];
 
     private void Awake()
     {
@@ -80,10 +80,10 @@ public class Tab_Summons : MonoBehaviour
             maxlock[k].SetActive(GM.myData.SummonsLv[k] >= PM.SummonMaxLv);
         }
 
-        tempdesc[0] = MergeText(LM.translate("summondesc1"), "\n", LM.translate("atk"));
-        tempdesc[1] = MergeText(LM.translate("summondesc2"), "\n", LM.translate("mspeed"));
-        tempdesc[2] = MergeText(LM.translate("summondesc3"), "\n", LM.translate("hp"));
-        tempdesc[3] = MergeText(LM.translate("summondesc4"), "\n", LM.translate("aspeed"));
+        summonDesc[0] = MergeText(LM.translate("summondesc1"), "\n", LM.translate("atk"));
+        summonDesc[1] = MergeText(LM.translate("summondesc2"), "\n", LM.translate("mspeed"));
+        summonDesc[2] = MergeText(LM.translate("summondesc3"), "\n", LM.translate("hp"));
+        summonDesc[3] = MergeText(LM.translate("summondesc4"), "\n", LM.translate("aspeed"));
 
         for (int i = 0; i < cells.Length; i++)
         {
@@ -95,12 +95,12 @@ public class Tab_Summons : MonoBehaviour
                 cells[i].LvUpDesc.text = "BUY";
                 // An unowned summon shows the stat it will have at level 1 (SummonStats with 1),
                 // not its current value.
-                cells[i].Desc.text =MergeText(tempdesc[i], "<color=#00FF41FF>x" , PM.SummonStats(i,1).ToString() , "%</color>");
+                cells[i].Desc.text =MergeText(summonDesc[i], "<color=#00FF41FF>x" , PM.SummonStats(i,1).ToString() , "%</color>");
             }
             else
             {
                 cells[i].LvUpDesc.text = MergeText("+", PM.SummonPer[i].ToString(),  "%");
-                cells[i].Desc.text =MergeText(tempdesc[i], "<color=#00FF41FF>x" ,PM.SummonStats(i, 0).ToString(), "%</color>");
+                cells[i].Desc.text =MergeText(summonDesc[i], "<color=#00FF41FF>x" ,PM.SummonStats(i, 0).ToString(), "%</color>");
             }
         }
     }
@@ -116,31 +116,31 @@ public class Tab_Summons : MonoBehaviour
         {
             GM = GameManager.Instance;
         }
-        int c = GM.myData.SummonsLv[type];
-        int r = 10000;
-        if (c == 0)
+        int level = GM.myData.SummonsLv[type];
+        int price = 10000;
+        if (level == 0)
         {
             switch (type)
             {
                 case 0:
-                    r = 100;
+                    price = 100;
                     break;
                 case 1:
-                    r = 500;
+                    price = 500;
                     break;
                 case 2:
-                    r = 1000;
+                    price = 1000;
                     break;
                 case 3:
-                    r = 2000;
+                    price = 2000;
                     break;
             }
         }
         else
         {
-            r = 50 + type * 50 + 20 * c + type * c * 20;
+            price = 50 + type * 50 + 20 * level + type * level * 20;
         }
-        return r;
+        return price;
     }
 
     public void UpgradeSummon(int type)
@@ -156,20 +156,20 @@ public class Tab_Summons : MonoBehaviour
         GM.CheckCurrentLogIn(() =>
         {
             EventManager.TriggerEvent(MyEvent.LoadingOff);
-            GM.EnoughDiamond((int)summonPrice(type), () =>
+            GM.EnoughDiamond(summonPrice(type), () =>
             {
 
                 // The level before the increment is kept so the analytics event can report the
                 // move, for example "3 to 4".
-                int temp = (int)GM.myData.SummonsLv[type];
+                int before = GM.myData.SummonsLv[type];
                 GM.myData.SummonsLv[type]++;
 
-                Dictionary<string, object> temp2 = new Dictionary<string, object>
+                Dictionary<string, object> parameters = new Dictionary<string, object>
                 {
                     { "Type", type.ToString() },
-                    { "Result", temp + " to " + GM.myData.SummonsLv[type] }
+                    { "Result", before + " to " + GM.myData.SummonsLv[type] }
                 };
-                GM.SendEvent("Summons_upgrade_", temp2);
+                GM.SendEvent("Summons_upgrade_", parameters);
 
                 // Save comes before SummonUpdate, so Init, which rebuilds the cells on that event,
                 // already reads the stored level.

@@ -37,9 +37,9 @@ public class Tap_AdvancedArti : MonoBehaviour
         {
             // The cells array lines up with Ad_ArtifactsLevel, icons and PM.Ad_ArtiPer, so all of
             // them need at least cells.Length entries.
-            int temp = (int)myData.Ad_ArtifactsLevel[i];
-            cells[i].Lv.text = "Lv." + temp;
-            if (temp >= PM.ArtiMaxLv2)
+            int level = myData.Ad_ArtifactsLevel[i];
+            cells[i].Lv.text = "Lv." + level;
+            if (level >= PM.ArtiMaxLv2)
             {
                 cells[i].Title.text = LM.translate("ad_artititle" + i) + " (MAX)";
                 cells[i].MaxLock.SetActive(true);
@@ -63,7 +63,7 @@ public class Tap_AdvancedArti : MonoBehaviour
                 , "%</color>");
                 cells[i].LvUpDesc.text ="+" + PM.Ad_ArtiPer[i] + "%";
             }
-            cells[i].LvUpPrice.text = GameManager.ToKMB((int)ArtiPrice(i));
+            cells[i].LvUpPrice.text = GameManager.ToKMB(ArtiPrice(i));
             cells[i].Icon.sprite = icons[i];
         }
     }
@@ -76,7 +76,7 @@ public class Tap_AdvancedArti : MonoBehaviour
         {
             return;
         }
-        GM.EnoughDiamond((int)ArtiPrice(type), () =>
+        GM.EnoughDiamond(ArtiPrice(type), () =>
         {
             // The level is raised only inside the diamond callback. ArtiUpdate then rebuilds every
             // cell.
@@ -92,11 +92,10 @@ public class Tap_AdvancedArti : MonoBehaviour
         {
             GM = GameManager.Instance;
         }
-        int c = myData.Ad_ArtifactsLevel[type];
+        int level = myData.Ad_ArtifactsLevel[type];
         // The price grows by 250 per level from a base of 500. For example, level 4 costs 500 +
         // 4*250 = 1500.
-        int r = 500 + c*250;
-        return r;
+        return 500 + level*250;
     }
 
     string MergeText(string t1 = "", string t2 = "", string t3 = "", string t4 = "", string t5 = "", string t6 = "", string t7 = "")

@@ -104,13 +104,13 @@ public class Tap_Alchemist : MonoBehaviour
     /// </summary>
     Sprite PotionSprite (int i)
     {
-        int _temp = GM.myData.CraftLevel[i] / 10;
-        if(_temp > 9)
+        int tier = GM.myData.CraftLevel[i] / 10;
+        if(tier > 9)
         {
-            _temp = 9;
+            tier = 9;
         }
 
-        return GM.PotionImgs[_temp+(i*10) ];
+        return GM.PotionImgs[tier+(i*10) ];
     }
 
     void Init()
@@ -120,7 +120,7 @@ public class Tap_Alchemist : MonoBehaviour
         Lock.SetActive(false);
         // Stage gates are Atk 2, Fire 5, MoveSpeed 10, Poison 20, AtkSpeed 30 and Ice 50. Heal is
         // never locked.
-        int temp =(int) GM.myData.MaxStage;
+        int maxStage = GM.myData.MaxStage;
         switch (currentType)
         {
             case CraftType.Heal:
@@ -158,7 +158,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(5);
                 MaterialNum3.color = MaterialEnough(5);
 
-                if (temp < 2)
+                if (maxStage < 2)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 2";
@@ -181,7 +181,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(7);
                 MaterialNum3.color = MaterialEnough(7);
 
-                if (temp < 3)
+                if (maxStage < 3)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 3";
@@ -204,7 +204,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(9);
                 MaterialNum3.color = MaterialEnough(9);
 
-                if (temp < 10)
+                if (maxStage < 10)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 10";
@@ -227,7 +227,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(11);
                 MaterialNum3.color = MaterialEnough(11);
 
-                if (temp < 30)
+                if (maxStage < 30)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 30";
@@ -251,7 +251,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(13);
                 MaterialNum3.color = MaterialEnough(13);
 
-                if (temp < 5)
+                if (maxStage < 5)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 5";
@@ -275,7 +275,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(15);
                 MaterialNum3.color = MaterialEnough(15);
 
-                if (temp < 20)
+                if (maxStage < 20)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 20";
@@ -299,7 +299,7 @@ public class Tap_Alchemist : MonoBehaviour
                 MaterialNum3.text = MaterialNum(17);
                 MaterialNum3.color = MaterialEnough(17);
 
-                if (temp < 50)
+                if (maxStage < 50)
                 {
                     Lock.SetActive(true);
                     lockLabel.text = "STAGE 50";
@@ -326,19 +326,16 @@ public class Tap_Alchemist : MonoBehaviour
     }
     string MaterialNum(int n)
     {
-        string temp  = GM.MaterialImgs[n].Value +"/"+ GM.MaterialImgs[n].NeedValue;
-        return temp;
+        return GM.MaterialImgs[n].Value +"/"+ GM.MaterialImgs[n].NeedValue;
     }
     Color MaterialEnough(int n)
     {
-        Color temp = Color.white;
-        // Value and NeedValue are compared as ints, so any fractional part is dropped before
-        // comparing.
-        if((int)GM.MaterialImgs[n].Value < (int)GM.MaterialImgs[n].NeedValue)
+        Color color = Color.white;
+        if(GM.MaterialImgs[n].Value < GM.MaterialImgs[n].NeedValue)
         {
-            temp = Color.red;
+            color = Color.red;
         }
-        return temp;
+        return color;
     }
 
     public void SelectCraft(int type)
@@ -370,7 +367,7 @@ public class Tap_Alchemist : MonoBehaviour
             for (int i = 0; i < ExpendMat.Length; i++)
             {
                 int index = ExpendMat[i];
-                GM.MaterialImgs[index].Value -= (int)GM.MaterialImgs[index].NeedValue;
+                GM.MaterialImgs[index].Value -= GM.MaterialImgs[index].NeedValue;
             }
             GM.myData.CraftItemNum[(int)currentType]++;
             // The bonus chance is a percent. For example, 3 from double_research plus 2 from
@@ -463,7 +460,7 @@ public class Tap_Alchemist : MonoBehaviour
             for (int i = 0; i < ExpendMat.Length; i++)
             {
                 int index = ExpendMat[i];
-                GM.MaterialImgs[index].Value -= (int)GM.MaterialImgs[index].NeedValue;
+                GM.MaterialImgs[index].Value -= GM.MaterialImgs[index].NeedValue;
             }
             GM.myData.CraftItemNum[(int)currentType]++;
             if (UnityEngine.Random.value <= (PM.double_research() + PM.ArtiStats(7))* 0.01f)
@@ -485,35 +482,35 @@ public class Tap_Alchemist : MonoBehaviour
     /// </summary>
     public int[] NeedMaterial(CraftType type)
     {
-        int[] temp = new int[3];
+        int[] materials = new int[3];
 
         switch (type)
         {
             case CraftType.Heal:
-                temp = new int[] { 0, 2, 3 };
+                materials = new int[] { 0, 2, 3 };
                 break;
             case CraftType.Atk:
-                temp = new int[] { 0, 4, 5 };
+                materials = new int[] { 0, 4, 5 };
                 break;
             case CraftType.Def:
-                temp = new int[] { 0, 6, 7 };
+                materials = new int[] { 0, 6, 7 };
                 break;
             case CraftType.MoveSpeed:
-                temp = new int[] { 0, 8, 9 };
+                materials = new int[] { 0, 8, 9 };
                 break;
             case CraftType.AtkSpeed:
-                temp = new int[] { 0, 10, 11 };
+                materials = new int[] { 0, 10, 11 };
                 break;
             case CraftType.Fire:
-                temp = new int[] { 1, 12, 13 };
+                materials = new int[] { 1, 12, 13 };
                 break;
             case CraftType.Poison:
-                temp = new int[] { 1, 14, 15 };
+                materials = new int[] { 1, 14, 15 };
                 break;
             case CraftType.Ice:
-                temp = new int[] { 1, 16, 17 };
+                materials = new int[] { 1, 16, 17 };
                 break;
         }
-        return temp;
+        return materials;
     }
 }

@@ -123,21 +123,21 @@ public class Tap_Artifacts : MonoBehaviour {
         // The cap of 20 per artifact is hard-coded here and in Upgrade, separate from PM.ArtiMaxLv
         // used for the MAX label; with 10 artifacts the draw closes at a total of 200.
         if (total < myData.ArtifactsLevel.Length * 20) {
-            int pop = UnityEngine.Random.Range(0, myData.ArtifactsLevel.Length);
+            int picked = UnityEngine.Random.Range(0, myData.ArtifactsLevel.Length);
             // Rerolls until it hits an artifact below level 20; the total check above guarantees
             // one exists, otherwise this loop would never end.
-            while (myData.ArtifactsLevel[pop] >= 20) {
-                pop = UnityEngine.Random.Range(0, myData.ArtifactsLevel.Length);
+            while (myData.ArtifactsLevel[picked] >= 20) {
+                picked = UnityEngine.Random.Range(0, myData.ArtifactsLevel.Length);
             }
-            result_title.text = LM.translate("artititle" + pop);
-            if (pop == 8) {
-                result_desc.text = MergeText(LM.translate("artidesc" + pop)
-          , "<color=#00FF41FF> +", PM.ArtiPer[pop].ToString(), "s</color>");
+            result_title.text = LM.translate("artititle" + picked);
+            if (picked == 8) {
+                result_desc.text = MergeText(LM.translate("artidesc" + picked)
+          , "<color=#00FF41FF> +", PM.ArtiPer[picked].ToString(), "s</color>");
             } else {
-                result_desc.text = MergeText(LM.translate("artidesc" + pop)
-          , "<color=#00FF41FF> +", PM.ArtiPer[pop].ToString(), "%</color>");
+                result_desc.text = MergeText(LM.translate("artidesc" + picked)
+          , "<color=#00FF41FF> +", PM.ArtiPer[picked].ToString(), "%</color>");
             }
-            result_icon.sprite = icons[pop];
+            result_icon.sprite = icons[picked];
             EventManager.TriggerEvent(MyEvent.LoadingOn);
             // The artifact is picked and the popup filled before login and diamond checks, but the
             // level only rises inside the success callback, so a failed check leaves the data
@@ -146,16 +146,16 @@ public class Tap_Artifacts : MonoBehaviour {
                 EventManager.TriggerEvent(MyEvent.LoadingOff);
                 GM.EnoughDiamond(200,()=>{
                 // prevlv is read before the increment so the log reads e.g. "3 to 4".
-                var prevlv = myData.ArtifactsLevel[pop];
-                myData.ArtifactsLevel[pop]++;
+                var prevlv = myData.ArtifactsLevel[picked];
+                myData.ArtifactsLevel[picked]++;
 
 
                         Dictionary<string, object> parameters = new Dictionary<string, object> {
-                { "Type", pop.ToString() },
-                { "Result", prevlv + " to " + myData.ArtifactsLevel[pop] }
+                { "Type", picked.ToString() },
+                { "Result", prevlv + " to " + myData.ArtifactsLevel[picked] }
             };
                 GM.SendEvent("artifacts_buy", parameters);
-                GM.LogEvent("Artifatcs_buy", "STAGE_" + myData.StageNum.ToString(), (int)myData.playtime_all);
+                GM.LogEvent("Artifatcs_buy", "STAGE_" + myData.StageNum.ToString(), myData.playtime_all);
                 // Firing ArtiUpdate makes Init rerun while the tab is enabled, refreshing every
                 // cell and the max lock.
                 EventManager.TriggerEvent(MyEvent.ArtiUpdate);
@@ -191,7 +191,7 @@ public class Tap_Artifacts : MonoBehaviour {
                     { "Result", prevlv + " to " + myData.ArtifactsLevel[type] }
                 };
                 GM.SendEvent("artifacts_upgrade", parameters);
-                GM.LogEvent("Artifatcs_upgrade", "STAGE_" + myData.StageNum.ToString(), (int)myData.playtime_all);
+                GM.LogEvent("Artifatcs_upgrade", "STAGE_" + myData.StageNum.ToString(), myData.playtime_all);
                 EventManager.TriggerEvent(MyEvent.ArtiUpdate);
                 GM.Save();
             });

@@ -186,11 +186,11 @@ public class Tap_Laboratory : MonoBehaviour
                    
                     // Icon tier rises every ten levels and stops at 9; each potion owns ten
                     // consecutive sprites, e.g. potion 2 at level 37 uses PotionImgs[13].
-                    int per = (int)myData.CraftLevel[i] / 10;
+                    int tier = myData.CraftLevel[i] / 10;
                    
-                    if (per > 9) per = 9;
+                    if (tier > 9) tier = 9;
                     
-                    cells_alche[i].Icon.sprite = GM.PotionImgs[per + (i * 10)];
+                    cells_alche[i].Icon.sprite = GM.PotionImgs[tier + (i * 10)];
                     cells_alche[i].MaxLock.SetActive(isMax(myData.CraftLevel[i]));
                 }
                 cells_alche[0].Desc.text = MergeText("<color=#00FF41FF>", PM.HealPoint1().ToString()," + </color>", LM.translate("hp"),
@@ -236,14 +236,10 @@ public class Tap_Laboratory : MonoBehaviour
     /// </summary>
     ObscuredInt upgradePrice_Main()
     {
-        int a = 0;
-
         int currentMain = myData.MainResearchLv;
-        int gap = currentMain / (int)5;
+        int gap = currentMain / 5;
 
-        a = ((currentMain * 2000) + (gap * 5000));
-
-        return a;
+        return (currentMain * 2000) + (gap * 5000);
     }
 
     /// <summary>
@@ -252,15 +248,11 @@ public class Tap_Laboratory : MonoBehaviour
     /// </summary>
     ObscuredInt upgradePrice_craft(int type)
     {
-        int a = 0;
-
         int currentLv = myData.CraftLevel[type] + 1;
-        int gap = currentLv / (int)5;
-        int gap2 = currentLv / (int)20;
+        int gap = currentLv / 5;
+        int gap2 = currentLv / 20;
 
-        a = ((currentLv * 60) + (gap * 120) + (gap2 * 240));
-
-        return a;
+        return (currentLv * 60) + (gap * 120) + (gap2 * 240);
     }
 
     /// <summary>
@@ -268,15 +260,11 @@ public class Tap_Laboratory : MonoBehaviour
     /// </summary>
     ObscuredInt upgradePrice_research(int type)
     {
-        int a = 0;
-
         int currentLv = myData.ResearchLevel[type] + 1;
-        int gap = currentLv / (int)5;
-        int gap2 = currentLv / (int)20;
+        int gap = currentLv / 5;
+        int gap2 = currentLv / 20;
 
-        a = ((currentLv * 60) + (gap * 120) + (gap2 * 240));
-
-        return a;
+        return (currentLv * 60) + (gap * 120) + (gap2 * 240);
     }
 
     /// <summary>
@@ -290,11 +278,11 @@ public class Tap_Laboratory : MonoBehaviour
 
         EventManager.TriggerEvent(MyEvent.ResearchUpdate);
 
-        var expando = new System.Collections.Generic.Dictionary<string, object>();
-        expando.Add("Type", type.ToString());
-        expando.Add("Result", pre + " to " + myData.CraftLevel[type]);
+        var parameters = new System.Collections.Generic.Dictionary<string, object>();
+        parameters.Add("Type", type.ToString());
+        parameters.Add("Result", pre + " to " + myData.CraftLevel[type]);
 
-        GM.SendEvent("alchemy_upgrade_", expando);
+        GM.SendEvent("alchemy_upgrade_", parameters);
     }
 
     void upgrade_research_result(int type)
@@ -304,11 +292,11 @@ public class Tap_Laboratory : MonoBehaviour
 
         EventManager.TriggerEvent(MyEvent.ResearchUpdate);
 
-        var expando = new System.Collections.Generic.Dictionary<string, object>();
-        expando.Add("Type", type.ToString());
-        expando.Add("Result", pre + " to " + myData.ResearchLevel[type]);
+        var parameters = new System.Collections.Generic.Dictionary<string, object>();
+        parameters.Add("Type", type.ToString());
+        parameters.Add("Result", pre + " to " + myData.ResearchLevel[type]);
 
-        GM.SendEvent("research_upgrade_", expando);
+        GM.SendEvent("research_upgrade_", parameters);
     }
 
     /// <summary>
@@ -362,11 +350,11 @@ public class Tap_Laboratory : MonoBehaviour
         // Save here.
         GM.Save(null);
 
-        var expando = new System.Collections.Generic.Dictionary<string, object>();
-        expando.Add("Type", "MainLevel");
-        expando.Add("Result", pre + " to " + myData.MainResearchLv);
+        var parameters = new System.Collections.Generic.Dictionary<string, object>();
+        parameters.Add("Type", "MainLevel");
+        parameters.Add("Result", pre + " to " + myData.MainResearchLv);
 
-        GM.SendEvent("research_upgrade_", expando);
+        GM.SendEvent("research_upgrade_", parameters);
     }
 
     /// <summary>
