@@ -141,7 +141,7 @@ public class Pop_daily : MonoBehaviour
     {
         // Integer bonus of 10% per VIP level, truncated: base 300 at VIP 3 gives 300 + 900/10 =
         // 390; base 1000 at VIP 20 gives 3000.
-        return (int)rewards[i] + (((int)rewards[i] * (int)viplv) / 10);
+        return rewards[i] + ((rewards[i] * viplv) / 10);
     }
 
     /////////////////////////보상받기////////////////////////////
@@ -151,11 +151,11 @@ public class Pop_daily : MonoBehaviour
         if (myData.lastDay != PM.today)
         {
             // Amount is captured before the callback so the popup shows exactly what was granted.
-            int temp = reward(day20);
-            GM.AddDia(temp, () =>
+            int amount = reward(day20);
+            GM.AddDia(amount, () =>
             {
                 myData.lastDay = PM.today;
-                UM.ShowGotReward(UIManager.GiftType.Dia, temp);
+                UM.ShowGotReward(UIManager.GiftType.Dia, amount);
                 // Cell 19 is the 20th day, which finishes the cycle and grants one VIP level,
                 // capped at 20.
                 if (day20 == 19)
@@ -166,14 +166,14 @@ public class Pop_daily : MonoBehaviour
                         myData.VIPLv = 20;
                     }
                 }
-                Dictionary<string, object> tempdict = new Dictionary<string, object>
+                Dictionary<string, object> parameters = new Dictionary<string, object>
                 {
                     { "Type", "reward_daily" },
                     { "Result", "day :" + myData.Day}
                 };
 
                 GM.LogEvent("reward_daily", "Day_" + myData.Day.ToString(), myData.playtime_all);
-                GM.SendEvent("reward_daily", tempdict);
+                GM.SendEvent("reward_daily", parameters);
                 // Day is incremented after logging so the events carry the day that was claimed;
                 // Init then redraws with the new day20.
                 myData.Day += 1;
@@ -184,18 +184,18 @@ public class Pop_daily : MonoBehaviour
         }
     }
 
-    TimeSpan remainTime2;
+    TimeSpan remainTime;
     public TextMeshProUGUI nexttime;
-    string n = "NEXT\n";
+    string nextText = "NEXT\n";
 
     public GameObject getobj, nextobj;
     private void FixedUpdate()
     {
         if (myData.lastDay == PM.today && PM.remainNext > 0)
         {
-            remainTime2 = TimeSpan.FromSeconds(PM.remainNext);
+            remainTime = TimeSpan.FromSeconds(PM.remainNext);
             // Hours wrap at 24, so a remainder over one day would not show its days part.
-            nexttime.text = n + string.Format("{0:D2}:{1:D2}:{2:D2}", remainTime2.Hours, remainTime2.Minutes, remainTime2.Seconds);
+            nexttime.text = nextText + string.Format("{0:D2}:{1:D2}:{2:D2}", remainTime.Hours, remainTime.Minutes, remainTime.Seconds);
             getobj.SetActive(false);
             nextobj.SetActive(true);
         }

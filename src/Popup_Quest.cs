@@ -70,9 +70,9 @@ public class Popup_Quest : MonoBehaviour {
                     // next, QuestGoal(i, 1). With 150 done and goals 100 and 200, the gauge shows
                     // 0.5. If both goals are equal, the float division yields infinity or NaN, not
                     // an exception.
-                    float temp = ((UM.quest_data[i] * 1f) - UM.QuestGoal(i, 0)) / (UM.QuestGoal(i, 1) - UM.QuestGoal(i, 0));
-                    tap_cell[i].Gage.fillAmount = temp;
-                    tap_cell[i].Lock.SetActive(temp < 1);
+                    float progress = ((UM.quest_data[i] * 1f) - UM.QuestGoal(i, 0)) / (UM.QuestGoal(i, 1) - UM.QuestGoal(i, 0));
+                    tap_cell[i].Gage.fillAmount = progress;
+                    tap_cell[i].Lock.SetActive(progress < 1);
                 }
                 // The first one-time cell never shows its complete marker, whatever
                 // QuestComplete(0) returned in the loop above.
@@ -86,10 +86,10 @@ public class Popup_Quest : MonoBehaviour {
                     tap_cell[i].RewardDesc.text = UM.QuestReward(i).ToString();
 
                     // Repeatable quests fill from zero, so 30 of 60 shows 0.5. Values above the
-                    // goal leave the lock hidden, because only temp < 1 shows it.
-                    float temp = ((UM.quest_data[i] * 1f) / UM.QuestGoal(i, 1));
-                    tap_cell[i].Gage.fillAmount = temp;
-                    tap_cell[i].Lock.SetActive(temp < 1);
+                    // goal leave the lock hidden, because only progress < 1 shows it.
+                    float progress = ((UM.quest_data[i] * 1f) / UM.QuestGoal(i, 1));
+                    tap_cell[i].Gage.fillAmount = progress;
+                    tap_cell[i].Lock.SetActive(progress < 1);
                 }
                 break;
             case 2:
@@ -101,9 +101,9 @@ public class Popup_Quest : MonoBehaviour {
                     // GetRewardDaily.
                     tap_cell_daily[i].RewardDesc.text = 10.ToString();
 
-                    float temp = ((int)myData.quest_data_daily[i] * 1f) / UM.QuestGoal_daily(i);
-                    tap_cell_daily[i].Gage.fillAmount = temp;
-                    tap_cell_daily[i].Lock.SetActive(temp < 1);
+                    float progress = (myData.quest_data_daily[i] * 1f) / UM.QuestGoal_daily(i);
+                    tap_cell_daily[i].Gage.fillAmount = progress;
+                    tap_cell_daily[i].Lock.SetActive(progress < 1);
                 }
                 tap_cell_daily[0].Title.text = MergeText(LM.translate("quest_sand"));
                 tap_cell_daily[1].Title.text = MergeText(LM.translate("questtitle11"));
@@ -121,7 +121,7 @@ public class Popup_Quest : MonoBehaviour {
         }
         // Integer division, so any count at or above the goal passes. With 7 of 5 the result is 1,
         // and 4 of 5 gives 0. A goal of zero would throw here.
-        if ((int)myData.quest_data_daily[type] / UM.QuestGoal_daily(type) < 1) {
+        if (myData.quest_data_daily[type] / UM.QuestGoal_daily(type) < 1) {
             return;
         }
         // The claim is marked before the gems are granted, so a second tap while AddDia is pending
@@ -144,28 +144,28 @@ public class Popup_Quest : MonoBehaviour {
         myData.QuestProgress[type]++;
         Dictionary<string, object> parameters = new Dictionary<string, object> { { "Type", "QuestProgress" + type }, { "Result", before + " to " + myData.QuestProgress[type] } };
         GM.SendEvent("quest_done_", parameters);
-        int temp = UM.QuestReward(type);
-        GM.AddDia(temp, () => UM.ShowGotReward(UIManager.GiftType.Dia, temp));
+        int reward = UM.QuestReward(type);
+        GM.AddDia(reward, () => UM.ShowGotReward(UIManager.GiftType.Dia, reward));
         EventManager.TriggerEvent(MyEvent.QuestUpdate);
     }
-    public void GetRewardRepeat(int _type) {
+    public void GetRewardRepeat(int slot) {
         // Repeatable quests use indices 6 to 11 in the shared quest arrays, so button 0 maps to
         // index 6.
-        int type = _type + 6;
+        int type = slot + 6;
         if (UM.quest_data[type] / UM.QuestGoal(type, 1) < 1) {
             return;
         }
         myData.QuestProgress[type]++;
         Dictionary<string, object> parameters = new Dictionary<string, object> { { "Type", "RepeatableQuest" + type }, { "Result", myData.QuestProgress[type].ToString() } };
         GM.SendEvent("quest_done_", parameters);
-        int temp = UM.QuestReward(type);
-        GM.AddDia(temp, () => UM.ShowGotReward(UIManager.GiftType.Dia, temp));
+        int reward = UM.QuestReward(type);
+        GM.AddDia(reward, () => UM.ShowGotReward(UIManager.GiftType.Dia, reward));
         UM.GetResultQuest(type);
         EventManager.TriggerEvent(MyEvent.QuestUpdate);
     }
 
-    string n = "NEXT RESET ";
-    System.TimeSpan remainTime2;
+    string nextResetText = "NEXT RESET ";
+    System.TimeSpan remainTime;
     public TextMeshProUGUI nextresetLabel;
     /// <summary>
     /// Repeatable counters can change without a QuestUpdate event, so that tab is redrawn every
@@ -176,16 +176,16 @@ public class Popup_Quest : MonoBehaviour {
             for (int i = 6; i < 12; i++) {
                 tap_cell[i].End.text = MergeText(UM.quest_data[i].ToString(), "/", UM.QuestGoal(i, 1).ToString());
 
-                float temp = ((UM.quest_data[i] * 1f) / UM.QuestGoal(i, 1));
-                tap_cell[i].Gage.fillAmount = temp;
-                tap_cell[i].Lock.SetActive(temp < 1);
+                float progress = ((UM.quest_data[i] * 1f) / UM.QuestGoal(i, 1));
+                tap_cell[i].Gage.fillAmount = progress;
+                tap_cell[i].Lock.SetActive(progress < 1);
             }
         }
         if(currenttap == 2) {
-            remainTime2 = System.TimeSpan.FromSeconds(PM.remainNext);
+            remainTime = System.TimeSpan.FromSeconds(PM.remainNext);
             // Only Hours, Minutes and Seconds are shown, so a remainder of one day or more wraps
             // around. For example, 90000 seconds reads as 01:00:00.
-            nextresetLabel.text = n + string.Format("{0:D2}:{1:D2}:{2:D2}", remainTime2.Hours, remainTime2.Minutes, remainTime2.Seconds);
+            nextresetLabel.text = nextResetText + string.Format("{0:D2}:{1:D2}:{2:D2}", remainTime.Hours, remainTime.Minutes, remainTime.Seconds);
         }
     }
 

@@ -91,7 +91,7 @@ public class Popup_Return : MonoBehaviour
     ObscuredLong RewardBonus(long stage)
     {   
         // Ad_ArtiStats(2) acts as a percent: 9800 at 10 gives 980, with fractions dropped.
-        return (long)((long)Reward(stage) * (int)PM.Ad_ArtiStats(2) * 0.01f);
+        return (long)(Reward(stage) * PM.Ad_ArtiStats(2) * 0.01f);
     }
     public void GetReward()
     {
@@ -102,19 +102,19 @@ public class Popup_Return : MonoBehaviour
         }
         EventManager.TriggerEvent(MyEvent.LoadingOn);
         // Computed before the login check, so the payout uses the stage at the moment of the tap.
-        ObscuredLong reward = (long)Reward(Stage) + (long)RewardBonus(Stage);
+        ObscuredLong reward = Reward(Stage) + RewardBonus(Stage);
 
         GM.CheckCurrentLogIn(() => {
             EventManager.TriggerEvent(MyEvent.LoadingOff);
             // Read before Return so the event logs the stage the player left.
-            long Lastest_Stage = myData.StageNum;
-            PM.Return((long)reward);
-            Dictionary<string, object> params_dic = new Dictionary<string, object>
+            long lastStage = myData.StageNum;
+            PM.Return(reward);
+            Dictionary<string, object> parameters = new Dictionary<string, object>
             {
                 { "Type"  , "NormalReturn" },
-                { "Result"  , "STAGE : " + Lastest_Stage.ToString() }
+                { "Result"  , "STAGE : " + lastStage.ToString() }
             };
-            GM.SendEvent("Return", params_dic);
+            GM.SendEvent("Return", parameters);
             gameObject.SetActive(false);
         });
     }
@@ -127,24 +127,24 @@ public class Popup_Return : MonoBehaviour
             return;
         }
         EventManager.TriggerEvent(MyEvent.LoadingOn);
-        ObscuredLong reward = (long)Reward(Stage) + (long)RewardBonus(Stage);
+        ObscuredLong reward = Reward(Stage) + RewardBonus(Stage);
 
         GM.CheckCurrentLogIn(() => {
             EventManager.TriggerEvent(MyEvent.LoadingOff);
             // Costs 300 diamonds and pays twice the base plus bonus.
             GM.EnoughDiamond(300, () =>
             {
-                long Lastest_Stage = myData.StageNum;
-                PM.Return((long)reward*2);
+                long lastStage = myData.StageNum;
+                PM.Return(reward*2);
 
-                Dictionary<string, object> params_dic = new Dictionary<string, object>
+                Dictionary<string, object> parameters = new Dictionary<string, object>
                 {
                     { "Type"  , "DiamondReturn" },
-                    { "Result"  , "STAGE : " + Lastest_Stage.ToString() }
+                    { "Result"  , "STAGE : " + lastStage.ToString() }
                 };
-                GM.SendEvent("Return", params_dic);
+                GM.SendEvent("Return", parameters);
                 GM.LogEvent("Diamond_Return",
-                     "STAGE_" + Lastest_Stage.ToString(), (int)myData.playtime_all);
+                     "STAGE_" + lastStage.ToString(), myData.playtime_all);
                 gameObject.SetActive(false);
             },true);
         });

@@ -17,7 +17,7 @@ public class Popup_equipbook : MonoBehaviour
 
     public GridLayoutGroup layoutGroup;
     public List<GameObject> cells = new List<GameObject>();
-    List<EqBookCell> cells2 = new List<EqBookCell>();
+    List<EqBookCell> bookCells = new List<EqBookCell>();
 
     int currenttype = 0;
     public Text totalnum;
@@ -40,10 +40,10 @@ public class Popup_equipbook : MonoBehaviour
     {
         GM = GameManager.Instance;
 
-        cells2.Clear();
+        bookCells.Clear();
         for (int i = 0; i < cells.Count; i++)
         {
-            cells2.Add(cells[i].GetComponent<EqBookCell>());
+            bookCells.Add(cells[i].GetComponent<EqBookCell>());
         }
     }
     void OnEnable()
@@ -71,20 +71,20 @@ public class Popup_equipbook : MonoBehaviour
         currenttype = type;
 
         //장비 갯수 확인
-        int tempcount = 0;
+        int count = 0;
         switch (type)
         {
             case 0:
-                tempcount = GM.Weapon.Count;
+                count = GM.Weapon.Count;
                 break;
             case 1:
-                tempcount = GM.Shield.Count;
+                count = GM.Shield.Count;
                 break;
             case 2:
-                tempcount = GM.Amulet.Count;
+                count = GM.Amulet.Count;
                 break;
             case 3:
-                tempcount = GM.Ring.Count;
+                count = GM.Ring.Count;
                 break;
         }
 
@@ -92,14 +92,14 @@ public class Popup_equipbook : MonoBehaviour
         for (int i = 0; i < cells.Count; i++)
         {
             //장비 갯수만큼만 활성화
-            if (i < tempcount)
+            if (i < count)
             {
                 // Filled in reverse, so the first cell shows the highest item index: with 4 items,
                 // cell 0 shows item 3.
-                int num = (tempcount - 1) - i;
+                int num = (count - 1) - i;
                 cells[i].gameObject.SetActive(true);
                 // Cast to ItemType assumes the tab index matches the enum order.
-                cells2[i].Init((ItemType)currenttype, num, this);
+                bookCells[i].Init((ItemType)currenttype, num, this);
             }
             else
             {
@@ -111,40 +111,40 @@ public class Popup_equipbook : MonoBehaviour
 
     public void ShowDesc(ItemType type, int num)
     {
-        Item temp = GM.itemData(type, num);
-        int rankcode = (int)temp.Rank;
+        Item item = GM.itemData(type, num);
+        int rankcode = (int)item.Rank;
 
         GetItemName.text = GM.EquipName(type, num);
-        GetItemRank.text = temp.Rank.ToString();
+        GetItemRank.text = item.Rank.ToString();
 
         GetItemName.color = GM.Item_Rank_Color[rankcode];
         GetItemRank.color = GM.Item_Rank_Color[rankcode];
 
-        GetItemImg.sprite = temp.Image;
-        string num0 = string.Empty;
-        int num1 = temp.Value;
+        GetItemImg.sprite = item.Image;
+        string valueText = string.Empty;
+        int value = item.Value;
         if (type == ItemType.Amulet)
         {
             // Amulet values are kept in tenths: a stored 25 shows as 2.5.
-            num0 = (num1 * 0.1f).ToString("0.#");
+            valueText = (value * 0.1f).ToString("0.#");
         }
         else
         {
-            num0 = GameManager.ToKMB(num1);
+            valueText = GameManager.ToKMB(value);
         }
 
-        string num2 = string.Empty;
+        string unit = string.Empty;
         // Every type except Shield shows a percent sign.
         if (type != ItemType.Shield)
         {
-            num2 = "%";
+            unit = "%";
         }
         GetItemType.sprite = TE.stat_icons[(int)type];
 
         var pmain = GetItemParticle.main;
         pmain.startColor = GM.Item_Rank_Color[rankcode];
 
-        GetItemValue.text = num0 + num2;
+        GetItemValue.text = valueText + unit;
         infoPop.SetActive(true);
     }
 }

@@ -139,8 +139,7 @@ public class Popup_rank : MonoBehaviour {
             return;
         }
 
-        var request_0 = new GetUserDataRequest() { PlayFabId = userid };
-        PlayFabClientAPI.GetUserData(request_0, (result) => {
+        PlayFabClientAPI.GetUserData(new GetUserDataRequest() { PlayFabId = userid }, (result) => {
             if (result.Data.ContainsKey("equipjson")) {
                 var loadEquip = JsonUtility.FromJson<EquipData>(result.Data["equipjson"].Value);
                 var current = loadEquip.currentEquipment;
@@ -199,16 +198,14 @@ public class Popup_rank : MonoBehaviour {
 
             // The rank requests are chained inside the user-data callback. The info panel opens
             // only after the user data and both rank lookups succeed.
-            var _request_1 = new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Max Stage", PlayFabId = userid };
-            PlayFabClientAPI.GetLeaderboardAroundPlayer(_request_1, (result2) => {
+            PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Max Stage", PlayFabId = userid }, (result2) => {
                 // Leaderboard[0] assumes the player has an entry. An empty list throws inside the
                 // callback, so LoadingOff is never sent.
                 CurrentLeaderboard_Max = result2.Leaderboard[0];
                 currentplayer_rank_max.text = (CurrentLeaderboard_Max.Position + 1).ToString();
                 currentplayer_stage_max.text = CurrentLeaderboard_Max.StatValue.ToString("N0");
 
-                var _request_2 = new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Cumulative Stage", PlayFabId = userid };
-                PlayFabClientAPI.GetLeaderboardAroundPlayer(_request_2, (result3) => {
+                PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Cumulative Stage", PlayFabId = userid }, (result3) => {
                     CurrentLeaderboard_Cum = result3.Leaderboard[0];
                     currentplayer_rank_cum.text = (CurrentLeaderboard_Cum.Position + 1).ToString();
                     currentplayer_stage_cum.text = CurrentLeaderboard_Cum.StatValue.ToString("N0");
@@ -243,8 +240,7 @@ public class Popup_rank : MonoBehaviour {
         fri_loading.SetActive(true);
         // The friend's id is read before the request, and the list is replaced by the refresh that
         // follows success.
-        var request_1 = new RemoveFriendRequest { FriendPlayFabId = Leaderboard_Friend[num].PlayFabId };
-        PlayFabClientAPI.RemoveFriend(request_1, (result) => {
+        PlayFabClientAPI.RemoveFriend(new RemoveFriendRequest { FriendPlayFabId = Leaderboard_Friend[num].PlayFabId }, (result) => {
             GetFriendRank();
         },
         (error) => {
@@ -252,8 +248,7 @@ public class Popup_rank : MonoBehaviour {
         });
     }
     public void AddFriend() {
-        var request_1 = new AddFriendRequest { FriendTitleDisplayName = NickNameInput.text };
-        PlayFabClientAPI.AddFriend(request_1, (result) => {
+        PlayFabClientAPI.AddFriend(new AddFriendRequest { FriendTitleDisplayName = NickNameInput.text }, (result) => {
             // GetFriendRank turns the friend loading indicator back on and hides it once the list
             // arrives.
             GetFriendRank();
@@ -274,8 +269,7 @@ public class Popup_rank : MonoBehaviour {
 
         fri_loading.SetActive(true);
         // The friend board holds at most 20 entries. The add button appears only below that cap.
-        var request_1 = new GetFriendLeaderboardRequest { MaxResultsCount = 20, StartPosition = 0, StatisticName = "Max Stage" };
-        PlayFabClientAPI.GetFriendLeaderboard(request_1, (result) => {
+        PlayFabClientAPI.GetFriendLeaderboard(new GetFriendLeaderboardRequest { MaxResultsCount = 20, StartPosition = 0, StatisticName = "Max Stage" }, (result) => {
             Leaderboard_Friend = new List<PlayerLeaderboardEntry>(result.Leaderboard);
             for (int i = 0; i < cellobjs3.Length; i++) {
                 if (i < Leaderboard_Friend.Count) {
@@ -307,14 +301,14 @@ public class Popup_rank : MonoBehaviour {
         });
     }
     IEnumerator loadrank() {
-        // All four requests start at once. don counts the successes and isError marks any failure.
-        int don = 0;
+        // All four requests start at once. doneCount counts the successes and isError marks any
+        // failure.
+        int doneCount = 0;
         bool isError = false;
 
         loading.SetActive(true);
 
-        var request_1 = new GetLeaderboardRequest { MaxResultsCount = 100, StartPosition = 0, StatisticName = "Max Stage" };
-        PlayFabClientAPI.GetLeaderboard(request_1, (result) => {
+        PlayFabClientAPI.GetLeaderboard(new GetLeaderboardRequest { MaxResultsCount = 100, StartPosition = 0, StatisticName = "Max Stage" }, (result) => {
             Leaderboard_Max = new List<PlayerLeaderboardEntry>(result.Leaderboard);
             // Cells past the returned count are hidden, so the number of cell objects, not the 100
             // requested, limits how many rows appear.
@@ -336,15 +330,14 @@ public class Popup_rank : MonoBehaviour {
                     cellobjs1[i].SetActive(false);
                 }
             }
-            don++;
+            doneCount++;
         },
             (error) => {
                 isError = true;
             });
 
-        var request_2 = new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Max Stage" };
-        PlayFabClientAPI.GetLeaderboardAroundPlayer(request_2, (result) => {
-            // Needs a non-empty result. An empty list throws, don never reaches 4, and the
+        PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Max Stage" }, (result) => {
+            // Needs a non-empty result. An empty list throws, doneCount never reaches 4, and the
             // coroutine waits while the popup stays enabled.
             MyLeaderboard_Max = result.Leaderboard[0];
             myrankcells1.Rank.text = (MyLeaderboard_Max.Position + 1).ToString();
@@ -352,14 +345,13 @@ public class Popup_rank : MonoBehaviour {
             myrankcells1.Value.text = MyLeaderboard_Max.StatValue.ToString("N0");
             myrankcells1.type = RankType.Top;
             mycellobjs1.SetActive(true);
-            don++;
+            doneCount++;
         },
             (error) => {
                 isError = true;
             });
 
-        var request_3 = new GetLeaderboardRequest { MaxResultsCount = 100, StartPosition = 0, StatisticName = "Cumulative Stage" };
-        PlayFabClientAPI.GetLeaderboard(request_3, (result) => {
+        PlayFabClientAPI.GetLeaderboard(new GetLeaderboardRequest { MaxResultsCount = 100, StartPosition = 0, StatisticName = "Cumulative Stage" }, (result) => {
             Leaderboard_Cum = new List<PlayerLeaderboardEntry>(result.Leaderboard);
             for (int i = 0; i < cellobjs2.Length; i++) {
                 if (i < Leaderboard_Cum.Count) {
@@ -377,28 +369,27 @@ public class Popup_rank : MonoBehaviour {
                     cellobjs2[i].SetActive(false);
                 }
             }
-            don++;
+            doneCount++;
         },
             (error) => {
                 isError = true;
             });
 
-        var request_4 = new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Cumulative Stage" };
-        PlayFabClientAPI.GetLeaderboardAroundPlayer(request_4, (result) => {
+        PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest { MaxResultsCount = 1, StatisticName = "Cumulative Stage" }, (result) => {
             MyLeaderboard_Cum = result.Leaderboard[0];
             myrankcells2.Rank.text = (MyLeaderboard_Cum.Position + 1).ToString();
             myrankcells2.Name.text = MyLeaderboard_Cum.DisplayName;
             myrankcells2.Value.text = MyLeaderboard_Cum.StatValue.ToString("N0");
             myrankcells2.type = RankType.Cum;
             mycellobjs2.SetActive(true);
-            don++;
+            doneCount++;
         },
             (error) => {
                 isError = true;
             });
 
         // The overlay hides once all four callbacks succeed, or as soon as any of them fails.
-        while (don < 4) {
+        while (doneCount < 4) {
             if (isError) {
                 break;
             }

@@ -62,7 +62,7 @@ public class pop_mailbox : MonoBehaviour
         else
         {
             // Last zero-based page index: 11 gifts gives ceil(2.2) - 1 = 2, that is pages 0..2.
-            maxpage = Mathf.CeilToInt((float)count / 5f) - 1;
+            maxpage = Mathf.CeilToInt(count / 5f) - 1;
             if (currentpage > maxpage)
             {
                 currentpage = maxpage;
@@ -81,45 +81,45 @@ public class pop_mailbox : MonoBehaviour
             }
 
             int startpos = 0;
-            int count2 = 0;
+            int endpos = 0;
 
             if (maxpage > 0)
             {
                 if (currentpage == maxpage)
                 {
                     startpos = currentpage * 5;
-                    count2 = startpos + remain;
+                    endpos = startpos + remain;
                 }
                 else { 
                     startpos = currentpage * 5;
-                    count2 = startpos + 5;
+                    endpos = startpos + 5;
                 }
             }
             else {
                 startpos = 0;
-                count2 = remain;
+                endpos = remain;
             }
 
             for (int i = 0; i < 5; i++)
             {
-                cellgiftobj[i].SetActive((i < (count2 - startpos)) ? (true) : (false));
+                cellgiftobj[i].SetActive(i < endpos - startpos);
             }
 
-            int n = 0;
-            Debug.Log(maxpage + "/" + startpos + "/" + count2);
-            // Loops over the gift indexes of the current page only; n is the cell slot, from 0 to
-            // 4.
-            for (int i = startpos; i < count2; i++)
+            int cell = 0;
+            Debug.Log(maxpage + "/" + startpos + "/" + endpos);
+            // Loops over the gift indexes of the current page only; cell is the slot being filled,
+            // from 0 to 4.
+            for (int i = startpos; i < endpos; i++)
             {
                 // Assumes every gift's ItemId is in the catalog and holds a "DI" currency amount;
                 // a lookup that finds nothing would throw here.
-                CatalogItem tempitem = GM.CurrentCatalog.Find(_item => _item.ItemId == UM.gifts[i].ItemId);
+                CatalogItem catalogItem = GM.CurrentCatalog.Find(_item => _item.ItemId == UM.gifts[i].ItemId);
 
-                cellgift[n].value.text = tempitem.Container.VirtualCurrencyContents["DI"].ToString();
-                cellgift[n].title.text = LM.translate(tempitem.DisplayName);
-                cellgift[n].date.text = UM.gifts[i].PurchaseDate.Value.ToLocalTime().ToString("yyyy-MM-dd\nHH:mm:ss");
-                cellgift[n].ID = UM.gifts[i].ItemInstanceId;
-                n++;
+                cellgift[cell].value.text = catalogItem.Container.VirtualCurrencyContents["DI"].ToString();
+                cellgift[cell].title.text = LM.translate(catalogItem.DisplayName);
+                cellgift[cell].date.text = UM.gifts[i].PurchaseDate.Value.ToLocalTime().ToString("yyyy-MM-dd\nHH:mm:ss");
+                cellgift[cell].ID = UM.gifts[i].ItemInstanceId;
+                cell++;
             }
 
             if (maxpage <= 0)
