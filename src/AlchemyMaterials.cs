@@ -56,8 +56,7 @@ public class AlchemyMaterials : MonoBehaviour
     Vector2 randVec()
     {
         // The vertical force is always positive, so pickups burst upward.
-        Vector2 force = new Vector2(Random.Range(-100f, 100f), Random.Range(50f, 100f));       
-        return force;
+        return new Vector2(Random.Range(-100f, 100f), Random.Range(50f, 100f));
     }
 
     void FixedUpdate()

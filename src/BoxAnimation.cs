@@ -44,8 +44,8 @@ public class BoxAnimation : MonoBehaviour
 
     IEnumerator Anim()
     {
-        bool temp = true;
-        while (temp) 
+        bool playing = true;
+        while (playing) 
         {
             for (int i = 0; i < Sprites.Length; i++)
             {
@@ -56,7 +56,7 @@ public class BoxAnimation : MonoBehaviour
             // the last frame's full interval has passed.
             if (!isLoop)
             {
-                temp = false;
+                playing = false;
                 AnimationEndFunction.Invoke();
             }
         }

@@ -54,7 +54,7 @@ public class CoinMove : MonoBehaviour
         {
             myT.Translate(arrow.right * speed * Time.deltaTime);
             t += Time.deltaTime;
-            rot.z = Mathf.LerpAngle(rot.z, GetAngle(myT.position, target.position), t * speed * 1);
+            rot.z = Mathf.LerpAngle(rot.z, GetAngle(myT.position, target.position), t * speed);
             arrow.eulerAngles = rot;
             // Phase 1 lasts about 0.1 s at base speed and turns gently toward the target.
             if (t >= 0.1f)
@@ -90,11 +90,7 @@ public class CoinMove : MonoBehaviour
     }
     float GetAngle(Vector3 vStart, Vector3 vEnd)
     {
-        Vector2 v2 = vEnd - vStart;
-
-
-        Vector3 v3 = Vector3.zero;
-        v3.z = Mathf.Atan2(v2.y, v2.x) * Mathf.Rad2Deg;
-        return v3.z;
+        Vector2 direction = vEnd - vStart;
+        return Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
     }
 }

@@ -24,7 +24,7 @@ public class FadeLoad : MonoBehaviour
     public GameObject Gage;
     public Image gagebar;
 
-    float r;
+    float gaugeFill;
 
     void Awake()
     {
@@ -65,10 +65,10 @@ public class FadeLoad : MonoBehaviour
         // set true.
         async.allowSceneActivation = false;
 
-        StartCoroutine(Load0());
+        StartCoroutine(LoadAndFade());
     }
 
-    IEnumerator Load0()
+    IEnumerator LoadAndFade()
     {
         // The shared loading overlay is used only for loads started by hand.
         if(!AutoStart)
@@ -81,21 +81,21 @@ public class FadeLoad : MonoBehaviour
             label_obj.SetActive(false);
             Gage.SetActive(true);
         }
-        r = 0;
+        gaugeFill = 0;
         while (!async.isDone)
         {
             // The gauge grows 0.01 per frame, so it needs 100 frames (about 1.7 s at 60 fps) to
             // fill however fast the load is.
-            r += 0.01f;
+            gaugeFill += 0.01f;
             if (gagebar != null)
             {
-                gagebar.fillAmount = r;
+                gagebar.fillAmount = gaugeFill;
             }
-            if (async.progress >= 0.9f && r >= 0.9f && !loadDone)
+            if (async.progress >= 0.9f && gaugeFill >= 0.9f && !loadDone)
             {
                 // Waits for both the real load (0.9) and the gauge to finish, then pauses 1.5 s
                 // and fades 0.5 s before activating.
-                if (r >= 1)
+                if (gaugeFill >= 1)
                 {
                     loadDone = true;
                     yield return new WaitForSeconds(1.5f);

@@ -147,19 +147,19 @@ public class GameManager : MonoBehaviour {
         }
     }
     ObscuredInt[] CheckArray (int length, ObscuredInt[] array) {
-        ObscuredInt[] temp = new ObscuredInt[length];
-        for (int i = 0; i < array.Length; i++) { temp[i] = array[i]; }
-        return temp;
+        ObscuredInt[] resized = new ObscuredInt[length];
+        for (int i = 0; i < array.Length; i++) { resized[i] = array[i]; }
+        return resized;
     }
     ObscuredBool[] CheckArray (int length, ObscuredBool[] array) {
-        ObscuredBool[] temp = new ObscuredBool[length];
-        for (int i = 0; i < array.Length; i++) { temp[i] = array[i]; }
-        return temp;
+        ObscuredBool[] resized = new ObscuredBool[length];
+        for (int i = 0; i < array.Length; i++) { resized[i] = array[i]; }
+        return resized;
     }
     float[] CheckArray (int length, float[] array) {
-        float[] temp = new float[length];
-        for (int i = 0; i < array.Length; i++) { temp[i] = array[i]; }
-        return temp;
+        float[] resized = new float[length];
+        for (int i = 0; i < array.Length; i++) { resized[i] = array[i]; }
+        return resized;
     }
     public bool isExistInven (string ID) {
         return Inventory.Inventory.Exists(item => item.ItemInstanceId == ID);
@@ -194,9 +194,7 @@ public class GameManager : MonoBehaviour {
         }
     }
     public int ItemQuantity () {
-        int q = 0;
-        q = Inventory.Inventory.FindAll(items => items.ItemClass == "Weapon").Count + Inventory.Inventory.FindAll(items => items.ItemClass == "Shield").Count + Inventory.Inventory.FindAll(items => items.ItemClass == "Amulet").Count + Inventory.Inventory.FindAll(items => items.ItemClass == "Ring").Count;
-        return q;
+        return Inventory.Inventory.FindAll(items => items.ItemClass == "Weapon").Count + Inventory.Inventory.FindAll(items => items.ItemClass == "Shield").Count + Inventory.Inventory.FindAll(items => items.ItemClass == "Amulet").Count + Inventory.Inventory.FindAll(items => items.ItemClass == "Ring").Count;
     }
     public void UpdateStatistic (List<StatisticUpdate> statistics, Action Success = null) {
         var request = new UpdatePlayerStatisticsRequest();
@@ -207,7 +205,7 @@ public class GameManager : MonoBehaviour {
         PlayFabClientAPI.GetPlayerStatistics(new GetPlayerStatisticsRequest() { },
             (result) => {
                 statisticsResult = result;
-                if (result.Statistics.Exists(item => item.StatisticName == "Max Stage")) { myData.MaxStage = (ObscuredInt) result.Statistics.Find(item => item.StatisticName == "Max Stage").Value; }
+                if (result.Statistics.Exists(item => item.StatisticName == "Max Stage")) { myData.MaxStage = result.Statistics.Find(item => item.StatisticName == "Max Stage").Value; }
                 if (Success != null) Success();
             },
             null);
@@ -328,8 +326,7 @@ public class GameManager : MonoBehaviour {
     }
     public string FunctionResult (object result) {
         string output = result.ToString().Replace("[", string.Empty);
-        string value = output.Replace("]", string.Empty);
-        return value;
+        return output.Replace("]", string.Empty);
     }
     public void LogEvent (string name, string subname, int value) {
         FirebaseAnalytics.LogEvent (name, subname, value);
@@ -384,20 +381,20 @@ public class GameManager : MonoBehaviour {
                         if (result.Data.ContainsKey("cheatdata")) {
                             cheatdata s = JsonUtility.FromJson<cheatdata>(result.Data["cheatdata"].Value);
                             s.CheatList.Add(new cheatdesc(Application.productName, type, t));
-                            string cheatdata = JsonUtility.ToJson(s);
+                            string cheatJson = JsonUtility.ToJson(s);
                             var request = new UpdateUserDataRequest() {
                                 Data = new Dictionary<string, string>() {
-                                    { "cheatdata", cheatdata }
+                                    { "cheatdata", cheatJson }
                                 }
                             };
                             PlayFabClientAPI.UpdateUserPublisherData(request, null, null);
                         } else {
                             cheatdata d = new cheatdata();
                             d.CheatList.Add(new cheatdesc(Application.productName, type, t));
-                            string cheatdata = JsonUtility.ToJson(d);
+                            string cheatJson = JsonUtility.ToJson(d);
                             var request = new UpdateUserDataRequest() {
                                 Data = new Dictionary<string, string>() {
-                                    { "cheatdata", cheatdata }
+                                    { "cheatdata", cheatJson }
                                 }
                             };
                             PlayFabClientAPI.UpdateUserPublisherData(request, null, null);
@@ -508,7 +505,7 @@ public class GameManager : MonoBehaviour {
             (result) => {
                 if (result.VirtualCurrency.ContainsKey("DI")) {
                     Diamond = result.VirtualCurrency["DI"];
-                    if ((int) Diamond >= value) {
+                    if (Diamond >= value) {
                         tempAction = resultAction;
                         tempDiaPrice = value;
                         EventManager.TriggerEvent(MyEvent.LoadingOff);
@@ -526,7 +523,7 @@ public class GameManager : MonoBehaviour {
     public void UseDiamondReward () {
         EventManager.TriggerEvent(MyEvent.LoadingOn);
         SubtractUserVirtualCurrencyRequest request = new SubtractUserVirtualCurrencyRequest() {
-            Amount = (int) tempDiaPrice,
+            Amount = tempDiaPrice,
                 VirtualCurrency = "DI"
         };
         PlayFabClientAPI.SubtractUserVirtualCurrency(request, (result2) => {
@@ -566,78 +563,78 @@ public class GameManager : MonoBehaviour {
         return x * en;
     }
     public Item itemData (ItemType type, int i) {
-        Item temp = new Item();
+        Item item = new Item();
         switch (type) {
             case ItemType.Weapon:
-                temp = Weapon[i];
+                item = Weapon[i];
                 break;
             case ItemType.Shield:
-                temp = Shield[i];
+                item = Shield[i];
                 break;
             case ItemType.Amulet:
-                temp = Amulet[i];
+                item = Amulet[i];
                 break;
             case ItemType.Ring:
-                temp = Ring[i];
+                item = Ring[i];
                 break;
         }
-        return temp;
+        return item;
     }
     int EnchantValue (string ID) {
-        int temp = 0;
-        if (myData.Equip_Enchant.Exists(item => item.ID == ID)) { temp = myData.Equip_Enchant.Find(item => item.ID == ID).Enchant; }
-        return temp;
+        int enchant = 0;
+        if (myData.Equip_Enchant.Exists(item => item.ID == ID)) { enchant = myData.Equip_Enchant.Find(item => item.ID == ID).Enchant; }
+        return enchant;
     }
     public bool isExist (string ID) {
         return Inventory.Inventory.Exists(item => item.ItemInstanceId == ID);
     }
     public InvenInfo CatalItem (string ItemID) {
-        InvenInfo temp = new InvenInfo();
+        InvenInfo info = new InvenInfo();
         CatalogItem item = CurrentCatalog.Find(_item => _item.ItemId == ItemID);
-        temp.Type = (ItemType) System.Enum.Parse(typeof(ItemType), item.ItemClass);
+        info.Type = (ItemType) System.Enum.Parse(typeof(ItemType), item.ItemClass);
         CustomData itemData = JsonUtility.FromJson<CustomData>(item.CustomData);
-        temp.Value = int.Parse(itemData.Value);
-        int val = int.Parse(Regex.Replace(ItemID, @"\D", string.Empty));
-        temp.itemNumber = val;
-        temp.Name = item.DisplayName;
-        switch (temp.Type) {
+        info.Value = int.Parse(itemData.Value);
+        int number = int.Parse(Regex.Replace(ItemID, @"\D", string.Empty));
+        info.itemNumber = number;
+        info.Name = item.DisplayName;
+        switch (info.Type) {
             case ItemType.Weapon:
-                temp.Image = Weapon[val].Image;
-                temp.Rank = Weapon[val].Rank;
+                info.Image = Weapon[number].Image;
+                info.Rank = Weapon[number].Rank;
                 break;
             case ItemType.Shield:
-                temp.Image = Shield[val].Image;
-                temp.Rank = Shield[val].Rank;
+                info.Image = Shield[number].Image;
+                info.Rank = Shield[number].Rank;
                 break;
             case ItemType.Amulet:
-                temp.Image = Amulet[val].Image;
-                temp.Rank = Amulet[val].Rank;
+                info.Image = Amulet[number].Image;
+                info.Rank = Amulet[number].Rank;
                 break;
             case ItemType.Ring:
-                temp.Image = Ring[val].Image;
-                temp.Rank = Ring[val].Rank;
+                info.Image = Ring[number].Image;
+                info.Rank = Ring[number].Rank;
                 break;
         }
-        return temp;
+        return info;
     }
     public string EquipName (ItemType type, int Num) {
         if (LM == null) { LM = LocalizeManager.Instance; }
-        string temp = string.Empty;
+        string name = string.Empty;
         switch (type) {
             case ItemType.Weapon:
-                temp = LM.translate("weapon" + Num);
+                name = LM.translate("weapon" + Num);
                 break;
             case ItemType.Shield:
-                temp = LM.translate("shield" + Num);
+                name = LM.translate("shield" + Num);
                 break;
             case ItemType.Amulet:
-                temp = LM.translate("amulet" + Num);
+                name = LM.translate("amulet" + Num);
                 break;
             case ItemType.Ring:
-                temp = LM.translate("ring" + Num);
+                name = LM.translate("ring" + Num);
                 break;
         }
-        return temp;
+        return name;
     }
     public Sprite EquipImage (ItemType type, int Num) {
         switch (type) {
@@ -682,80 +679,80 @@ public class GameManager : MonoBehaviour {
         return i;
     }
     public InvenInfo invenItem (string ID) {
-        InvenInfo temp = new InvenInfo();
+        InvenInfo info = new InvenInfo();
         ItemInstance item = Inventory.Inventory.Find(_item => _item.ItemInstanceId == ID);
         CatalogItem Catalitem = CurrentCatalog.Find(_item => _item.ItemId == item.ItemId);
         ItemType type = (ItemType) System.Enum.Parse(typeof(ItemType), item.ItemClass);
-        temp.Type = type;
+        info.Type = type;
         CustomData itemData = JsonUtility.FromJson<CustomData>(Catalitem.CustomData);
-        temp.Value = int.Parse(itemData.Value);
-        int val = int.Parse(Regex.Replace(item.ItemId, @"\D", string.Empty));
-        temp.itemNumber = val;
-        temp.Name = item.DisplayName;
-        temp.EnchantValue = EnchantValue(ID);
+        info.Value = int.Parse(itemData.Value);
+        int number = int.Parse(Regex.Replace(item.ItemId, @"\D", string.Empty));
+        info.itemNumber = number;
+        info.Name = item.DisplayName;
+        info.EnchantValue = EnchantValue(ID);
         switch (type) {
             case ItemType.Weapon:
-                temp.Image = Weapon[val].Image;
-                temp.Rank = Weapon[val].Rank;
+                info.Image = Weapon[number].Image;
+                info.Rank = Weapon[number].Rank;
                 break;
             case ItemType.Shield:
-                temp.Image = Shield[val].Image;
-                temp.Rank = Shield[val].Rank;
+                info.Image = Shield[number].Image;
+                info.Rank = Shield[number].Rank;
                 break;
             case ItemType.Amulet:
-                temp.Image = Amulet[val].Image;
-                temp.Rank = Amulet[val].Rank;
+                info.Image = Amulet[number].Image;
+                info.Rank = Amulet[number].Rank;
                 break;
             case ItemType.Ring:
-                temp.Image = Ring[val].Image;
-                temp.Rank = Ring[val].Rank;
+                info.Image = Ring[number].Image;
+                info.Rank = Ring[number].Rank;
                 break;
         }
-        temp.instanceID = ID;
-        return temp;
+        info.instanceID = ID;
+        return info;
     }
     int RandomItem (ItemType type, ItemRank minrank, ItemRank maxrank) {
         int num = 0;
         int min = (int) minrank;
         int max = (int) maxrank;
-        int temp = 0;
+        int pick = 0;
         int rank = 0;
         switch (type) {
             case ItemType.Weapon:
-                temp = UnityEngine.Random.Range(0, Weapon.Count);
-                rank = (int) Weapon[temp].Rank;
+                pick = UnityEngine.Random.Range(0, Weapon.Count);
+                rank = (int) Weapon[pick].Rank;
                 while (rank < min || rank > max) {
-                    temp = UnityEngine.Random.Range(0, Weapon.Count);
-                    rank = (int) Weapon[temp].Rank;
+                    pick = UnityEngine.Random.Range(0, Weapon.Count);
+                    rank = (int) Weapon[pick].Rank;
                 }
-                num = temp;
+                num = pick;
                 break;
             case ItemType.Shield:
-                temp = UnityEngine.Random.Range(0, Shield.Count);
-                rank = (int) Shield[temp].Rank;
+                pick = UnityEngine.Random.Range(0, Shield.Count);
+                rank = (int) Shield[pick].Rank;
                 while (rank < min || rank > max) {
-                    temp = UnityEngine.Random.Range(0, Shield.Count);
-                    rank = (int) Shield[temp].Rank;
+                    pick = UnityEngine.Random.Range(0, Shield.Count);
+                    rank = (int) Shield[pick].Rank;
                 }
-                num = temp;
+                num = pick;
                 break;
             case ItemType.Amulet:
-                temp = UnityEngine.Random.Range(0, Amulet.Count);
-                rank = (int) Amulet[temp].Rank;
+                pick = UnityEngine.Random.Range(0, Amulet.Count);
+                rank = (int) Amulet[pick].Rank;
                 while (rank < min || rank > max) {
-                    temp = UnityEngine.Random.Range(0, Amulet.Count);
-                    rank = (int) Amulet[temp].Rank;
+                    pick = UnityEngine.Random.Range(0, Amulet.Count);
+                    rank = (int) Amulet[pick].Rank;
                 }
-                num = temp;
+                num = pick;
                 break;
             case ItemType.Ring:
-                temp = UnityEngine.Random.Range(0, Ring.Count);
-                rank = (int) Ring[temp].Rank;
+                pick = UnityEngine.Random.Range(0, Ring.Count);
+                rank = (int) Ring[pick].Rank;
                 while (rank < min || rank > max) {
-                    temp = UnityEngine.Random.Range(0, Ring.Count);
-                    rank = (int) Ring[temp].Rank;
+                    pick = UnityEngine.Random.Range(0, Ring.Count);
+                    rank = (int) Ring[pick].Rank;
                 }
-                num = temp;
+                num = pick;
                 break;
         }
         return num;
@@ -813,7 +810,7 @@ public class GameManager : MonoBehaviour {
     }
     [ContextMenu("랜덤브금")]
     public void RandomBGM () {
-        if ((long) myData.SubStageNum >= 10) {
+        if (myData.SubStageNum >= 10) {
             BGMAudios.clip = BGM_Boss[UnityEngine.Random.Range(0, BGM_Boss.Length)];
             BGMAudios.volume = 1f;
         } else {
@@ -870,8 +867,8 @@ public class GameManager : MonoBehaviour {
     public void AddEnchant (string ID) {
         myData.Quest_EnchantNum += 1;
         if (myData.Equip_Enchant.Exists(item => item.ID == ID)) {
-            ID_Enchant temp = myData.Equip_Enchant.Find(item => item.ID == ID);
-            temp.Enchant += 1;
+            ID_Enchant record = myData.Equip_Enchant.Find(item => item.ID == ID);
+            record.Enchant += 1;
         } else {
             InvenInfo info = invenItem(ID);
             myData.Equip_Enchant.Add(new ID_Enchant(ID, 1, info.Type, info.itemNumber));
@@ -907,9 +904,9 @@ public class GameManager : MonoBehaviour {
                         if (result.Data == null || !result.Data.ContainsKey("LastConnect")) { Debug.Log("No data"); } else {
                             DateTime old = System.DateTime.Parse(result.Data["LastConnect"].Value);
                             TimeSpan diffResult = currentTime - old;
-                            int ab = (int) diffResult.TotalMinutes / 3;
-                            if (ab < 0 || ab > 100) { ab = 100; }
-                            r(ab);
+                            int periods = (int) diffResult.TotalMinutes / 3;
+                            if (periods < 0 || periods > 100) { periods = 100; }
+                            r(periods);
                         }
                         SaveLastConnect();
                     },
@@ -926,11 +923,11 @@ public class GameManager : MonoBehaviour {
         string s = JsonUtility.ToJson(new StatsData(myData));
         string b = JsonUtility.ToJson(new BuffData(myData));
         string c = JsonUtility.ToJson(new CosData(myData));
-        List<MDJson> temp = new List<MDJson>();
+        List<MDJson> materials = new List<MDJson>();
         for (int i = 0; i < MaterialImgs.Length; i++) {
-            temp.Add(new MDJson(MaterialImgs[i]));
+            materials.Add(new MDJson(MaterialImgs[i]));
         }
-        string json = JsonHelper.ToJson<MDJson>(temp.ToArray());
+        string json = JsonHelper.ToJson<MDJson>(materials.ToArray());
         var request = new UpdateUserDataRequest() {
             Permission = UserDataPermission.Public,
             Data = new Dictionary<string, string>() {

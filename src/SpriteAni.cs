@@ -47,9 +47,9 @@ public class SpriteAni : MonoBehaviour
 
     IEnumerator Anim()
     {
-        bool temp = true;
+        bool playing = true;
 
-        while (temp)
+        while (playing)
         {
             for (int i = 0; i < Sprites.Length; i++)
             {
@@ -60,7 +60,7 @@ public class SpriteAni : MonoBehaviour
             // one-shot raises it once, after the last frame's interval has elapsed.
             if (!isLoop)
             {
-                temp = false;
+                playing = false;
                 AnimationEndFunction.Invoke();
             }
         }

@@ -164,7 +164,7 @@ public class Tap_costume : MonoBehaviour {
         Cos_Current_hair = myData.Cos_Current_hair;
         Cos_Current_face = myData.Cos_Current_face;
         Cos_Current_body = myData.Cos_Current_body;
-        show();
+        ShowPreview();
         // SelectTap reruns Init on the open tab's cells so their buy state matches the current
         // data.
         SelectTap(currenttap);
@@ -341,7 +341,7 @@ public class Tap_costume : MonoBehaviour {
             default:
                 break;
         }
-        show(); 
+        ShowPreview(); 
         GM.PopSound();
         EventManager.TriggerEvent(MyEvent.CosUpate);
     }
@@ -357,7 +357,7 @@ public class Tap_costume : MonoBehaviour {
         PM.MountUpdate();
         EventManager.TriggerEvent(MyEvent.MountUpdate);
     }
-    void show() {
+    void ShowPreview() {
         HairShow.sprite = PM.Cos_Hair[Cos_Current_hair];
         FaceShow.sprite = PM.Cos_Face[Cos_Current_face];
         BodyShow.sprite = PM.Cos_Body[Cos_Current_body];
@@ -411,7 +411,7 @@ public class Tap_costume : MonoBehaviour {
                         { "Type", type.ToString() },
                         { "Result", "Buy num:" + num }
                     };
-                            GM.LogEvent("Mount_buy_" + type + "_" + num, "STAGE_" + myData.StageNum.ToString(), (int)myData.playtime_all);
+                            GM.LogEvent("Mount_buy_" + type + "_" + num, "STAGE_" + myData.StageNum.ToString(), myData.playtime_all);
                         GM.SendEvent("mount_buy", parameters);
                         break;
                         // 코스튬 타입일 경우
@@ -438,18 +438,18 @@ public class Tap_costume : MonoBehaviour {
                             default:
                                 break;
                         }
-                        // show() reads the preview fields set above, and PM.ShowCos refreshes the
+                        // ShowPreview() reads the preview fields set above, and PM.ShowCos refreshes the
                         // player's actual look.
-                        show();
+                        ShowPreview();
                         PM.ShowCos();
                         GM.Save();
-                        Dictionary<string, object> parameters2 = new Dictionary<string, object> {
+                        Dictionary<string, object> costumeParameters = new Dictionary<string, object> {
                         { "Type", type.ToString() },
                         { "Result", "Buy num:" + num }
                     };
 
-                            GM.LogEvent("Costume_buy_" + type + "_" + num ,"STAGE_" + myData.StageNum.ToString(),(int)myData.playtime_all);
-                            GM.SendEvent("costume_buy", parameters2);
+                            GM.LogEvent("Costume_buy_" + type + "_" + num ,"STAGE_" + myData.StageNum.ToString(),myData.playtime_all);
+                            GM.SendEvent("costume_buy", costumeParameters);
                         EventManager.TriggerEvent(MyEvent.CosUpate);
                         break;
                     }
@@ -485,7 +485,7 @@ public class Tap_costume : MonoBehaviour {
             default:
                 break;
         }
-        show();
+        ShowPreview();
         PM.ShowCos();
         GM.Save();
         EventManager.TriggerEvent(MyEvent.CosUpate);
