@@ -9,8 +9,8 @@ public class AlchemyMaterials : MonoBehaviour
     GameManager GM;
     Transform myT;
     Vector3 targetpos;
-    float t;
-    float t2;
+    float burst;
+    float homing;
     bool isdone;
     int type;
 
@@ -48,8 +48,8 @@ public class AlchemyMaterials : MonoBehaviour
         rigid.AddForce(randVec());
         type = ty;
         Image.sprite = GM.MaterialImgs[type].Image;
-        t = 2;
-        t2 = 0;
+        burst = 2;
+        homing = 0;
         isdone = false;
     }
 
@@ -61,23 +61,23 @@ public class AlchemyMaterials : MonoBehaviour
 
     void FixedUpdate()
     {        
-        if (t > 0f)
+        if (burst > 0f)
         {
-            // With t starting at 2, the physics burst lasts about one second.
-            t -= Time.deltaTime * 2;
+            // With burst starting at 2, the physics burst lasts about one second.
+            burst -= Time.deltaTime * 2;
         }
         else
         {
-            if (t2 == 0f)
+            if (homing == 0f)
             {
                 // This runs once, when homing starts, so gravity no longer fights the direct
                 // position writes.
                 rigid.bodyType = RigidbodyType2D.Kinematic;
             }
-            if (t2 <=1f)
+            if (homing <=1f)
             {
-                t2 += Time.deltaTime * 2;
-                myT.position = Vector3.Lerp(myT.position, targetpos, t2);
+                homing += Time.deltaTime * 2;
+                myT.position = Vector3.Lerp(myT.position, targetpos, homing);
             }
             else if (!isdone)
             {

@@ -479,7 +479,7 @@ public class GameManager : MonoBehaviour {
         }
     }
     public bool EnoughGold (long value) {
-        if ((long) myData.Gold >= value) {
+        if (myData.Gold >= value) {
             SubGold(value);
             return true;
         } else {
@@ -488,7 +488,7 @@ public class GameManager : MonoBehaviour {
         }
     }
     public bool EnoughRedgem (long value) {
-            if ((long) myData.RedGem >= value) {
+            if (myData.RedGem >= value) {
                 SubRedGem(value);
                 return true;
             } else {

@@ -14,11 +14,11 @@ public class Hud : MonoBehaviour
 
     public float moveY;
     public float Delay;
-    Color d;
+    Color spriteColor;
     void Awake()
     {
         myT = transform;
-        d = Color.white;
+        spriteColor = Color.white;
     }
     void OnEnable()
     {
@@ -31,10 +31,10 @@ public class Hud : MonoBehaviour
         myT.DOScale(Vector3.one * 1.5f, 0.1f).From();
 
         label.alpha = 1f;
-        d.a = 1f;
+        spriteColor.a = 1f;
 
         if (sprite != null)
-            sprite.color = d;
+            sprite.color = spriteColor;
         if (label2 != null)
             label2.alpha = 1f;
         StartCoroutine(fade());
@@ -49,12 +49,12 @@ public class Hud : MonoBehaviour
             // Fades by 0.05 per frame, so about 20 frames after Delay.
             a -= .05f;
             label.alpha = a;
-            d.a = a;
+            spriteColor.a = a;
 
             if (label2 != null)
                 label2.alpha = a;
             if (sprite != null)
-                sprite.color = d;
+                sprite.color = spriteColor;
 
             yield return null;
         }

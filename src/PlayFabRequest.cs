@@ -8,7 +8,7 @@ using System;
 using BackEnd;
 using LitJson;
 
-#region LoginResult
+#region Cloud script and catalog data
 [System.Serializable]
 public class GrantResult
 {
@@ -145,7 +145,7 @@ public class StatsData
             new Converter<ObscuredInt, int>(
                 delegate (ObscuredInt x)
                 {
-                    return (int)x;
+                    return x;
                 }
             )
         );
@@ -157,7 +157,7 @@ public class StatsData
             new Converter<ObscuredInt, int>(
                 delegate (ObscuredInt x)
                 {
-                    return (int)x;
+                    return x;
                 }
             )
         );

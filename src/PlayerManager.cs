@@ -841,7 +841,7 @@ public class PlayerManager : MonoBehaviour
     {
         if (myData.MaxStage < myData.StageNum)
         {
-            myData.MaxStage = (int)(long)myData.StageNum;
+            myData.MaxStage = (int)myData.StageNum;
         }
     }
 }
