@@ -296,26 +296,26 @@ public class PlayfabAuth : MonoBehaviour {
     {
         string lang =LocalizeManager.Instance.Language;
 
-        string lang2 = string.Empty;
+        string langCode = string.Empty;
         if (lang == "Korean")
         {
-            lang2 = "ko";
+            langCode = "ko";
         }
         else if (lang == "Japanese")
         {
-            lang2 = "ja";
+            langCode = "ja";
         }
         else if (lang == "Chinese")
         {
-            lang2 = "zh_Hant";
+            langCode = "zh_Hant";
         }
         else if(lang == "German")
         {
-            lang2 = "de";
+            langCode = "de";
         }
         else
         {
-            lang2 = "en";
+            langCode = "en";
         }
         EventManager.TriggerEvent(MyEvent.LoadingOn);
         bool done = false;
@@ -361,7 +361,7 @@ public class PlayfabAuth : MonoBehaviour {
         isError = false;
         
         SetMessage("Loading User Data", false);
-        PlayFabProfilesAPI.SetProfileLanguage(new SetProfileLanguageRequest { Language = lang2 }, null, null);
+        PlayFabProfilesAPI.SetProfileLanguage(new SetProfileLanguageRequest { Language = langCode }, null, null);
         PlayFabClientAPI.GetUserData(new GetUserDataRequest(), result =>
         {
             userData = result;

@@ -530,35 +530,35 @@ public class Tap_Equipment : MonoBehaviour
         }
 
         var EnchantStat = string.Empty;
-        var tempEn = GM.invenItem(CurrentItemInstanceID).EnchantValue;
-        var tempValue = GM.invenItem(CurrentItemInstanceID).Value;
+        var enchantLv = GM.invenItem(CurrentItemInstanceID).EnchantValue;
+        var baseValue = GM.invenItem(CurrentItemInstanceID).Value;
         var value = string.Empty;
 
         // Amulet values are stored in tenths, so 125 shows as "12.5".
         if (CurrentItemType == ItemType.Amulet)
         {
-            value = (tempValue * 0.1f).ToString("0.#");
-            if (tempEn > 0)
+            value = (baseValue * 0.1f).ToString("0.#");
+            if (enchantLv > 0)
             {
-                EnchantStat = MergeText("<color=#FF6400FF> + ", (GM.EnValueAmulet(tempValue, tempEn) * 0.1f).ToString("0.#"), perText, " > ", (GM.EnValueAmulet(tempValue, tempEn + 1) * 0.1f).ToString("0.#"), perText, "</color>");
+                EnchantStat = MergeText("<color=#FF6400FF> + ", (GM.EnValueAmulet(baseValue, enchantLv) * 0.1f).ToString("0.#"), perText, " > ", (GM.EnValueAmulet(baseValue, enchantLv + 1) * 0.1f).ToString("0.#"), perText, "</color>");
             }
             else
             {
                 // With no enchant yet the left side reads "+ 0" and the right side previews level
                 // 1.
-                EnchantStat = MergeText("<color=#FF6400FF> + 0", perText, " > ", (GM.EnValueAmulet(tempValue, tempEn + 1) * 0.1f).ToString("0.#"), perText, "</color>");
+                EnchantStat = MergeText("<color=#FF6400FF> + 0", perText, " > ", (GM.EnValueAmulet(baseValue, enchantLv + 1) * 0.1f).ToString("0.#"), perText, "</color>");
             }
         }
         else
         {
-            value = GameManager.ToKMB(tempValue);
-            if (tempEn > 0)
+            value = GameManager.ToKMB(baseValue);
+            if (enchantLv > 0)
             {
-                EnchantStat = MergeText("<color=#FF6400FF> + ", GameManager.ToKMB(GM.EnValue(tempValue, tempEn)), perText, " > ", GameManager.ToKMB(GM.EnValue(tempValue, tempEn + 1)), perText, "</color>");
+                EnchantStat = MergeText("<color=#FF6400FF> + ", GameManager.ToKMB(GM.EnValue(baseValue, enchantLv)), perText, " > ", GameManager.ToKMB(GM.EnValue(baseValue, enchantLv + 1)), perText, "</color>");
             }
             else
             {
-                EnchantStat = MergeText("<color=#FF6400FF> + 0", perText, " > ", GameManager.ToKMB(GM.EnValue(tempValue, 1)), perText, "</color>");
+                EnchantStat = MergeText("<color=#FF6400FF> + 0", perText, " > ", GameManager.ToKMB(GM.EnValue(baseValue, 1)), perText, "</color>");
             }
         }
 
@@ -568,8 +568,8 @@ public class Tap_Equipment : MonoBehaviour
         EnPop_Rank.text = info.Rank.ToString();
         EnPop_Name.text = GM.EquipName(CurrentItemType, info.itemNumber);
         EnPop_Val.text = value + perText + EnchantStat;
-        EnPop_enVal1.text = "+" + tempEn;
-        EnPop_enVal2.text = "+" + (tempEn + 1);
+        EnPop_enVal1.text = "+" + enchantLv;
+        EnPop_enVal2.text = "+" + (enchantLv + 1);
         // A chance of 0.355 shows as "35.5%".
         EnPop_Per.text = (PM.EnchantPer((int)info.Rank, info.EnchantValue) * 100f).ToString("0.#") + "%";
         EnPop_Cost.text = GameManager.ToKMB(PM.EnchantCost((int)info.Rank, info.EnchantValue));
@@ -872,24 +872,24 @@ public class Tap_Equipment : MonoBehaviour
         }
 
         var EnchantStat = string.Empty;
-        var tempEn = info.EnchantValue;
-        var tempValue = info.Value;
+        var enchantLv = info.EnchantValue;
+        var baseValue = info.Value;
         var value = string.Empty;
 
         if (type == ItemType.Amulet)
         {
-            value = (tempValue * 0.1f).ToString("0.#");
-            if (tempEn > 0)
+            value = (baseValue * 0.1f).ToString("0.#");
+            if (enchantLv > 0)
             {
-                EnchantStat = MergeText("<color=#FF6400FF> + ", (GM.EnValueAmulet(tempValue, tempEn) * 0.1f).ToString("0.#"), perText, "</color>");
+                EnchantStat = MergeText("<color=#FF6400FF> + ", (GM.EnValueAmulet(baseValue, enchantLv) * 0.1f).ToString("0.#"), perText, "</color>");
             }
         }
         else
         {
-            value = GameManager.ToKMB(tempValue);
-            if (tempEn > 0)
+            value = GameManager.ToKMB(baseValue);
+            if (enchantLv > 0)
             {
-                EnchantStat = MergeText("<color=#FF6400FF> + ", GameManager.ToKMB(GM.EnValue(tempValue, tempEn)), perText, "</color>");
+                EnchantStat = MergeText("<color=#FF6400FF> + ", GameManager.ToKMB(GM.EnValue(baseValue, enchantLv)), perText, "</color>");
             }
         }
 
@@ -908,7 +908,7 @@ public class Tap_Equipment : MonoBehaviour
         }
 
         // At +20 enchanting is locked.
-        if (tempEn >= 20)
+        if (enchantLv >= 20)
         {
             enchantLock.SetActive(true);
         }
