@@ -438,8 +438,8 @@ public class Tap_costume : MonoBehaviour {
                             default:
                                 break;
                         }
-                        // ShowPreview() reads the preview fields set above, and PM.ShowCos refreshes the
-                        // player's actual look.
+                        // ShowPreview() reads the preview fields set above, and PM.ShowCos refreshes
+                        // the player's actual look.
                         ShowPreview();
                         PM.ShowCos();
                         GM.Save();
